@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using StandIn.Phone;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>Starts an app on the in-process phone with its own empty data folder.</summary>
+    public sealed class PhoneRun : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "phone-tests", Guid.NewGuid().ToString("N"));
+        public PhoneDevice Phone;
+        public string Screen;
+
+        public PhoneRun(string app) { Start(app); }
+
+        public string Start(string app)
+        {
+            Phone = PhoneDevice.Start(app, new PhoneOptions { DataFolder = Folder });
+            return Screen = Phone.Do("wait 0");
+        }
+
+        public string Do(params string[] commands)
+        {
+            foreach (var c in commands) Screen = Phone.Do(c);
+            return Screen;
+        }
+
+        public void Dispose() { if (Directory.Exists(Folder)) Directory.Delete(Folder, true); }
+    }
+}
