@@ -14,11 +14,13 @@ namespace Tests
         public PhoneDevice Phone;
         public string Screen;
 
-        public PhoneRun(string app) { Start(app); }
+        readonly string lg;
+
+        public PhoneRun(string app, string lg = null) { this.lg = lg; Start(app); }
 
         public string Start(string app)
         {
-            Phone = PhoneDevice.Start(app, new PhoneOptions { DataFolder = Folder });
+            Phone = PhoneDevice.Start(app, new PhoneOptions { DataFolder = Folder, LG = lg });
             return Screen = Phone.Do("wait 0");
         }
 

@@ -21,6 +21,19 @@ namespace StandIn.Phone
     {
         /// <summary>The app's isolated storage folder; a temporary one per app when not given.</summary>
         public string DataFolder;
+        /// <summary>An LG phone on that carrier, "MCC-MNC" such as "310-410"; not LG when null.</summary>
+        public string LG;
+
+        /// <summary>The LG camera's MCC/MNC property: mcc &lt;&lt; 12 | mnc, each written in hex digits.</summary>
+        internal long? MccMnc
+        {
+            get
+            {
+                if (LG == null) return null;
+                var parts = LG.Split('-');
+                return ((long)Convert.ToInt32(parts[0], 16) << 12) | (long)Convert.ToInt32(parts[1], 16);
+            }
+        }
     }
 
     public class PhoneDevice
@@ -38,7 +51,7 @@ namespace StandIn.Phone
             var phone = new PhoneDevice(app);
             CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
             var folder = options.DataFolder ?? Path.Combine(Path.GetTempPath(), "phone", app);
-            Device.Reset(folder);
+            Device.Reset(folder, options.MccMnc);
             Device.Output = phone.log.Add;
             phone.Running = true;
             var assembly = new AppLoadContext().LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, app + ".dll"));
@@ -109,7 +122,8 @@ namespace StandIn.Phone
             return text;
         }
 
-        PhoneApplicationPage Page { get { return PhoneApplicationFrame.Current?.Content as PhoneApplicationPage; } }
+        /// <summary>The page on the screen.</summary>
+        public PhoneApplicationPage Page { get { return PhoneApplicationFrame.Current?.Content as PhoneApplicationPage; } }
 
         void Command(string verb, string arg)
         {

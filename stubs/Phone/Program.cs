@@ -1,4 +1,5 @@
-// The stand-in phone's console: `dotnet run --project stubs/Phone -- <App> [--data <folder>]`, then one command a line.
+// The stand-in phone's console: `dotnet run --project stubs/Phone -- <App> [--data <folder>] [--lg <mcc>-<mnc>]`,
+// then one command a line.
 using System;
 
 namespace StandIn.Phone
@@ -9,12 +10,13 @@ namespace StandIn.Phone
         {
             if (args.Length == 0)
             {
-                Console.Error.WriteLine("usage: Phone <App> [--data <folder>]");
+                Console.Error.WriteLine("usage: Phone <App> [--data <folder>] [--lg <mcc>-<mnc>]");
                 return 2;
             }
             var options = new PhoneOptions();
             for (int i = 1; i < args.Length - 1; i++)
                 if (args[i] == "--data") options.DataFolder = args[++i];
+                else if (args[i] == "--lg") options.LG = args[++i];
             var phone = PhoneDevice.Start(args[0], options);
             Console.Write(phone.Do("wait 0"));
             string line;

@@ -105,16 +105,20 @@ namespace StandIn
         public static Action<string> Output = Console.WriteLine;
         /// <summary>The app's isolated storage folder.</summary>
         public static string StorageFolder;
+        /// <summary>The LG camera's MCC/MNC property (mcc &lt;&lt; 12 | mnc, written in hex digits); null on a phone that is not LG.</summary>
+        public static long? MccMnc;
+        static int busy;
 
         public static void Print(string line) { Output(line); }
         public static void Answer(string button) { lock (answers) answers.Enqueue(button); }
         internal static string NextAnswer() { lock (answers) return answers.Count > 0 ? answers.Dequeue() : null; }
 
         /// <summary>Starts a fresh device session on this thread: new UI dispatcher, no app, empty settings.</summary>
-        public static System.Windows.Threading.Dispatcher Reset(string storageFolder)
+        public static System.Windows.Threading.Dispatcher Reset(string storageFolder, long? mccMnc)
         {
             lock (answers) answers.Clear();
             StorageFolder = storageFolder;
+            MccMnc = mccMnc;
             System.Windows.Application.Current = null;
             Microsoft.Phone.Shell.PhoneApplicationService.Current = null;
             Microsoft.Phone.Controls.PhoneApplicationFrame.Current = null;
@@ -126,7 +130,29 @@ namespace StandIn
         }
 
         /// <summary>Runs the UI loop until nothing is due; an exception that the app leaves unhandled ends it.</summary>
-        public static void Pump(Action<Exception> crash) { System.Windows.Deployment.Current.Dispatcher.RunPending(e => Unhandled(e, crash)); }
+        public static void Pump(Action<Exception> crash)
+        {
+            var dispatcher = System.Windows.Deployment.Current.Dispatcher;
+            dispatcher.RunPending(e => Unhandled(e, crash));
+            while (System.Threading.Volatile.Read(ref busy) > 0 || dispatcher.HasQueued)
+            {
+                dispatcher.WaitForWork(50);
+                dispatcher.RunPending(e => Unhandled(e, crash));
+            }
+        }
+
+        /// <summary>Device work off the UI thread (a camera setting up); the phone waits for it before showing the screen.</summary>
+        internal static void Background(Action work)
+        {
+            var dispatcher = System.Windows.Deployment.Current.Dispatcher;
+            System.Threading.Interlocked.Increment(ref busy);
+            System.Threading.ThreadPool.QueueUserWorkItem(_ =>
+            {
+                try { work(); }
+                catch (Exception e) { dispatcher.BeginInvoke(() => { throw e; }); }
+                finally { System.Threading.Interlocked.Decrement(ref busy); dispatcher.BeginInvoke(() => { }); }
+            });
+        }
 
         public static void Wait(TimeSpan span, Action<Exception> crash, Func<bool> stop) { System.Windows.Deployment.Current.Dispatcher.RunFor(span, e => Unhandled(e, crash), stop); }
 

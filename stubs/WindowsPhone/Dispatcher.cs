@@ -25,6 +25,9 @@ namespace System.Windows.Threading
 
         public DispatcherOperation BeginInvoke(Delegate d, params object[] args) { return BeginInvoke(() => d.DynamicInvoke(args)); }
 
+        internal bool HasQueued { get { lock (queue) return queue.Count > 0; } }
+        internal void WaitForWork(int milliseconds) { signal.WaitOne(milliseconds); }
+
         /// <summary>Runs queued work and due timers until nothing more is due now.</summary>
         internal void RunPending(Action<Exception> onError)
         {
