@@ -363,7 +363,7 @@ namespace ZenvoVo.Phone.Controls
             ContentPresenter nextItem;
             // Passing half the selected item's width commits to a move; below that the strip just
             // follows the finger.
-            if (Math.Abs(translatePoint.X) > (CyclingListItems[SelectedIndex]).ActualWidth / 2)
+            if (Math.Abs(translatePoint.X) > (CyclingListItems[Math.Max(Items.IndexOf(SelectedItem), 0)]).ActualWidth / 2)
             {
                 nextItem = this.FindNextItem(Math.Sign(e.CumulativeManipulation.Translation.X));
                 this.ScrollTo(nextItem, true);
@@ -449,7 +449,10 @@ namespace ZenvoVo.Phone.Controls
                 {
                     if (sender == this.LeftDummyImage)
                     {
-                        nextItem = this.FindTappedItem(e.ManipulationOrigin);
+                        // The left copy shows the strip's tail, so its points lie that much further
+                        // into the strip.
+                        double tail = ItemsPanel.ActualWidth - Math.Min(ItemsPanel.ActualWidth, this.ActualWidth);
+                        nextItem = this.FindTappedItem(new Point(e.ManipulationOrigin.X + tail, e.ManipulationOrigin.Y));
                         (ContainerPanel.RenderTransform as TranslateTransform).X -= ItemsPanel.ActualWidth;
                     }
                     else if (sender == this.RightDummyImage)

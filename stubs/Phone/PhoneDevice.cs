@@ -130,12 +130,21 @@ namespace StandIn.Phone
             switch (verb)
             {
                 case "tap":
-                    var tapped = Find(arg);
+                    var tapped = FindWithNumbers(arg, out var point);
                     if (tapped == null) { log.Add("nothing to tap: " + arg); return; }
-                    tapped.RaiseRouted(RoutedKind.MouseLeftButtonDown, new MouseButtonEventArgs());
-                    tapped.RaiseRouted(RoutedKind.MouseLeftButtonUp, new MouseButtonEventArgs());
-                    tapped.RaiseRouted(RoutedKind.Tap, new GestureEventArgs());
+                    var at = point ?? Centre(tapped);
+                    tapped.RaiseRouted(RoutedKind.MouseLeftButtonDown, new MouseButtonEventArgs { TouchPoint = at });
+                    tapped.RaiseManipulationStarted(new ManipulationStartedEventArgs(tapped, at));
+                    tapped.RaiseRouted(RoutedKind.MouseLeftButtonUp, new MouseButtonEventArgs { TouchPoint = at });
+                    tapped.RaiseManipulationCompleted(new ManipulationCompletedEventArgs(tapped, at, new Point(), new Point()));
+                    tapped.RaiseRouted(RoutedKind.Tap, new GestureEventArgs { TouchPoint = at });
                     if (tapped is Control c) c.Focus();
+                    break;
+                case "drag":
+                    var dragged = FindWithNumbers(arg, out var by);
+                    if (dragged == null) log.Add("nothing to drag: " + arg);
+                    else if (by == null) log.Add("drag needs <name> <dx> <dy>");
+                    else Drag(dragged, Centre(dragged), by.Value);
                     break;
                 case "hold":
                     var held = Find(arg);
@@ -179,6 +188,49 @@ namespace StandIn.Phone
                     log.Add("unknown command: " + verb);
                     break;
             }
+        }
+
+        /// <summary>A name or text then two numbers: that element and the numbers (a point in it, or a drag); else the whole text names the element.</summary>
+        UIElement FindWithNumbers(string arg, out Point? numbers)
+        {
+            var words = arg.Split(' ');
+            if (words.Length >= 3 && double.TryParse(words[words.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
+                && double.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out var y))
+            {
+                var element = Find(string.Join(" ", words, 0, words.Length - 2));
+                if (element != null) { numbers = new Point(x, y); return element; }
+            }
+            numbers = null;
+            return Find(arg);
+        }
+
+        /// <summary>Where a finger lands on an element when no point is given.</summary>
+        static Point Centre(UIElement element)
+        {
+            var fe = element as FrameworkElement;
+            return fe == null ? new Point() : new Point(fe.ActualWidth / 2, fe.ActualHeight / 2);
+        }
+
+        /// <summary>
+        /// A finger put down on the element, moved by (dx, dy) in steps of at most 50 pixels over half a second, then
+        /// lifted: ManipulationStarted, Deltas (the UI loop runs between them), Completed with the total and the speed.
+        /// </summary>
+        void Drag(UIElement element, Point at, Point by)
+        {
+            element.RaiseManipulationStarted(new ManipulationStartedEventArgs(element, at));
+            int steps = Math.Max(1, (int)Math.Ceiling(Math.Max(Math.Abs(by.X), Math.Abs(by.Y)) / 50));
+            var done = new Point();
+            for (int i = 1; i <= steps; i++)
+            {
+                Device.Pump(Crash);
+                if (!Running) return;
+                var now = new Point(by.X * i / steps, by.Y * i / steps);
+                element.RaiseManipulationDelta(new ManipulationDeltaEventArgs(element, new Point(at.X + now.X, at.Y + now.Y), new Point(now.X - done.X, now.Y - done.Y), now));
+                done = now;
+            }
+            Device.Pump(Crash);
+            if (!Running) return;
+            element.RaiseManipulationCompleted(new ManipulationCompletedEventArgs(element, new Point(at.X + by.X, at.Y + by.Y), by, new Point(by.X / 0.5, by.Y / 0.5)));
         }
 
         /// <summary>The visible element with that x:Name, else the first whose text is that text.</summary>

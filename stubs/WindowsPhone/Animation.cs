@@ -1,4 +1,4 @@
-// Stand-in for Silverlight's animations (System.Windows.Media.Animation): Storyboard, DoubleAnimation, easing.
+// Stand-in for Silverlight's animations (System.Windows.Media.Animation): Storyboard, DoubleAnimation, ObjectAnimationUsingKeyFrames, easing.
 // Animations take no time: Storyboard.Begin applies each animation's final value to its target's property at once
 // and raises Completed through the dispatcher; the storyboard is Active until then.
 using System.Collections.Generic;
@@ -71,6 +71,31 @@ namespace System.Windows.Media.Animation
             obj.SetValue(dp, final);
         }
     }
+
+    /// <summary>Sets a property of any type (Visibility in visual states) to its last key frame's value.</summary>
+    [ContentProperty("KeyFrames")]
+    public sealed partial class ObjectAnimationUsingKeyFrames : Timeline
+    {
+        public ObjectAnimationUsingKeyFrames() { KeyFrames = new List<ObjectKeyFrame>(); }
+        public List<ObjectKeyFrame> KeyFrames { get; private set; }
+
+        internal override void ApplyFinal(Storyboard owner)
+        {
+            if (KeyFrames.Count == 0) return;
+            var path = Storyboard.GetTargetProperty(this) ?? Storyboard.GetTargetProperty(owner);
+            DependencyProperty dp;
+            var obj = Storyboard.ResolveProperty(owner.ResolveTarget(this), path, out dp);
+            if (obj == null) throw new InvalidOperationException("Cannot resolve TargetProperty " + (path != null ? path.Path : "(none)"));
+            obj.SetValue(dp, KeyFrames[KeyFrames.Count - 1].Value);
+        }
+    }
+
+    public abstract partial class ObjectKeyFrame : DependencyObject
+    {
+        public object Value { get; set; }
+    }
+
+    public sealed partial class DiscreteObjectKeyFrame : ObjectKeyFrame { }
 
     [ContentProperty("Children")]
     public sealed partial class Storyboard : Timeline

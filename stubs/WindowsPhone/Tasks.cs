@@ -1,10 +1,24 @@
-// Stand-in for the phone's launchers (Microsoft.Phone.Tasks): Show prints what the phone would open.
+// Stand-in for the phone's launchers (Microsoft.Phone.Tasks): Show prints what the phone would open; the app is
+// Deactivated while it is open and Activated when the user comes back.
 namespace Microsoft.Phone.Tasks
 {
+    internal static class Launcher
+    {
+        internal static void Open(string what)
+        {
+            StandIn.Device.Print("task: " + what);
+            System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() =>
+            {
+                Microsoft.Phone.Shell.PhoneApplicationService.Current?.RaiseDeactivated();
+                Microsoft.Phone.Shell.PhoneApplicationService.Current?.RaiseActivated();
+            });
+        }
+    }
+
     public sealed class WebBrowserTask
     {
         public string URL { get; set; }
-        public void Show() { StandIn.Device.Print("task: browser " + URL); }
+        public void Show() { Launcher.Open("browser " + URL); }
     }
 
     public sealed class EmailComposeTask
@@ -15,7 +29,7 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
-            StandIn.Device.Print("task: email to " + To
+            Launcher.Open("email to " + To
                 + (string.IsNullOrEmpty(Subject) ? "" : " subject: " + Subject)
                 + (string.IsNullOrEmpty(Body) ? "" : " body: " + Body));
         }

@@ -56,6 +56,10 @@ namespace System.Windows
     {
         internal bool HandledCore;
         public object OriginalSource { get; internal set; }
+
+        /// <summary>Where the finger touched, in the touched element (OriginalSource).</summary>
+        internal Point TouchPoint;
+        internal Point TouchPointIn(UIElement relativeTo) { return OriginalSource is UIElement source ? source.TransformToVisual(relativeTo).Transform(TouchPoint) : TouchPoint; }
     }
 
     public partial class RoutedPropertyChangedEventArgs<T> : RoutedEventArgs
@@ -296,7 +300,7 @@ namespace System.Windows.Input
     public partial class MouseButtonEventArgs : RoutedEventArgs
     {
         public bool Handled { get { return HandledCore; } set { HandledCore = value; } }
-        public Point GetPosition(UIElement relativeTo) { return new Point(); }
+        public Point GetPosition(UIElement relativeTo) { return TouchPointIn(relativeTo); }
     }
 
     public delegate void MouseButtonEventHandler(object sender, MouseButtonEventArgs e);
@@ -304,6 +308,6 @@ namespace System.Windows.Input
     public partial class GestureEventArgs : RoutedEventArgs
     {
         public bool Handled { get { return HandledCore; } set { HandledCore = value; } }
-        public Point GetPosition(UIElement relativeTo) { return new Point(); }
+        public Point GetPosition(UIElement relativeTo) { return TouchPointIn(relativeTo); }
     }
 }
