@@ -45,6 +45,9 @@ namespace WorldHolidays.Models
                 }
                 catch (Exception)//do not process
                 {
+                    // No data for this year: drop the cached year so that none of its holidays are shown.
+                    CachedData = null;
+                    CachedYear = -1;
                 }
             }
 
