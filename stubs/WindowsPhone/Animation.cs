@@ -49,6 +49,16 @@ namespace System.Windows.Media.Animation
         /// <summary>Sets the animated property to its final value.</summary>
         internal virtual void ApplyFinal(Storyboard owner) { }
 
+        /// <summary>The object and property this animation sets, from its own or the storyboard's target and path.</summary>
+        internal DependencyObject Animated(Storyboard owner, out DependencyProperty dp)
+        {
+            var target = owner.ResolveTarget(this);
+            var path = Storyboard.GetTargetProperty(this) ?? Storyboard.GetTargetProperty(owner);
+            var obj = Storyboard.ResolveProperty(target, path, out dp);
+            if (obj == null) throw new InvalidOperationException("Cannot resolve TargetProperty " + (path != null ? path.Path : "(none)") + " on " + (target != null ? target.GetType().Name : "no target"));
+            return obj;
+        }
+
         internal void RaiseCompleted() { Completed?.Invoke(this, EventArgs.Empty); }
     }
 
@@ -61,11 +71,8 @@ namespace System.Windows.Media.Animation
 
         internal override void ApplyFinal(Storyboard owner)
         {
-            var target = owner.ResolveTarget(this);
-            var path = Storyboard.GetTargetProperty(this) ?? Storyboard.GetTargetProperty(owner);
             DependencyProperty dp;
-            var obj = Storyboard.ResolveProperty(target, path, out dp);
-            if (obj == null) throw new InvalidOperationException("Cannot resolve TargetProperty " + (path != null ? path.Path : "(none)") + " on " + (target != null ? target.GetType().Name : "no target"));
+            var obj = Animated(owner, out dp);
             var current = Convert.ToDouble(obj.GetValue(dp));
             double final = To.HasValue ? To.Value : By.HasValue ? (From ?? current) + By.Value : current;
             obj.SetValue(dp, final);
@@ -82,10 +89,8 @@ namespace System.Windows.Media.Animation
         internal override void ApplyFinal(Storyboard owner)
         {
             if (KeyFrames.Count == 0) return;
-            var path = Storyboard.GetTargetProperty(this) ?? Storyboard.GetTargetProperty(owner);
             DependencyProperty dp;
-            var obj = Storyboard.ResolveProperty(owner.ResolveTarget(this), path, out dp);
-            if (obj == null) throw new InvalidOperationException("Cannot resolve TargetProperty " + (path != null ? path.Path : "(none)"));
+            var obj = Animated(owner, out dp);
             obj.SetValue(dp, KeyFrames[KeyFrames.Count - 1].Value);
         }
     }
@@ -161,47 +166,20 @@ namespace System.Windows.Media.Animation
             dp = null;
             if (target == null || path == null) return null;
             if (path.Property != null) { dp = path.Property; return target; }
-            var steps = PathSteps(path.Path);
+            var steps = path.Steps;
             var obj = target;
-            for (int i = 0; i < steps.Count; i++)
+            for (int i = 0; i < steps.Length; i++)
             {
                 var name = steps[i];
                 var dot = name.LastIndexOf('.');
                 if (dot >= 0) name = name.Substring(dot + 1);
                 dp = DependencyProperty.Find(obj.GetType(), name);
                 if (dp == null) return null;
-                if (i == steps.Count - 1) return obj;
+                if (i == steps.Length - 1) return obj;
                 obj = obj.GetValue(dp) as DependencyObject;
                 if (obj == null) return null;
             }
             return null;
-        }
-
-        /// <summary>"(A.B).(C.D).E" → "A.B", "C.D", "E".</summary>
-        static List<string> PathSteps(string path)
-        {
-            var steps = new List<string>();
-            int i = 0;
-            while (i < path.Length)
-            {
-                if (path[i] == '.' || char.IsWhiteSpace(path[i])) { i++; continue; }
-                int end;
-                if (path[i] == '(')
-                {
-                    end = path.IndexOf(')', i);
-                    if (end < 0) end = path.Length;
-                    steps.Add(path.Substring(i + 1, end - i - 1).Trim());
-                    i = end + 1;
-                }
-                else
-                {
-                    end = path.IndexOf('.', i);
-                    if (end < 0) end = path.Length;
-                    steps.Add(path.Substring(i, end - i).Trim());
-                    i = end;
-                }
-            }
-            return steps;
         }
     }
 }

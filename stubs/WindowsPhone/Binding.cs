@@ -177,13 +177,33 @@ namespace System.Windows
         public string Path { get; private set; }
         internal DependencyProperty Property;
 
+        /// <summary>"(A.B).(C.D).E" → "A.B", "C.D", "E"; "" and "." → none.</summary>
         internal string[] Steps
         {
             get
             {
-                var p = Path.Trim();
-                if (p == "" || p == ".") return new string[0];
-                return p.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+                var steps = new List<string>();
+                int i = 0;
+                while (i < Path.Length)
+                {
+                    if (Path[i] == '.' || char.IsWhiteSpace(Path[i])) { i++; continue; }
+                    int end;
+                    if (Path[i] == '(')
+                    {
+                        end = Path.IndexOf(')', i);
+                        if (end < 0) end = Path.Length;
+                        steps.Add(Path.Substring(i + 1, end - i - 1).Trim());
+                        i = end + 1;
+                    }
+                    else
+                    {
+                        end = Path.IndexOf('.', i);
+                        if (end < 0) end = Path.Length;
+                        steps.Add(Path.Substring(i, end - i).Trim());
+                        i = end;
+                    }
+                }
+                return steps.ToArray();
             }
         }
     }

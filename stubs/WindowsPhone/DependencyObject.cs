@@ -31,7 +31,6 @@ namespace System.Windows
 
     public sealed class DependencyProperty
     {
-        public static readonly object UnsetValue = new object();
         static readonly Dictionary<(Type, string), DependencyProperty> registry = new Dictionary<(Type, string), DependencyProperty>();
 
         internal string Name;
@@ -95,7 +94,6 @@ namespace System.Windows
 
         internal virtual object GetUnsetValue(DependencyProperty dp) { return dp.DefaultValue; }
 
-        public object ReadLocalValue(DependencyProperty dp) { return values.TryGetValue(dp, out var v) ? v : DependencyProperty.UnsetValue; }
         internal bool HasLocalValue(DependencyProperty dp) { return values.ContainsKey(dp); }
 
         public void SetValue(DependencyProperty dp, object value)

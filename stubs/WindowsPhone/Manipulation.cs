@@ -73,30 +73,19 @@ namespace System.Windows
         internal void RaiseManipulationStarted(ManipulationStartedEventArgs e)
         {
             if (e.ManipulationContainer == null) e.ManipulationContainer = this;
-            BubbleManipulation(e, el => el.ManipulationStarted?.Invoke(el, e));
+            Bubble(e, el => el.OnManipulationCore(e), el => el.ManipulationStarted?.Invoke(el, e));
         }
 
         internal void RaiseManipulationDelta(ManipulationDeltaEventArgs e)
         {
             if (e.ManipulationContainer == null) e.ManipulationContainer = this;
-            BubbleManipulation(e, el => el.ManipulationDelta?.Invoke(el, e));
+            Bubble(e, el => el.OnManipulationCore(e), el => el.ManipulationDelta?.Invoke(el, e));
         }
 
         internal void RaiseManipulationCompleted(ManipulationCompletedEventArgs e)
         {
             if (e.ManipulationContainer == null) e.ManipulationContainer = this;
-            BubbleManipulation(e, el => el.ManipulationCompleted?.Invoke(el, e));
-        }
-
-        void BubbleManipulation(RoutedEventArgs e, Action<UIElement> handlers)
-        {
-            e.OriginalSource = this;
-            for (var el = this; el != null && !e.HandledCore; el = el.ParentCore as UIElement)
-            {
-                el.OnManipulationCore(e);
-                if (e.HandledCore) break;
-                handlers(el);
-            }
+            Bubble(e, el => el.OnManipulationCore(e), el => el.ManipulationCompleted?.Invoke(el, e));
         }
     }
 }

@@ -117,11 +117,8 @@ namespace System.Windows
 
         internal void RaiseRouted(RoutedKind kind, RoutedEventArgs e)
         {
-            e.OriginalSource = this;
-            for (var el = this; el != null && !e.HandledCore; el = el.ParentCore as UIElement)
+            Bubble(e, el => el.OnRouted(kind, e), el =>
             {
-                el.OnRouted(kind, e);
-                if (e.HandledCore) break;
                 switch (kind)
                 {
                     case RoutedKind.MouseLeftButtonDown: el.MouseLeftButtonDown?.Invoke(el, (MouseButtonEventArgs)e); break;
@@ -129,6 +126,19 @@ namespace System.Windows
                     case RoutedKind.Tap: el.Tap?.Invoke(el, (GestureEventArgs)e); break;
                     case RoutedKind.Hold: el.Hold?.Invoke(el, (GestureEventArgs)e); break;
                 }
+            });
+        }
+
+        /// <summary>Bubbles an event from this (touched) element up the tree: on each element its class handler, then
+        /// its += handlers; Handled stops the rest.</summary>
+        internal void Bubble(RoutedEventArgs e, Action<UIElement> classHandler, Action<UIElement> handlers)
+        {
+            e.OriginalSource = this;
+            for (var el = this; el != null && !e.HandledCore; el = el.ParentCore as UIElement)
+            {
+                classHandler(el);
+                if (e.HandledCore) break;
+                handlers(el);
             }
         }
 
@@ -166,16 +176,6 @@ namespace System.Windows
         }
 
         public void UpdateLayout() { }
-
-        /// <summary>All elements below this one, in tree order.</summary>
-        internal IEnumerable<UIElement> Descendants()
-        {
-            foreach (var c in VisualChildren.ToList())
-            {
-                yield return c;
-                foreach (var d in c.Descendants()) yield return d;
-            }
-        }
     }
 
     public partial class FrameworkElement : UIElement
