@@ -1956,7 +1956,7 @@ namespace ScanSearchWP7
 
                         if (searchingMessageView != null)
                         {
-                            LayoutRoot.Children.Remove(searchingMessageView);
+                            Container.Children.Remove(searchingMessageView);
                         }
                     }
                 }

@@ -23,6 +23,8 @@ namespace StandIn.Phone
         public string DataFolder;
         /// <summary>An LG phone on that carrier, "MCC-MNC" such as "310-410"; not LG when null.</summary>
         public string LG;
+        /// <summary>A folder whose files replace the web services' data files of the same name (003); null for their own.</summary>
+        public string WebData;
 
         /// <summary>The LG camera's MCC/MNC property: mcc &lt;&lt; 12 | mnc, each written in hex digits.</summary>
         internal long? MccMnc
@@ -36,7 +38,7 @@ namespace StandIn.Phone
         }
     }
 
-    public class PhoneDevice
+    public partial class PhoneDevice
     {
         readonly List<string> log = new List<string>();
         readonly string app;
@@ -53,6 +55,7 @@ namespace StandIn.Phone
             var folder = options.DataFolder ?? Path.Combine(Path.GetTempPath(), "phone", app);
             Device.Reset(folder, options.MccMnc);
             Device.Output = phone.log.Add;
+            StartWebServices(app, options);
             phone.Running = true;
             var assembly = new AppLoadContext().LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, app + ".dll"));
             string startPage;
@@ -185,7 +188,7 @@ namespace StandIn.Phone
                     Close();
                     break;
                 default:
-                    log.Add("unknown command: " + verb);
+                    if (!DeviceInput(verb, arg)) log.Add("unknown command: " + verb);
                     break;
             }
         }

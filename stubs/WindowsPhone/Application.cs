@@ -79,8 +79,9 @@ namespace System.Windows
 
 namespace System.Windows.Interop
 {
-    public class Settings { public bool EnableFrameRateCounter { get; set; } }
-    public class SilverlightHost { public Settings Settings { get; } = new Settings(); }
+    public class Settings { public bool EnableFrameRateCounter { get; set; } public int MaxFrameRate { get; set; } = 60; }
+    /// <summary>The host: its settings and its background, the phone's dark theme.</summary>
+    public class SilverlightHost { public Settings Settings { get; } = new Settings(); public Media.Color Background { get { return Media.Colors.Black; } } }
 }
 
 namespace System.Windows.Resources
@@ -123,7 +124,9 @@ namespace StandIn
             Microsoft.Phone.Shell.PhoneApplicationService.Current = null;
             Microsoft.Phone.Controls.PhoneApplicationFrame.Current = null;
             Microsoft.Phone.Controls.ContextMenu.Open = null;
+            DeviceInputs.Reset();
             System.IO.IsolatedStorage.IsolatedStorageSettings.Reset();
+            if (storageFolder != null) IsolatedStorageRoot.Use(storageFolder);
             var dispatcher = new System.Windows.Threading.Dispatcher(System.Threading.Thread.CurrentThread);
             System.Windows.Deployment.Current = new System.Windows.Deployment(dispatcher);
             return dispatcher;

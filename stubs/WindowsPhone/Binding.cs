@@ -113,7 +113,7 @@ namespace System.Windows.Data
         {
             found = true;
             if (owner is DependencyObject d && DependencyProperty.Find(d.GetType(), name) is DependencyProperty dp) return d.GetValue(dp);
-            var p = owner.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+            var p = owner.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static); // static: the resource strings class
             if (p != null) return p.GetValue(owner);
             found = false;
             return null;

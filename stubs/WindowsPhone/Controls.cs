@@ -36,7 +36,8 @@ namespace System.Windows.Controls
 
     public partial class StackPanel : Panel
     {
-        public Orientation Orientation { get; set; }
+        public static readonly DependencyProperty OrientationProperty = DependencyProperty.Register("Orientation", typeof(Orientation), typeof(StackPanel), null);
+        public Orientation Orientation { get { return (Orientation)GetValue(OrientationProperty); } set { SetValue(OrientationProperty, value); } }
     }
 
     public partial class Canvas : Panel
@@ -102,6 +103,8 @@ namespace System.Windows.Controls
         public bool IsEnabled { get { return (bool)GetValue(IsEnabledProperty); } set { SetValue(IsEnabledProperty, value); } }
         public Brush Background { get { return (Brush)GetValue(BackgroundProperty); } set { SetValue(BackgroundProperty, value); } }
         public Brush Foreground { get { return (Brush)GetValue(ForegroundProperty); } set { SetValue(ForegroundProperty, value); } }
+        public FontFamily FontFamily { get; set; }
+        public double FontSize { get; set; }
         public event DependencyPropertyChangedEventHandler IsEnabledChanged;
 
         protected object DefaultStyleKey { get; set; }
@@ -318,6 +321,7 @@ namespace System.Windows.Controls
         {
             if (oldValue is INotifyCollectionChanged o) o.CollectionChanged -= SourceChanged;
             if (newValue is INotifyCollectionChanged n) n.CollectionChanged += SourceChanged;
+            if (newValue == null) Items.Clear();
             ItemsChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
@@ -335,6 +339,8 @@ namespace System.Windows.Controls
         {
             ShownItems.Clear();
             ShownItems.AddRange(ItemsSource != null ? ItemsSource.Cast<object>() : Items);
+            // With a source, Items holds the source's items (read-only on the phone).
+            if (ItemsSource != null) { Items.Clear(); foreach (var item in ShownItems) Items.Add(item); }
             Containers.Clear();
             foreach (var item in ShownItems)
             {

@@ -3,7 +3,7 @@ namespace System.Windows.Media.Imaging
 {
     public partial class WriteableBitmap : BitmapSource
     {
-        public WriteableBitmap(int pixelWidth, int pixelHeight) { }
+        public WriteableBitmap(int pixelWidth, int pixelHeight) { PixelWidth = pixelWidth; PixelHeight = pixelHeight; Pixels = new int[pixelWidth * pixelHeight]; }
 
         /// <summary>No renderer: the element is not drawn.</summary>
         public void Render(UIElement element, Transform transform) { }

@@ -9,6 +9,8 @@ namespace System.Windows.Input
     {
         internal ManipulationDelta(Point translation) { Translation = translation; }
         public Point Translation { get; private set; }
+        /// <summary>The pinch's change of size; (0, 0) when the fingers only moved, as on the phone.</summary>
+        public Point Scale { get; internal set; }
     }
 
     public sealed class ManipulationVelocities

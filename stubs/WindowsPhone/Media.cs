@@ -81,8 +81,10 @@ namespace System.Windows.Media
 
     public partial class ScaleTransform : Transform
     {
-        public double ScaleX { get; set; }
-        public double ScaleY { get; set; }
+        public static readonly DependencyProperty ScaleXProperty = DependencyProperty.Register("ScaleX", typeof(double), typeof(ScaleTransform), new PropertyMetadata(1.0));
+        public static readonly DependencyProperty ScaleYProperty = DependencyProperty.Register("ScaleY", typeof(double), typeof(ScaleTransform), new PropertyMetadata(1.0));
+        public double ScaleX { get { return (double)GetValue(ScaleXProperty); } set { SetValue(ScaleXProperty, value); } }
+        public double ScaleY { get { return (double)GetValue(ScaleYProperty); } set { SetValue(ScaleYProperty, value); } }
     }
 
     public abstract partial class ImageSource : DependencyObject { }

@@ -830,15 +830,15 @@ namespace ScanSearchWP7.DataModel
             int m = ((int)Math.Abs(latitude)) - (ddd * 10);
 
             // Keeps ddd + 1 inside the ten-entry table. At exactly 90, m is 0 and the result is
-            // the last entry, 0. Values past 90 still give a number rather than an index error.
+            // the 80-degree entry. Values past 90 still give a number rather than an index error.
             if (ddd >= 9)
             {
                 ddd = 8;
             }
             // Blends the entry for the ten-degree band with the next one, with the units digit m
-            // weighting the lower entry and 10 - m the upper. For 47.6: ddd = 4, m = 7, (85390 * 7
-            // + 71700 * 3) / 10 = 81283. The products stay near 1.1 million, well inside int.
-            return (MeterPerLongitudeTable[ddd] * m + MeterPerLongitudeTable[ddd + 1] * (10 - m)) / 10;
+            // weighting the upper entry and 10 - m the lower. For 47.6: ddd = 4, m = 7, (85390 * 3
+            // + 71700 * 7) / 10 = 75807. The products stay near 1.1 million, well inside int.
+            return (MeterPerLongitudeTable[ddd] * (10 - m) + MeterPerLongitudeTable[ddd + 1] * m) / 10;
 
         }   // End getMeterPerLongitude
 

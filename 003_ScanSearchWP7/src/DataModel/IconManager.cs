@@ -21,7 +21,7 @@ namespace ScanSearchWP7.DataModel
         /// The local images here have been give by the customer, we tried to match the meaning between images and weather conditions absence of additional ressources
         /// </summary>
         private static string[] weatherLocalImagePath = { "SV_widget_sun.png", "SV_widget_sun.png", "SV_widget_fog.png", "SV_widget_cloud.png", "SV_widget_cloud.png", "SV_widget_cloud.png", "SV_widget_rain.png", "SV_widget_rain.png", "SV_widget_tstorm.png",
-                                                          "SV_widget_mist.png", "SV_widget_fog.png", "SV_widget_icy.png", "SV_widget_thunderstorm.png", "SV_widget_tstorm.png", "SV_widget_snow.png", "SV_widget_snow.png", "SV_widget_flurries.png", "SV_widget_sun.png", "SV_widget_sun.png" };
+                                                          "SV_widget_mist.png", "SV_widget_fog.png", "SV_widget_icy.png", "SV_widget_thunderstorm.png", "SV_widget_tstorm.png", "SV_widget_snow.png", "SV_widget_flurries.png", "SV_widget_sun.png", "SV_widget_sun.png" };
 
         /// <summary>
         /// Names match exactly and case-sensitively; an unknown or null name gets the cloud image.

@@ -18,14 +18,14 @@ using ScanSearchWP7.Utils;
 namespace ScanSearchWP7.DataModel
 {
     /// <summary>
-    /// Values run 0 to 3 in the declared order. Reordering the members changes their numbers.
+    /// Values run 0 to 16 in the declared order. Reordering the members changes their numbers.
     /// </summary>
     public enum WeatherCondition
     {
-        Sunny = 0,
-        PartCloudy,
-        Rainy,
-        Snowy
+        SUNNY = 0, MOSTLY_SUNNY, HAZE, CLOUDY, MOSTLY_CLOUDY, PARTLY_CLOUDY,
+        RAIN, CHANCE_OF_RAIN, CHANCE_OF_TSTORM, MIST, FOG, ICY,
+        THUNDERSTORM, CHANCE_OF_STORM, SNOW,
+        FLURRIES, DUST
     }
 
     public class WeatherForecast

@@ -15,7 +15,7 @@ using System.Runtime.Serialization.Json;
 using System.Xml.Linq;
 using System.Threading;
 using System.Windows.Resources;
-using LGE_SocialNet;
+using GALRALIO_SocialNet;
 
 
 namespace ScanSearchWP7.Inteface
@@ -341,7 +341,8 @@ namespace ScanSearchWP7.Inteface
 						resultContext.validPageCount++;
 					}
 				} catch {
-					
+					// A page that fails to parse still counts as received, so the wait can end.
+					resultContext.receivedPageCount++;
 				}
 			}
 		}
@@ -814,7 +815,7 @@ namespace ScanSearchWP7.Inteface
 			System.Threading.Thread th = new System.Threading.Thread (() => {			// async 쓰레드로
 				Debug.WriteLine ("Starting SNSSignInAsync thread");
 				try {
-					LGE_SNS_Mgr sns_Manager = new LGE_SNS_Mgr ();
+					GALRALIO_SNS_Mgr sns_Manager = new GALRALIO_SNS_Mgr ();
 					// The social-network library expects 1 for Twitter and 0 for Facebook.
 					int lge_sns_type = 0;
 					switch (snsType) {
@@ -826,7 +827,7 @@ namespace ScanSearchWP7.Inteface
 						break;
 					}
 					
-					string ret = sns_Manager.LGE_SNS_Mgr_Login (username, password, lge_sns_type);
+					string ret = sns_Manager.GALRALIO_SNS_Mgr_Login (username, password, lge_sns_type);
 
 					
 					Debug.WriteLine ("LGE_SNS_Mgr_Login returned " + ret);
@@ -846,7 +847,7 @@ namespace ScanSearchWP7.Inteface
 					// Polls once a second for up to 90 attempts, about 90 seconds, until the
 					// library reports a result.
 					for (int i = 0; i < 90; ++i) {
-						login_result = sns_Manager.LGE_SNS_Mgr_Login_Result ();
+						login_result = sns_Manager.GALRALIO_SNS_Mgr_Login_Result ();
 						if (!String.IsNullOrEmpty (login_result)) {
 							break;
 						}
@@ -864,7 +865,7 @@ namespace ScanSearchWP7.Inteface
 						// The parameterless overload returns session key, session ID and user ID
 						// in that order. SNSPostAsync reuses them, so sign-in must succeed before
 						// posting.
-						String[] retval = sns_Manager.LGE_SNS_Mgr_Login ();
+						String[] retval = sns_Manager.GALRALIO_SNS_Mgr_Login ();
 						lge_sns_sessionKey = retval [0];
 						lge_sns_sessionID = retval [1];
 						lge_sns_userID = retval [2];
@@ -891,7 +892,7 @@ namespace ScanSearchWP7.Inteface
 		{
 			System.Threading.Thread th = new System.Threading.Thread (() => {			// async 쓰레드로
 				Debug.WriteLine ("Starting SNSPostAsync thread");
-				LGE_SNS_Mgr sns_Manager = new LGE_SNS_Mgr ();
+				GALRALIO_SNS_Mgr sns_Manager = new GALRALIO_SNS_Mgr ();
 				int lge_sns_type = 0;
 				switch (snsType) {
 				case SNSType.Twitter:
@@ -904,7 +905,7 @@ namespace ScanSearchWP7.Inteface
 
 				Debug.WriteLine ("Posting to {0} message : {1}", (lge_sns_type == 1 ? "Twitter" : "Facebook"), message);
 
-				string ret = sns_Manager.LGE_SNS_Mgr_Post (username, password, lge_sns_userID, lge_sns_type, message, lge_sns_sessionKey, lge_sns_sessionID);
+				string ret = sns_Manager.GALRALIO_SNS_Mgr_Post (username, password, lge_sns_userID, lge_sns_type, message, lge_sns_sessionKey, lge_sns_sessionID);
 				Debug.WriteLine ("LGE_SNS_Mgr_Post returned " + ret);
 				
 				if (SNSPostCompleted == null)
@@ -919,7 +920,7 @@ namespace ScanSearchWP7.Inteface
 				// Same polling limit as sign-in: up to 90 one-second attempts. Anything other than
 				// "success", including a timeout, is reported as failure.
 				for (int i = 0; i < 90; ++i) {
-					post_result = sns_Manager.LGE_SNS_Mgr_Post_Result ();
+					post_result = sns_Manager.GALRALIO_SNS_Mgr_Post_Result ();
 					if (!String.IsNullOrEmpty (post_result)) {
 						break;
 					}

@@ -789,8 +789,6 @@ namespace ScanSearchWP7.Inteface
                 case 31:    // clear (night)
                 case 33:    // fair (night)
                 case 34:    // fair (day)
-                case 41:    // heavy snow (day)
-                case 46:    // snow showers (night)
                     retVal = WeatherCondition.MOSTLY_SUNNY;
                     break;
                 case 29:    // partly cloudy (night)
@@ -815,6 +813,8 @@ namespace ScanSearchWP7.Inteface
                 case 18:    // sleet
                 case 42:    // scattered snow showers
                 case 43:    // heavy snow
+                case 41:    // heavy snow (day)
+                case 46:    // snow showers (night)
                     retVal = WeatherCondition.SNOW;
                     break;
                 case 37:    // isolated thunderstorm

@@ -18,7 +18,6 @@ namespace ScanSearchWP7.Views
 
         public ClusterControl()
         {
-            InitializeComponent();
         }
 
         public POIItem firstPOIItem

@@ -106,7 +106,7 @@ namespace ScanSearchWP7.Views
 
         void LandView_Loaded(object sender, RoutedEventArgs e)
         {
-            int type = MainPage.landViewBackgroundType;
+            int type = (int)MainPage.landViewBackgroundType;
         }
 
         void LandView_ManipulationCompleted(object sender, ManipulationCompletedEventArgs e)
@@ -259,7 +259,7 @@ namespace ScanSearchWP7.Views
                 bgImage2.SetValue(Canvas.LeftProperty, newAbsoluteX % 10 - 10);
                 bgImage2.SetValue(Canvas.TopProperty, newAbsoluteY % 10 + 240);
 
-                int type = MainPage.landViewBackgroundType;
+                int type = (int)MainPage.landViewBackgroundType;
 
                 
                 int interval = (int)(300 * visualScaleFactor + 0.5);

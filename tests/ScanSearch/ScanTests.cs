@@ -1,0 +1,153 @@
+using System;
+using System.IO;
+using SkiaSharp;
+using StandIn.Phone;
+using Xunit;
+
+namespace Tests.ScanSearch
+{
+    /// <summary>Book, Movie, Music cover scan and Product barcode on a US LG phone (full version).</summary>
+    public class ScanTests
+    {
+        /// <summary>A cover of the web services' catalog, as a picture for the camera.</summary>
+        static string Cover(string name) { return Path.Combine(AppContext.BaseDirectory, "WebServices", "covers", name + ".jpg"); }
+
+        /// <summary>The camera sees the cover and the shutter key is pressed; the answer arrives.</summary>
+        static string Scan(PhoneRun run, string cover) { return run.Do("camera " + Cover(cover), "shutter", "wait 0.3"); }
+
+        static string Summary(string title, string sub1, string sub2, string sub3)
+        {
+            return $"TextBlock titleText \"{title}\"\n                Grid resultGrid\n                  Image imageThumb\n"
+                + $"                  TextBlock subTitle1Text \"{sub1}\"\n                  TextBlock subTitle2Text \"{sub2}\"\n                  TextBlock subTitle3Text \"{sub3}\"\n";
+        }
+
+        const string NotFound = "TextBlock titleText \"No matching result.\"";
+
+        [Fact]
+        public void TheModeToolbarSwitchesModeAndGuideAndTheChoiceComesBack()
+        {
+            using var run = ScanSearchTests.Allowed();
+            Assert.Contains("TextBlock guideTitleText \"Book\"\n            TextBlock guideText \"Touch to scan a book cover.\"", run.Do("tap bookButton"));
+            Assert.Contains("TextBlock guideText \"Touch to scan an album cover.\"", run.Do("tap musicButton"));
+            var product = run.Do("tap barcodeButton");
+            Assert.Contains("TextBlock guideTitleText \"Product\"", product);
+            Assert.DoesNotContain("buttonTakePicture", product);
+            var street = run.Do("tap streetButton");
+            Assert.Contains("FrontView", street);
+            Assert.DoesNotContain("ObjectView", street);
+            run.Do("tap movieButton");
+            Assert.Contains("TextBlock guideText \"Touch to scan a movie poster.\"", ScanSearchTests.Restart(run, "310-410"));
+        }
+
+        [Fact]
+        public void ACoverIsFoundWithTheShutterKeyOrButtonAndAnUnknownOneIsNot()
+        {
+            using var run = ScanSearchTests.Allowed();
+            run.Do("tap bookButton");
+            Assert.Contains(Summary("The River Atlas", "Ana Lind", "Northwind Press | 2009", "$14.99"), Scan(run, "book-river"));
+            run.Do("back", "tap musicButton", "camera " + Cover("music-blue"));
+            Assert.Contains(Summary("Blue Hours", "Nora Vesk", "Jazz", "2010"), run.Do("tap buttonTakePicture", "wait 0.3"));
+            run.Do("back", "tap bookButton");
+            Assert.Contains(NotFound, Scan(run, "movie-harbor"));
+        }
+
+        [Fact]
+        public void AProductIsFoundByItsBarcodeOrItsTypedNumber()
+        {
+            using var run = ScanSearchTests.Allowed();
+            run.Do("tap barcodeButton", "wait 0.1");
+            Assert.Contains(Summary("Crisp & Co. Oat Bars, 6 pack", "", "$3.49 ~ $4.99", "from 5 sellers"), run.Do("barcode 036000291452", "wait 0.3"));
+            run.Do("back", "appbar Input number", "type searchText 001234500678");
+            Assert.Contains(Summary("Lumen LED Desk Lamp", "", "$19.99 ~ $34.50", "from 3 sellers"), run.Do("enter searchText", "wait 0.3"));
+            run.Do("back", "wait 0.1");
+            Assert.Contains(NotFound, run.Do("barcode 012345678905", "wait 0.3"));
+        }
+
+        [Fact]
+        public void TheDetailPageShowsTheItemItsLinksAndKeepsItInFavouritesAndHistory()
+        {
+            using var run = ScanSearchTests.Allowed();
+            run.Do("tap movieButton");
+            Scan(run, "movie-harbor");
+            var detail = run.Do("tap titleText");
+            Assert.StartsWith("== DetailBookPage ==", detail);
+            foreach (var line in new[] { "titleText \"Night Harbor\"", "subTitle1Text \"Thriller\"", "subTitle2Text \"Ines Calo\"", "subTitle3Text \"Tom Rusk, Mia Vand\"",
+                "priceText \"$9.99\"", "ratingText \"4\"", "buyTitleText \"Example Video\"" })
+                Assert.Contains("TextBlock " + line, detail);
+            // The stand-in browser may show the address as encoded by the page; decoded it is the link.
+            Assert.Contains("task: browser http://www.product-site.example/buy/2001", Uri.UnescapeDataString(run.Do("tap buyTitleText")));
+            foreach (var (link, address) in new[] { ("Bing", "m.bing.com/CommonPage.aspx?Q=Night+Harbor"), ("Google", "www.google.com/m?q=Night+Harbor"),
+                ("Yahoo", "us.m.yahoo.com/w/search"), ("Wikipedia", "en.m.wikipedia.org/wiki?search=Night+Harbor"),
+                ("Barnes & Noble", "productsearch.barnesandnoble.com/search/results.aspx?WRD=Night+Harbor") })
+                Assert.Contains(address, Uri.UnescapeDataString(run.Do("tap " + link)));
+            Assert.Contains("[Remove from favorites]", run.Do("appbar Add to favorites"));
+            Assert.Contains("ListBox favoriteList\n      [0]\n        CheckBox [ ] \n        TextBlock \"Night Harbor\"", run.Do("appbar Favorites"));
+            Assert.Contains("ListBox allList\n      [0]\n        CheckBox [ ] \n        TextBlock \"Night Harbor\"", run.Do("tap History"));
+            run.Do("back", "appbar Remove from favorites");
+            Assert.Contains("TextBlock emptyFavoritesString \"No favorites\"\n    ListBox favoriteList\nappbar", run.Do("appbar Favorites"));
+        }
+
+        [Fact]
+        public void ShareSendsTheItemBySmsOrEmail()
+        {
+            using var run = ScanSearchTests.Allowed();
+            run.Do("tap bookButton");
+            Scan(run, "book-stone");
+            run.Do("tap titleText", "appbar Share");
+            Assert.Contains("task: sms to  body: Stone and Salt", run.Do("tap Messaging"));
+            run.Do("back", "appbar Share");
+            Assert.Contains("task: email to  body: Stone and Salt", run.Do("tap E-mail"));
+        }
+
+        [Fact]
+        public void TheCentreSquareOfTheFrameIsUploadedInGrey()
+        {
+            // A 640x480 frame: white sides, a pure red 480x480 centre, whose grey (mean of red, green, blue) is 85.
+            var frame = Path.Combine(Path.GetTempPath(), "phone-tests", Guid.NewGuid().ToString("N") + ".png");
+            Directory.CreateDirectory(Path.GetDirectoryName(frame));
+            using (var surface = SKSurface.Create(new SKImageInfo(640, 480)))
+            {
+                surface.Canvas.Clear(SKColors.White);
+                surface.Canvas.DrawRect(80, 0, 480, 480, new SKPaint { Color = SKColors.Red });
+                using var png = surface.Snapshot().Encode(SKEncodedImageFormat.Png, 100);
+                File.WriteAllBytes(frame, png.ToArray());
+            }
+            using var run = ScanSearchTests.Allowed();
+            try { run.Do("tap bookButton", "camera " + frame, "shutter", "wait 0.3"); }
+            finally { File.Delete(frame); }
+            using var sent = SKBitmap.Decode(PhoneDevice.WebServer.Services.LastScan);
+            Assert.Equal((480, 480), (sent.Width, sent.Height));
+            foreach (var (x, y) in new[] { (0, 0), (479, 0), (240, 240), (0, 479), (479, 479) })
+            {
+                var p = sent.GetPixel(x, y);
+                Assert.InRange(p.Red, 82, 88);
+                Assert.InRange(p.Green, 82, 88);
+                Assert.InRange(p.Blue, 82, 88);
+            }
+        }
+
+        [Fact]
+        public void TheBarcodeIsTheDriversTwoNumbersWithTheFiveDigitPartPaddedAndTwelveDigitsRestored()
+        {
+            using var run = ScanSearchTests.Allowed();
+            run.Do("tap barcodeButton", "wait 0.1");
+            // 12345 and 00678: "1234500678", then two leading zeros.
+            Assert.Contains("TextBlock titleText \"Lumen LED Desk Lamp\"", run.Do("barcode 001234500678", "wait 0.3"));
+            run.Do("back", "wait 0.1");
+            // Thirteen digits pass as they are.
+            Assert.Contains("TextBlock titleText \"Fineline Pencil Set\"", run.Do("barcode 4006381333931", "wait 0.3"));
+        }
+
+        [Fact]
+        public void NotFoundHasNoDetailPageNorHistoryAndNoAnswerIsANetworkError()
+        {
+            using var run = ScanSearchTests.Allowed();
+            run.Do("tap musicButton");
+            Assert.Contains(NotFound, Scan(run, "book-river"));
+            Assert.StartsWith("== MainPage ==", run.Do("tap titleText"));
+            Assert.Contains("TextBlock emptyHistoryString \"No history\"\n    ListBox allList\nappbar", run.Do("appbar Favorites", "tap History"));
+            run.Do("back", "back", "network none");
+            Assert.Contains("message: No network connection. Check your network and try again.", Scan(run, "music-copper"));
+        }
+    }
+}
