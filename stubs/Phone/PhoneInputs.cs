@@ -65,8 +65,7 @@ namespace StandIn.Phone
                     else log.Add("network needs wifi, cell or none");
                     return true;
                 case "camera":
-                    if (!File.Exists(arg)) log.Add("camera needs an image file: " + arg);
-                    else Microsoft.Phone.Camera.See(arg);
+                    if (!File.Exists(arg) || !Microsoft.Phone.Camera.See(arg)) log.Add("camera needs an image file: " + arg);
                     return true;
                 case "shutter": Microsoft.Phone.Camera.PressShutter(); return true;
                 case "barcode":

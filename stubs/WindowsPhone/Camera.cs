@@ -64,12 +64,13 @@ namespace Microsoft.Phone
         /// <summary>A new device session: no camera open, nothing in front of the lens.</summary>
         internal static void Reset() { lock (open) open.Clear(); frame = null; }
 
-        /// <summary>The phone's `camera`: the image file, fitted into the 640x480 frame on black, is what the lens sees.</summary>
-        internal static void See(string imageFile)
+        /// <summary>The phone's `camera`: the image file, fitted into the 640x480 frame on black, is what the lens sees; false if it is no image.</summary>
+        internal static bool See(string imageFile)
         {
-            using (var image = SKImage.FromEncodedData(imageFile) ?? throw new ArgumentException("not an image: " + imageFile))
+            using (var image = SKImage.FromEncodedData(imageFile))
             using (var surface = SKSurface.Create(new SKImageInfo(FrameWidth, FrameHeight, SKColorType.Bgra8888, SKAlphaType.Premul)))
             {
+                if (image == null) return false;
                 var scale = Math.Min((double)FrameWidth / image.Width, (double)FrameHeight / image.Height);
                 float w = (float)(image.Width * scale), h = (float)(image.Height * scale);
                 surface.Canvas.Clear(SKColors.Black);
@@ -79,6 +80,7 @@ namespace Microsoft.Phone
                 using (var bitmap = SKBitmap.FromImage(snapshot))
                     System.Runtime.InteropServices.Marshal.Copy(bitmap.GetPixels(), pixels, 0, pixels.Length);
                 frame = pixels;
+                return true;
             }
         }
 
@@ -108,7 +110,7 @@ namespace Microsoft.Phone
         }
 
         /// <summary>The preview frame scaled (nearest pixel) to the size given.</summary>
-        protected static void CopyFrame(int[] target, int width, int height)
+        internal static void CopyFrame(int[] target, int width, int height)
         {
             var source = frame;
             for (int y = 0; y < height; y++)

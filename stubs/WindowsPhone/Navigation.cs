@@ -74,7 +74,13 @@ namespace Microsoft.Phone.Controls
         public NavigationService NavigationService { get; internal set; }
         public NavigationContext NavigationContext { get; internal set; }
         public IApplicationBar ApplicationBar { get; set; }
-        public SupportedPageOrientation SupportedOrientations { get; set; }
+        SupportedPageOrientation supportedOrientations;
+        /// <summary>A landscape-only page is shown turned, as on the phone: LandscapeLeft unless it says otherwise.</summary>
+        public SupportedPageOrientation SupportedOrientations
+        {
+            get { return supportedOrientations; }
+            set { supportedOrientations = value; if (value == SupportedPageOrientation.Landscape && Orientation == PageOrientation.None) Orientation = PageOrientation.LandscapeLeft; }
+        }
         public PageOrientation Orientation { get; set; }
         public IDictionary<string, object> State { get; } = new Dictionary<string, object>();
         public event EventHandler<CancelEventArgs> BackKeyPress;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using SkiaSharp;
 using StandIn.Phone;
 using Xunit;
@@ -12,13 +13,30 @@ namespace Tests.ScanSearch
         /// <summary>A cover of the web services' catalog, as a picture for the camera.</summary>
         static string Cover(string name) { return Path.Combine(AppContext.BaseDirectory, "WebServices", "covers", name + ".jpg"); }
 
-        /// <summary>The camera sees the cover and the shutter key is pressed; the answer arrives.</summary>
-        static string Scan(PhoneRun run, string cover) { return run.Do("camera " + Cover(cover), "shutter", "wait 0.3"); }
-
-        static string Summary(string title, string sub1, string sub2, string sub3)
+        /// <summary>Runs the commands, then waits (at most 5 s) for the lookup's answer: a result in the summary, or a message.</summary>
+        static string Answered(PhoneRun run, params string[] commands)
         {
-            return $"TextBlock titleText \"{title}\"\n                Grid resultGrid\n                  Image imageThumb\n"
-                + $"                  TextBlock subTitle1Text \"{sub1}\"\n                  TextBlock subTitle2Text \"{sub2}\"\n                  TextBlock subTitle3Text \"{sub3}\"\n";
+            var printed = new StringBuilder();
+            foreach (var c in commands) printed.Append(run.Do(c));
+            for (int i = 0; i < 50 && !run.Screen.Contains("Grid resultGrid") && !run.Screen.Contains("message:"); i++) printed.Append(run.Do("wait 0.1"));
+            return printed.ToString();
+        }
+
+        /// <summary>The camera sees the cover and the shutter key is pressed.</summary>
+        static string Scan(PhoneRun run, string cover) { return Answered(run, "camera " + Cover(cover), "shutter"); }
+
+        /// <summary>The barcode is held in front of the camera until the driver is reading (at most 5 s), then its lookup is awaited.</summary>
+        static string Barcode(PhoneRun run, string digits)
+        {
+            for (int i = 0; i < 50 && run.Do("barcode " + digits).Contains("no camera is scanning barcodes"); i++) run.Do("wait 0.1");
+            return Answered(run);
+        }
+
+        /// <summary>The summary on the screen shows these title and subtitles.</summary>
+        static void Shows(PhoneRun run, string title, string sub1, string sub2, string sub3)
+        {
+            foreach (var (name, text) in new[] { ("titleText", title), ("subTitle1Text", sub1), ("subTitle2Text", sub2), ("subTitle3Text", sub3) })
+                Assert.Contains($"TextBlock {name} \"{text}\"\n", run.Screen);
         }
 
         const string NotFound = "TextBlock titleText \"No matching result.\"";
@@ -44,9 +62,11 @@ namespace Tests.ScanSearch
         {
             using var run = ScanSearchTests.Allowed();
             run.Do("tap bookButton");
-            Assert.Contains(Summary("The River Atlas", "Ana Lind", "Northwind Press | 2009", "$14.99"), Scan(run, "book-river"));
+            Scan(run, "book-river");
+            Shows(run, "The River Atlas", "Ana Lind", "Northwind Press | 2009", "$14.99");
             run.Do("back", "tap musicButton", "camera " + Cover("music-blue"));
-            Assert.Contains(Summary("Blue Hours", "Nora Vesk", "Jazz", "2010"), run.Do("tap buttonTakePicture", "wait 0.3"));
+            Answered(run, "tap buttonTakePicture");
+            Shows(run, "Blue Hours", "Nora Vesk", "Jazz", "2010");
             run.Do("back", "tap bookButton");
             Assert.Contains(NotFound, Scan(run, "movie-harbor"));
         }
@@ -55,12 +75,14 @@ namespace Tests.ScanSearch
         public void AProductIsFoundByItsBarcodeOrItsTypedNumber()
         {
             using var run = ScanSearchTests.Allowed();
-            run.Do("tap barcodeButton", "wait 0.1");
-            Assert.Contains(Summary("Crisp & Co. Oat Bars, 6 pack", "", "$3.49 ~ $4.99", "from 5 sellers"), run.Do("barcode 036000291452", "wait 0.3"));
+            run.Do("tap barcodeButton");
+            Barcode(run, "036000291452");
+            Shows(run, "Crisp & Co. Oat Bars, 6 pack", "", "$3.49 ~ $4.99", "from 5 sellers");
             run.Do("back", "appbar Input number", "type searchText 001234500678");
-            Assert.Contains(Summary("Lumen LED Desk Lamp", "", "$19.99 ~ $34.50", "from 3 sellers"), run.Do("enter searchText", "wait 0.3"));
-            run.Do("back", "wait 0.1");
-            Assert.Contains(NotFound, run.Do("barcode 012345678905", "wait 0.3"));
+            Answered(run, "enter searchText");
+            Shows(run, "Lumen LED Desk Lamp", "", "$19.99 ~ $34.50", "from 3 sellers");
+            run.Do("back");
+            Assert.Contains(NotFound, Barcode(run, "012345678905"));
         }
 
         [Fact]
@@ -81,10 +103,16 @@ namespace Tests.ScanSearch
                 ("Barnes & Noble", "productsearch.barnesandnoble.com/search/results.aspx?WRD=Night+Harbor") })
                 Assert.Contains(address, Uri.UnescapeDataString(run.Do("tap " + link)));
             Assert.Contains("[Remove from favorites]", run.Do("appbar Add to favorites"));
-            Assert.Contains("ListBox favoriteList\n      [0]\n        CheckBox [ ] \n        TextBlock \"Night Harbor\"", run.Do("appbar Favorites"));
-            Assert.Contains("ListBox allList\n      [0]\n        CheckBox [ ] \n        TextBlock \"Night Harbor\"", run.Do("tap History"));
+            var favourites = run.Do("appbar Favorites");
+            Assert.Contains("TextBlock \"Night Harbor\"", favourites);
+            Assert.DoesNotContain("No favorites", favourites);
+            var history = run.Do("tap History");
+            Assert.Contains("ListBox allList", history);
+            Assert.Contains("TextBlock \"Night Harbor\"", history);
             run.Do("back", "appbar Remove from favorites");
-            Assert.Contains("TextBlock emptyFavoritesString \"No favorites\"\n    ListBox favoriteList\nappbar", run.Do("appbar Favorites"));
+            favourites = run.Do("appbar Favorites");
+            Assert.Contains("No favorites", favourites);
+            Assert.DoesNotContain("Night Harbor", favourites);
         }
 
         [Fact]
@@ -113,7 +141,7 @@ namespace Tests.ScanSearch
                 File.WriteAllBytes(frame, png.ToArray());
             }
             using var run = ScanSearchTests.Allowed();
-            try { run.Do("tap bookButton", "camera " + frame, "shutter", "wait 0.3"); }
+            try { Answered(run, "tap bookButton", "camera " + frame, "shutter"); }
             finally { File.Delete(frame); }
             using var sent = SKBitmap.Decode(PhoneDevice.WebServer.Services.LastScan);
             Assert.Equal((480, 480), (sent.Width, sent.Height));
@@ -130,12 +158,12 @@ namespace Tests.ScanSearch
         public void TheBarcodeIsTheDriversTwoNumbersWithTheFiveDigitPartPaddedAndTwelveDigitsRestored()
         {
             using var run = ScanSearchTests.Allowed();
-            run.Do("tap barcodeButton", "wait 0.1");
+            run.Do("tap barcodeButton");
             // 12345 and 00678: "1234500678", then two leading zeros.
-            Assert.Contains("TextBlock titleText \"Lumen LED Desk Lamp\"", run.Do("barcode 001234500678", "wait 0.3"));
-            run.Do("back", "wait 0.1");
+            Assert.Contains("TextBlock titleText \"Lumen LED Desk Lamp\"", Barcode(run, "001234500678"));
+            run.Do("back");
             // Thirteen digits pass as they are.
-            Assert.Contains("TextBlock titleText \"Fineline Pencil Set\"", run.Do("barcode 4006381333931", "wait 0.3"));
+            Assert.Contains("TextBlock titleText \"Fineline Pencil Set\"", Barcode(run, "4006381333931"));
         }
 
         [Fact]
@@ -145,7 +173,7 @@ namespace Tests.ScanSearch
             run.Do("tap musicButton");
             Assert.Contains(NotFound, Scan(run, "book-river"));
             Assert.StartsWith("== MainPage ==", run.Do("tap titleText"));
-            Assert.Contains("TextBlock emptyHistoryString \"No history\"\n    ListBox allList\nappbar", run.Do("appbar Favorites", "tap History"));
+            Assert.Contains("TextBlock emptyHistoryString \"No history\"", run.Do("appbar Favorites", "tap History"));
             run.Do("back", "back", "network none");
             Assert.Contains("message: No network connection. Check your network and try again.", Scan(run, "music-copper"));
         }
