@@ -15,6 +15,8 @@ namespace Tests.WorldHolidays
     {
         static readonly CultureInfo Phone = new CultureInfo("en-US");
         static readonly int ThisYear = DateTime.Now.Year;
+        /// <summary>A year the data files hold; tests that need data pick it, whatever today's year.</summary>
+        const int DataYear = 2026;
         static readonly string DataFolder = Path.Combine(AppContext.BaseDirectory, "../../../../006_WorldHolidays/src/Data");
 
         /// <summary>What the main page should list for a country: each month with holidays, its title, then date and name.</summary>
@@ -46,19 +48,25 @@ namespace Tests.WorldHolidays
         static string[] Wheel(string screen) { return Regex.Matches(screen, @"ToggleButton \[.\] (\d+)").Select(m => m.Groups[1].Value).ToArray(); }
         static string[] Checked(string screen) { return Regex.Matches(screen, @"CheckBox \[x\] ([^\n]*)").Select(m => m.Groups[1].Value).ToArray(); }
 
-        static string PickYear(PhoneRun run, int year) { return run.Do("tap DateTimeButton", "tap " + year, "appbar done"); }
+        /// <summary>Opens the year wheel, turns it until the year shows, taps it and takes it.</summary>
+        static string PickYear(PhoneRun run, int year)
+        {
+            var wheel = Wheel(run.Do("tap DateTimeButton"));
+            while (!wheel.Contains(year.ToString())) wheel = Wheel(run.Do("tap " + wheel[year < int.Parse(wheel[3]) ? 0 : 6]));
+            return run.Do("tap " + year, "appbar done");
+        }
 
         [Fact]
-        public void MainPageShowsEachSelectedCountrysHolidaysOfThisYearByMonth()
+        public void MainPageShowsEachSelectedCountrysHolidaysOfTheYearByMonth()
         {
             using var run = new PhoneRun("WorldHolidays");
             Assert.Equal(ThisYear.ToString(), Year(run.Screen));
             Assert.Equal(new[] { "Japan", "United Kingdom", "United States" }, Countries(run.Screen));
             Assert.Equal("Japan", Selected(run.Screen));
-            Assert.Equal(Expected(ThisYear, 26), Shown(run.Screen));
-            Assert.Equal(Expected(ThisYear, 9), Shown(run.Do("tap United Kingdom")));
+            Assert.Equal(Expected(DataYear, 26), Shown(PickYear(run, DataYear)));
+            Assert.Equal(Expected(DataYear, 9), Shown(run.Do("tap United Kingdom")));
             Assert.Equal("United Kingdom", Selected(run.Screen));
-            Assert.Equal(Expected(ThisYear, 1), Shown(run.Do("tap United States")));
+            Assert.Equal(Expected(DataYear, 1), Shown(run.Do("tap United States")));
             Assert.DoesNotContain("NoDataText", run.Screen);
         }
 
@@ -70,16 +78,18 @@ namespace Tests.WorldHolidays
             Assert.StartsWith("== CustomYearDatePicker ==", picker);
             Assert.Equal(Enumerable.Range(ThisYear - 3, 7).Select(y => y.ToString()).ToArray(), Wheel(picker));
             Assert.Contains("ToggleButton [x] " + ThisYear, picker);
-            var screen = run.Do("tap " + (ThisYear - 1), "appbar done");
-            Assert.Equal((ThisYear - 1).ToString(), Year(screen));
-            Assert.Equal(Expected(ThisYear - 1, 26), Shown(screen));
-            screen = PickYear(run, ThisYear + 2);
-            Assert.False(File.Exists(Path.Combine(DataFolder, (ThisYear + 2) + ".xml")));
+            Assert.Equal(ThisYear.ToString(), Year(run.Do("appbar cancel")));
+            var screen = PickYear(run, 2025);
+            Assert.Equal("2025", Year(screen));
+            Assert.Equal(Expected(2025, 26), Shown(screen));
+            Assert.Equal(Expected(2027, 26), Shown(PickYear(run, 2027)));
+            screen = PickYear(run, 2028);
+            Assert.False(File.Exists(Path.Combine(DataFolder, "2028.xml")));
             Assert.Contains("TextBlock NoDataText \"No holidays for this year.\"", screen);
             Assert.Empty(Shown(screen));
             Assert.Empty(Shown(run.Do("tap United States")));
-            screen = PickYear(run, ThisYear - 1);
-            Assert.Equal(Expected(ThisYear - 1, 1), Shown(screen));
+            screen = PickYear(run, 2025);
+            Assert.Equal(Expected(2025, 1), Shown(screen));
             Assert.DoesNotContain("NoDataText", screen);
         }
 
@@ -109,19 +119,21 @@ namespace Tests.WorldHolidays
         public void DoneSavesTheCheckedCountries_TheShownOneStaysWhileStillSelected()
         {
             using var run = new PhoneRun("WorldHolidays");
-            run.Do("tap United States", "appbar settings", "tap Germany", "tap Japan");
+            PickYear(run, DataYear);
+            run.Do("tap United States", "appbar settings", "tap Italy", "tap Brazil", "tap Japan");
             var screen = run.Do("appbar done");
             Assert.StartsWith("== MainView ==", screen);
-            Assert.Equal(new[] { "Germany", "United Kingdom", "United States" }, Countries(screen));
+            Assert.Equal(new[] { "Brazil", "Italy", "United Kingdom", "United States" }, Countries(screen));
             Assert.Equal("United States", Selected(screen));
-            Assert.Equal(Expected(ThisYear, 8), Shown(run.Do("tap Germany")));
-            run.Do("appbar settings", "tap United States", "tap United Kingdom", "appbar done");
-            Assert.Equal(new[] { "Germany" }, Countries(run.Screen));
+            Assert.Equal(Expected(DataYear, 13), Shown(run.Do("tap Italy")));
+            Assert.Equal(Expected(DataYear, 33), Shown(run.Do("tap Brazil")));
+            run.Do("appbar settings", "tap Brazil", "tap United States", "tap United Kingdom", "appbar done");
+            Assert.Equal(new[] { "Italy" }, Countries(run.Screen));
             run.Do("quit");
             screen = run.Start("WorldHolidays");
-            Assert.Equal(new[] { "Germany" }, Countries(screen));
-            Assert.Equal(Expected(ThisYear, 8), Shown(screen));
-            Assert.Equal(new[] { "Germany" }, Checked(run.Do("appbar settings")));
+            Assert.Equal(new[] { "Italy" }, Countries(screen));
+            Assert.Equal(Expected(DataYear, 13), Shown(PickYear(run, DataYear)));
+            Assert.Equal(new[] { "Italy" }, Checked(run.Do("appbar settings")));
         }
 
         [Fact]
@@ -152,7 +164,7 @@ namespace Tests.WorldHolidays
         }
 
         [Fact]
-        public void EachDataFileReadsAsItsYearsHolidaysInDateOrderForKnownCountries()
+        public void EachDataFileReadsAsItsYearsHolidaysInDateOrderForEveryCountry()
         {
             var serializer = new XmlSerializer(typeof(WorldHolidaysYearData));
             var files = Directory.GetFiles(DataFolder, "*.xml").OrderBy(f => f).ToArray();
@@ -171,7 +183,7 @@ namespace Tests.WorldHolidays
                     Assert.All(country.HolidayList, h => { Assert.Equal(year, h.Date.Year); Assert.Equal(TimeSpan.Zero, h.Date.TimeOfDay); Assert.False(string.IsNullOrWhiteSpace(h.Name)); });
                     Assert.Equal(country.HolidayList.Select(h => h.Date).OrderBy(d => d), country.HolidayList.Select(h => h.Date));
                 }
-                Assert.Equal(data.CountryList.Count, data.CountryList.Select(c => c.CountryCode).Distinct().Count());
+                Assert.Equal(CountryNameTable.CodeTable.Keys.OrderBy(k => k), data.CountryList.Select(c => c.CountryCode).OrderBy(k => k));
             }
         }
     }
