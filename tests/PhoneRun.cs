@@ -11,6 +11,8 @@ namespace Tests
     public sealed class PhoneRun : IDisposable
     {
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "phone-tests", Guid.NewGuid().ToString("N"));
+        /// <summary>This run's social network file (stubs/SocialNet), beside its data folder; absent until written.</summary>
+        public string SocialFile { get { return Folder + "-social.txt"; } }
         public PhoneDevice Phone;
         public string Screen;
 
@@ -20,7 +22,7 @@ namespace Tests
 
         public string Start(string app)
         {
-            Phone = PhoneDevice.Start(app, new PhoneOptions { DataFolder = Folder, LG = lg });
+            Phone = PhoneDevice.Start(app, new PhoneOptions { DataFolder = Folder, LG = lg, SocialFile = SocialFile });
             return Screen = Phone.Do("wait 0");
         }
 
@@ -30,6 +32,10 @@ namespace Tests
             return Screen;
         }
 
-        public void Dispose() { if (Directory.Exists(Folder)) Directory.Delete(Folder, true); }
+        public void Dispose()
+        {
+            if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+            File.Delete(SocialFile);
+        }
     }
 }

@@ -23,6 +23,8 @@ namespace StandIn.Phone
         public string DataFolder;
         /// <summary>An LG phone on that carrier, "MCC-MNC" such as "310-410"; not LG when null.</summary>
         public string LG;
+        /// <summary>The social network's file of accounts and posts (stubs/SocialNet); social.txt in the phone's temporary folder when not given.</summary>
+        public string SocialFile;
 
         /// <summary>The LG camera's MCC/MNC property: mcc &lt;&lt; 12 | mnc, each written in hex digits.</summary>
         internal long? MccMnc
@@ -53,6 +55,8 @@ namespace StandIn.Phone
             var folder = options.DataFolder ?? Path.Combine(Path.GetTempPath(), "phone", app);
             Device.Reset(folder, options.MccMnc);
             Device.Output = phone.log.Add;
+            StandIn.SocialFile.Path = options.SocialFile ?? Path.Combine(Path.GetTempPath(), "phone", "social.txt");
+            Microsoft.Xna.Framework.Audio.Microphone.SpeechFile = null;
             phone.Running = true;
             var assembly = new AppLoadContext().LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, app + ".dll"));
             string startPage;
@@ -63,6 +67,7 @@ namespace StandIn.Phone
                 var appType = assembly.GetTypes().First(t => typeof(Application).IsAssignableFrom(t));
                 try { Activator.CreateInstance(appType); }
                 catch (TargetInvocationException e) { throw e.InnerException; }
+                foreach (var service in Application.Current.ApplicationLifetimeObjects.OfType<IApplicationService>()) service.StartService(new ApplicationServiceContext());
                 PhoneApplicationService.Current?.RaiseLaunching();
                 PhoneApplicationFrame.Current.Navigate(new Uri("/" + startPage, UriKind.Relative));
             });
@@ -97,6 +102,7 @@ namespace StandIn.Phone
         void Close()
         {
             PhoneApplicationService.Current?.RaiseClosing();
+            foreach (var service in Application.Current.ApplicationLifetimeObjects.OfType<IApplicationService>()) service.StopService();
             System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings.Save();
             log.Add("app closed");
             Running = false;
@@ -159,6 +165,7 @@ namespace StandIn.Phone
                     break;
                 case "type":
                     var words = arg.Split(new[] { ' ' }, 2);
+                    if (Find(words[0]) is PasswordBox password) { password.Focus(); password.Password = words.Length > 1 ? words[1] : ""; return; }
                     if (!(Find(words[0]) is TextBox box)) { log.Add("no text box: " + words[0]); return; }
                     box.Focus();
                     box.Text = words.Length > 1 ? words[1] : "";
@@ -180,6 +187,10 @@ namespace StandIn.Phone
                     if (Page != null && Page.PressBack()) return;
                     if (PhoneApplicationFrame.Current.CanGoBack) PhoneApplicationFrame.Current.GoBack();
                     else Close();
+                    break;
+                case "mic":
+                    if (!File.Exists(arg)) { log.Add("no such file: " + arg); return; }
+                    Microsoft.Xna.Framework.Audio.Microphone.SpeechFile = Path.GetFullPath(arg);
                     break;
                 case "quit":
                     Close();

@@ -1,4 +1,4 @@
-// The stand-in phone's console: `dotnet run --project stubs/Phone -- <App> [--data <folder>] [--lg <mcc>-<mnc>]`,
+// The stand-in phone's console: `dotnet run --project stubs/Phone -- <App> [--data <folder>] [--lg <mcc>-<mnc>] [--social <file>]`,
 // then one command a line.
 using System;
 
@@ -10,13 +10,14 @@ namespace StandIn.Phone
         {
             if (args.Length == 0)
             {
-                Console.Error.WriteLine("usage: Phone <App> [--data <folder>] [--lg <mcc>-<mnc>]");
+                Console.Error.WriteLine("usage: Phone <App> [--data <folder>] [--lg <mcc>-<mnc>] [--social <file>]");
                 return 2;
             }
             var options = new PhoneOptions();
             for (int i = 1; i < args.Length - 1; i++)
                 if (args[i] == "--data") options.DataFolder = args[++i];
                 else if (args[i] == "--lg") options.LG = args[++i];
+                else if (args[i] == "--social") options.SocialFile = args[++i];
             var phone = PhoneDevice.Start(args[0], options);
             Console.Write(phone.Do("wait 0"));
             string line;

@@ -124,6 +124,7 @@ namespace StandIn
             Microsoft.Phone.Controls.PhoneApplicationFrame.Current = null;
             Microsoft.Phone.Controls.ContextMenu.Open = null;
             System.IO.IsolatedStorage.IsolatedStorageSettings.Reset();
+            if (storageFolder != null) IsolatedStorageRoot.Use(storageFolder);
             var dispatcher = new System.Windows.Threading.Dispatcher(System.Threading.Thread.CurrentThread);
             System.Windows.Deployment.Current = new System.Windows.Deployment(dispatcher);
             return dispatcher;
@@ -142,7 +143,7 @@ namespace StandIn
         }
 
         /// <summary>Device work off the UI thread (a camera setting up); the phone waits for it before showing the screen.</summary>
-        internal static void Background(Action work)
+        public static void Background(Action work)
         {
             var dispatcher = System.Windows.Deployment.Current.Dispatcher;
             System.Threading.Interlocked.Increment(ref busy);

@@ -117,6 +117,7 @@ namespace System.Windows
 
         internal void RaiseRouted(RoutedKind kind, RoutedEventArgs e)
         {
+            Media.VisualTreeHelper.Touched = this;
             Bubble(e, el => el.OnRouted(kind, e), el =>
             {
                 switch (kind)

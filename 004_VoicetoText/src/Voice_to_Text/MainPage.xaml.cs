@@ -315,7 +315,7 @@ namespace Voice_to_Text
                             // Input is locked before the request so a tap cannot start recording
                             // or navigate while the fetch runs.
                             _boolAllEnable = false;
-                            VtT_SNS_AggreMgrObj.LGE_VtT_SNS_GetList(_strTW_ID, _strTW_Pass, 1, 1, _sessionTWKey, _sessionTWID);	//Twitter
+                            VtT_SNS_AggreMgrObj.GALRALIO_VtT_SNS_GetList(_strTW_ID, _strTW_Pass, 1, 1, _sessionTWKey, _sessionTWID);	//Twitter
                         }
                     }
                     else
@@ -377,7 +377,7 @@ namespace Voice_to_Text
                     MainWP7Progress.Visibility = Visibility.Visible;
                     _boolAllEnable = false;
                     VtT_SNS_AggreMgr VtT_SNS_AggreMgrObj = new VtT_SNS_AggreMgr();
-                    VtT_SNS_AggreMgrObj.LGE_VtT_SNS_GetList(_strTW_ID, _strTW_Pass, 1, 1, _sessionTWKey, _sessionTWID);	//Twitter
+                    VtT_SNS_AggreMgrObj.GALRALIO_VtT_SNS_GetList(_strTW_ID, _strTW_Pass, 1, 1, _sessionTWKey, _sessionTWID);	//Twitter
                 }
                 // Clearing the selection lets Refresh be chosen again next time the menu opens.
                 VtT_Main_TB_Refresh.SelectedIndex = -1;

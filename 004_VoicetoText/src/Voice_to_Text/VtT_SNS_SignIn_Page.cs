@@ -115,7 +115,7 @@ namespace Voice_to_Text
             if (SNS_type.Equals("Twitter"))
             {
                 this._boolSignIn_Cancel = false;
-                this._sns_mgr.LGE_VtT_SNS_Login(this.VtT_SNS_SignIn_UserName.Text, this.VtT_SNS_SignIn_Password.Password, 1);
+                this._sns_mgr.GALRALIO_VtT_SNS_Login(this.VtT_SNS_SignIn_UserName.Text, this.VtT_SNS_SignIn_Password.Password, 1);
             }
         }
 
@@ -184,7 +184,7 @@ namespace Voice_to_Text
             this.SignInWP7Progress.Visibility = Visibility.Visible;
             if (SNS_type.Equals("Twitter"))
             {
-                this._sns_mgr.LGE_VtT_SNS_Login(this.VtT_SNS_SignIn_UserName.Text, this.VtT_SNS_SignIn_Password.Password, 1);
+                this._sns_mgr.GALRALIO_VtT_SNS_Login(this.VtT_SNS_SignIn_UserName.Text, this.VtT_SNS_SignIn_Password.Password, 1);
             }
         }
 
@@ -274,7 +274,7 @@ namespace Voice_to_Text
             else if (this.VtT_SignIn_Text_Grid_PopUp.Visibility == Visibility.Visible)
             {
                 e.Cancel = true;
-                this._sns_mgr.LGE_VtT_SNS_Cancel();
+                this._sns_mgr.GALRALIO_VtT_SNS_Cancel();
                 this._boolSignIn_Cancel = true;
             }
             else

@@ -16,13 +16,6 @@ using com.nuance.nmsp.client.util.dictationresult;
 namespace nuance
 {
     /// <summary>
-    /// Receives the memo transcription, or null when the Memo body has no transcription.
-    /// </summary>
-    public delegate void DelCommandResult(DictationResult result);
-
-    public delegate void CommandResultShow(String str_show);
-    
-    /// <summary>
     /// Sends one recording as a command query and reports the outcome through static events, shared
     /// by every instance.
     /// </summary>
