@@ -13,6 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml.Linq;
 using Microsoft.Phone.Controls;
+using Microsoft.Phone.Net.NetworkInformation;
 using Microsoft.Phone.Shell;
 
 namespace StandIn.Phone
@@ -57,6 +58,7 @@ namespace StandIn.Phone
             Device.Output = phone.log.Add;
             StandIn.SocialFile.Path = options.SocialFile ?? Path.Combine(Path.GetTempPath(), "phone", "social.txt");
             Microsoft.Xna.Framework.Audio.Microphone.SpeechFile = null;
+            NetworkInterface.NetworkInterfaceType = NetworkInterfaceType.Wireless80211;
             phone.Running = true;
             var assembly = new AppLoadContext().LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, app + ".dll"));
             string startPage;
@@ -172,6 +174,7 @@ namespace StandIn.Phone
                     break;
                 case "select":
                     var sel = arg.Split(' ');
+                    if (Find(sel[0]) is TextBox text && sel.Length == 3) { text.Focus(); text.Select(int.Parse(sel[1], CultureInfo.InvariantCulture), int.Parse(sel[2], CultureInfo.InvariantCulture)); return; }
                     if (!(Find(sel[0]) is Selector list)) { log.Add("no list: " + sel[0]); return; }
                     list.SelectedIndex = int.Parse(sel[1], CultureInfo.InvariantCulture);
                     break;
@@ -191,6 +194,9 @@ namespace StandIn.Phone
                 case "mic":
                     if (!File.Exists(arg)) { log.Add("no such file: " + arg); return; }
                     Microsoft.Xna.Framework.Audio.Microphone.SpeechFile = Path.GetFullPath(arg);
+                    break;
+                case "network":
+                    NetworkInterface.NetworkInterfaceType = arg == "none" ? NetworkInterfaceType.None : arg == "cell" ? NetworkInterfaceType.MobileBroadbandGsm : NetworkInterfaceType.Wireless80211;
                     break;
                 case "quit":
                     Close();

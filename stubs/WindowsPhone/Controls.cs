@@ -131,7 +131,17 @@ namespace System.Windows.Controls
             return TemplateRoot.NameScope.TryGetValue(childName, out var found) ? found as DependencyObject : null;
         }
 
-        public bool Focus() { RaiseFocus(true); return true; }
+        static Control focused;
+        /// <summary>Takes the focus: the control that had it (in this run of the phone) hears LostFocus first.</summary>
+        public bool Focus()
+        {
+            if (focused == this) return true;
+            var old = focused;
+            focused = this;
+            if (old != null && old.Dispatcher == Dispatcher) old.RaiseFocus(false);
+            RaiseFocus(true);
+            return true;
+        }
 
         protected virtual void OnMouseLeftButtonDown(MouseButtonEventArgs e) { }
         protected virtual void OnMouseLeftButtonUp(MouseButtonEventArgs e) { }

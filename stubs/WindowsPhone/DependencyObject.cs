@@ -80,7 +80,7 @@ namespace System.Windows
 
         protected DependencyObject() { Dispatcher = Deployment.Current != null ? Deployment.Current.Dispatcher : null; }
 
-        public Dispatcher Dispatcher { get; private set; }
+        public Dispatcher Dispatcher { get; internal set; }
         public bool CheckAccess() { return Dispatcher == null || Dispatcher.CheckAccess(); }
 
         /// <summary>Raised after any effective value change (bindings and template bindings listen here).</summary>
@@ -152,6 +152,5 @@ namespace System.Windows
     {
         internal Deployment(Dispatcher dispatcher) { Dispatcher = dispatcher; }
         public static Deployment Current { get; internal set; }
-        public new Dispatcher Dispatcher { get; private set; }
     }
 }

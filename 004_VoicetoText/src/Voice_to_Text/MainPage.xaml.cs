@@ -852,7 +852,7 @@ namespace Voice_to_Text
                         VtT_Hide_PopUp();
 
                         string cmd = "/VtT_RecogResult_Page.xaml?" +
-                                     "VtT_Result=" + nuance_dictationResult.ToString() +
+                                     "VtT_Result=" + Uri.EscapeDataString(nuance_dictationResult.ToString()) +
                                      "&VtT_Type=" + _strType;
 
                         NavigationService.Navigate(new Uri(cmd, UriKind.Relative));
@@ -948,7 +948,7 @@ namespace Voice_to_Text
                 NavigationService.Navigate(
                     new Uri(
                         "/VtT_RecogResult_Page.xaml?" +
-                        "VtT_MemoValue=" + _MainVMemo[_nMemoIndex].sVRText +
+                        "VtT_MemoValue=" + Uri.EscapeDataString(_MainVMemo[_nMemoIndex].sVRText) +
                         "&VtT_MemoFileName=" + _MainVMemo[_nMemoIndex].sFileName
                     , UriKind.Relative));
                 VtT_Memo_ListBox.SelectedIndex = -1;

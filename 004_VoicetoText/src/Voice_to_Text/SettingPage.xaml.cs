@@ -45,15 +45,15 @@ namespace Voice_to_Text
             // Loaded runs again whenever the page is shown, so an account saved by the sign-in
             // page appears on return. An empty value means no account, and the placeholder text is
             // shown instead.
-            _TW_username = _spaceMgr.VtT_Isolate_Load("GALRALIO_SETTING", "Twitter_ID");
+            _TW_username = _spaceMgr.VtT_Isolate_Load("LGE_SETTING", "Twitter_ID");
             if (_TW_username.Equals(""))
             {
                 _TW_username = Voice_to_Text.Resources.Strings.STR_CONTENTS_UTILITY_NOACCOUNT_ATT_NORMAL;
             }
             Twitter_Acc.Text = _TW_username;
 
-            _strSetting_EPD = _spaceMgr.VtT_Isolate_Load("GALRALIO_SETTING", "Setting_EndPointDetection");
-            _strSetting_Ori = _spaceMgr.VtT_Isolate_Load("GALRALIO_SETTING", "Setting_Orientation");
+            _strSetting_EPD = _spaceMgr.VtT_Isolate_Load("LGE_SETTING", "Setting_EndPointDetection");
+            _strSetting_Ori = _spaceMgr.VtT_Isolate_Load("LGE_SETTING", "Setting_Orientation");
 
 
             // An empty value means the setting was never saved, so detection defaults to on.
@@ -88,12 +88,12 @@ namespace Voice_to_Text
         {
             // Loaded compares against exactly "ON", so the stored strings must stay "ON" and
             // "OFF".
-            _spaceMgr.VtT_Isolate_Save("GALRALIO_SETTING", "Setting_EndPointDetection", "ON");
+            _spaceMgr.VtT_Isolate_Save("LGE_SETTING", "Setting_EndPointDetection", "ON");
         }
 
         private void VtT_Setting_EndType_Unchecked(object sender, RoutedEventArgs e)
         {
-            _spaceMgr.VtT_Isolate_Save("GALRALIO_SETTING", "Setting_EndPointDetection", "OFF");
+            _spaceMgr.VtT_Isolate_Save("LGE_SETTING", "Setting_EndPointDetection", "OFF");
         }
 
         private void VtT_Setting_TW_Btn_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)

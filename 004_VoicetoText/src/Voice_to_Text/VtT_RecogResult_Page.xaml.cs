@@ -328,7 +328,7 @@ namespace Voice_to_Text
                 string strRecogEndPointDetection;
                 // Only the exact value "OFF" turns endpoint detection off. Any other stored value
                 // turns it on.
-                strRecogEndPointDetection = IsolateMgr.VtT_Isolate_Load("GALRALIO_SETTING", "Setting_EndPointDetection");
+                strRecogEndPointDetection = IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "Setting_EndPointDetection");
                 if (strRecogEndPointDetection.Equals("OFF"))
                 {
                     _boolRecogEndPointDetection = false;
@@ -355,14 +355,14 @@ namespace Voice_to_Text
                 // The account is loaded only after a recorded successful sign-in. Otherwise the
                 // fields stay empty, so Share shows "no account" and tapping Twitter goes to
                 // sign-in.
-                if (IsolateMgr.VtT_Isolate_Load("GALRALIO_SETTING", "Twitter_SuccFail").Equals("Success"))
+                if (IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "Twitter_SuccFail").Equals("Success"))
                 {
-                    _strRecogTW_ID = IsolateMgr.VtT_Isolate_Load("GALRALIO_SETTING", "Twitter_ID");
-                    _strRecogTW_Pass = IsolateMgr.VtT_Isolate_Load("GALRALIO_SETTING", "Twitter_Pass");
-                    _sessionTWKey = IsolateMgr.VtT_Isolate_Load("GALRALIO_SETTING", "TWSession_Key");
-                    _sessionTWID = IsolateMgr.VtT_Isolate_Load("GALRALIO_SETTING", "TWSession_ID");
-                    _userTWID = IsolateMgr.VtT_Isolate_Load("GALRALIO_SETTING", "TWUser_ID");
-                    _userTWName = IsolateMgr.VtT_Isolate_Load("GALRALIO_SETTING", "TWUser_Name");
+                    _strRecogTW_ID = IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "Twitter_ID");
+                    _strRecogTW_Pass = IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "Twitter_Pass");
+                    _sessionTWKey = IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "TWSession_Key");
+                    _sessionTWID = IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "TWSession_ID");
+                    _userTWID = IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "TWUser_ID");
+                    _userTWName = IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "TWUser_Name");
                 }
 
                 // Set by the Twitter share button just before it navigates to the sign-in page. On
@@ -376,7 +376,7 @@ namespace Voice_to_Text
                     ApplicationBar.Buttons.Add(AppBtn_Delete);
                     ApplicationBar.MenuItems.Add(AppItem_Save);
                     AppItem_Save.IsEnabled = false;
-                    if (IsolateMgr.VtT_Isolate_Load("GALRALIO_SETTING", "Twitter_SuccFail").Equals("Success"))
+                    if (IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "Twitter_SuccFail").Equals("Success"))
                     {
                         VtT_RecogRes_PostingToSNS();
                     }
@@ -1109,6 +1109,10 @@ namespace Voice_to_Text
             AppBtn_Delete.IsEnabled = false;
 
 
+            // A launcher (SMS, e-mail) deactivates the app, which shuts the shared Nuance manager
+            // down, and Loaded does not run again on return: each recording starts on a new command.
+            VtT_RecogRes_Nuance_cleanup();
+            nuance_command = new nuance.NuanceResolveDictationCommand(this);
             // Endpoint mode and language are set before recording starts; the current culture is
             // passed for both language arguments.
             nuance_command.Nuance_enableEndpointDictation(_boolRecogEndPointDetection);

@@ -94,7 +94,7 @@ namespace Voice_to_Text
 
             VtT_IsolateSpace_Mgr msgIsolateSpace = new VtT_IsolateSpace_Mgr();
 
-            String strEndPointDetection = msgIsolateSpace.VtT_Isolate_Load("GALRALIO_SETTING", "Setting_EndPointDetection");
+            String strEndPointDetection = msgIsolateSpace.VtT_Isolate_Load("LGE_SETTING", "Setting_EndPointDetection");
             // Only the stored value "OFF" disables endpoint detection; any other value enables it.
             if (strEndPointDetection.Equals("OFF"))
             {

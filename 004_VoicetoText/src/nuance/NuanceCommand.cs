@@ -411,8 +411,10 @@ namespace nuance
 
 				case RecorderEvent.EVENT_STOP:
 					// Nuance_EndOfSpeech is also raised without a null check, so it needs a
-					// subscriber before the recorder reports EVENT_STOP.
-					Nuance_EndOfSpeech();
+					// subscriber before the recorder reports EVENT_STOP. A cancelled recording
+					// (ignore_result) has no end of speech to show.
+					if (!this.ignore_result)
+						Nuance_EndOfSpeech();
 					break;
 			}
 		}
