@@ -315,7 +315,7 @@ namespace Voice_to_Text
                             // Input is locked before the request so a tap cannot start recording
                             // or navigate while the fetch runs.
                             _boolAllEnable = false;
-                            VtT_SNS_AggreMgrObj.LGE_VtT_SNS_GetList(_strTW_ID, _strTW_Pass, 1, 1, _sessionTWKey, _sessionTWID);	//Twitter
+                            VtT_SNS_AggreMgrObj.GALRALIO_VtT_SNS_GetList(_strTW_ID, _strTW_Pass, 1, 1, _sessionTWKey, _sessionTWID);	//Twitter
                         }
                     }
                     else
@@ -377,7 +377,7 @@ namespace Voice_to_Text
                     MainWP7Progress.Visibility = Visibility.Visible;
                     _boolAllEnable = false;
                     VtT_SNS_AggreMgr VtT_SNS_AggreMgrObj = new VtT_SNS_AggreMgr();
-                    VtT_SNS_AggreMgrObj.LGE_VtT_SNS_GetList(_strTW_ID, _strTW_Pass, 1, 1, _sessionTWKey, _sessionTWID);	//Twitter
+                    VtT_SNS_AggreMgrObj.GALRALIO_VtT_SNS_GetList(_strTW_ID, _strTW_Pass, 1, 1, _sessionTWKey, _sessionTWID);	//Twitter
                 }
                 // Clearing the selection lets Refresh be chosen again next time the menu opens.
                 VtT_Main_TB_Refresh.SelectedIndex = -1;
@@ -852,7 +852,7 @@ namespace Voice_to_Text
                         VtT_Hide_PopUp();
 
                         string cmd = "/VtT_RecogResult_Page.xaml?" +
-                                     "VtT_Result=" + nuance_dictationResult.ToString() +
+                                     "VtT_Result=" + Uri.EscapeDataString(nuance_dictationResult.ToString()) +
                                      "&VtT_Type=" + _strType;
 
                         NavigationService.Navigate(new Uri(cmd, UriKind.Relative));
@@ -948,7 +948,7 @@ namespace Voice_to_Text
                 NavigationService.Navigate(
                     new Uri(
                         "/VtT_RecogResult_Page.xaml?" +
-                        "VtT_MemoValue=" + _MainVMemo[_nMemoIndex].sVRText +
+                        "VtT_MemoValue=" + Uri.EscapeDataString(_MainVMemo[_nMemoIndex].sVRText) +
                         "&VtT_MemoFileName=" + _MainVMemo[_nMemoIndex].sFileName
                     , UriKind.Relative));
                 VtT_Memo_ListBox.SelectedIndex = -1;
