@@ -26,6 +26,8 @@ namespace StandIn.Phone
         public string LG;
         /// <summary>The social network's file of accounts and posts (stubs/SocialNet); social.txt in the phone's temporary folder when not given.</summary>
         public string SocialFile;
+        /// <summary>A folder whose files replace the web services' data files of the same name (003); null for their own.</summary>
+        public string WebData;
 
         /// <summary>The LG camera's MCC/MNC property: mcc &lt;&lt; 12 | mnc, each written in hex digits.</summary>
         internal long? MccMnc
@@ -39,7 +41,7 @@ namespace StandIn.Phone
         }
     }
 
-    public class PhoneDevice
+    public partial class PhoneDevice
     {
         readonly List<string> log = new List<string>();
         readonly string app;
@@ -58,7 +60,7 @@ namespace StandIn.Phone
             Device.Output = phone.log.Add;
             StandIn.SocialFile.Path = options.SocialFile ?? Path.Combine(Path.GetTempPath(), "phone", "social.txt");
             Microsoft.Xna.Framework.Audio.Microphone.SpeechFile = null;
-            NetworkInterface.NetworkInterfaceType = NetworkInterfaceType.Wireless80211;
+            StartWebServices(app, options);
             phone.Running = true;
             var assembly = new AppLoadContext().LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, app + ".dll"));
             string startPage;
@@ -195,14 +197,11 @@ namespace StandIn.Phone
                     if (!File.Exists(arg)) { log.Add("no such file: " + arg); return; }
                     Microsoft.Xna.Framework.Audio.Microphone.SpeechFile = Path.GetFullPath(arg);
                     break;
-                case "network":
-                    NetworkInterface.NetworkInterfaceType = arg == "none" ? NetworkInterfaceType.None : arg == "cell" ? NetworkInterfaceType.MobileBroadbandGsm : NetworkInterfaceType.Wireless80211;
-                    break;
                 case "quit":
                     Close();
                     break;
                 default:
-                    log.Add("unknown command: " + verb);
+                    if (!DeviceInput(verb, arg)) log.Add("unknown command: " + verb);
                     break;
             }
         }

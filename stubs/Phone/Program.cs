@@ -1,4 +1,4 @@
-// The stand-in phone's console: `dotnet run --project stubs/Phone -- <App> [--data <folder>] [--lg <mcc>-<mnc>] [--social <file>]`,
+// The stand-in phone's console: `dotnet run --project stubs/Phone -- <App> [--data <folder>] [--lg <mcc>-<mnc>] [--social <file>] [--web <folder>]`,
 // then one command a line.
 using System;
 
@@ -10,7 +10,7 @@ namespace StandIn.Phone
         {
             if (args.Length == 0)
             {
-                Console.Error.WriteLine("usage: Phone <App> [--data <folder>] [--lg <mcc>-<mnc>] [--social <file>]");
+                Console.Error.WriteLine("usage: Phone <App> [--data <folder>] [--lg <mcc>-<mnc>] [--social <file>] [--web <folder>]");
                 return 2;
             }
             var options = new PhoneOptions();
@@ -18,6 +18,7 @@ namespace StandIn.Phone
                 if (args[i] == "--data") options.DataFolder = args[++i];
                 else if (args[i] == "--lg") options.LG = args[++i];
                 else if (args[i] == "--social") options.SocialFile = args[++i];
+                else if (args[i] == "--web") options.WebData = args[++i];
             var phone = PhoneDevice.Start(args[0], options);
             Console.Write(phone.Do("wait 0"));
             string line;

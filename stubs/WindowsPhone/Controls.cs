@@ -36,7 +36,8 @@ namespace System.Windows.Controls
 
     public partial class StackPanel : Panel
     {
-        public Orientation Orientation { get; set; }
+        public static readonly DependencyProperty OrientationProperty = DependencyProperty.Register("Orientation", typeof(Orientation), typeof(StackPanel), null);
+        public Orientation Orientation { get { return (Orientation)GetValue(OrientationProperty); } set { SetValue(OrientationProperty, value); } }
     }
 
     public partial class Canvas : Panel
@@ -328,6 +329,7 @@ namespace System.Windows.Controls
         {
             if (oldValue is INotifyCollectionChanged o) o.CollectionChanged -= SourceChanged;
             if (newValue is INotifyCollectionChanged n) n.CollectionChanged += SourceChanged;
+            if (newValue == null) Items.Clear();
             ItemsChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
@@ -345,6 +347,8 @@ namespace System.Windows.Controls
         {
             ShownItems.Clear();
             ShownItems.AddRange(ItemsSource != null ? ItemsSource.Cast<object>() : Items);
+            // With a source, Items holds the source's items (read-only on the phone).
+            if (ItemsSource != null) { Items.Clear(); foreach (var item in ShownItems) Items.Add(item); }
             Containers.Clear();
             foreach (var item in ShownItems)
             {

@@ -8,6 +8,7 @@ using System.Windows.Ink;
 using System.Windows.Shapes;
 using System.IO.IsolatedStorage;
 using System.IO;
+using Path = System.IO.Path;
 using System.Windows.Resources;
 
 
