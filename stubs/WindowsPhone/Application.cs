@@ -145,7 +145,7 @@ namespace StandIn
         }
 
         /// <summary>Device work off the UI thread (a camera setting up); the phone waits for it before showing the screen.</summary>
-        internal static void Background(Action work)
+        public static void Background(Action work)
         {
             var dispatcher = System.Windows.Deployment.Current.Dispatcher;
             System.Threading.Interlocked.Increment(ref busy);

@@ -103,8 +103,6 @@ namespace System.Windows.Controls
         public bool IsEnabled { get { return (bool)GetValue(IsEnabledProperty); } set { SetValue(IsEnabledProperty, value); } }
         public Brush Background { get { return (Brush)GetValue(BackgroundProperty); } set { SetValue(BackgroundProperty, value); } }
         public Brush Foreground { get { return (Brush)GetValue(ForegroundProperty); } set { SetValue(ForegroundProperty, value); } }
-        public FontFamily FontFamily { get; set; }
-        public double FontSize { get; set; }
         public event DependencyPropertyChangedEventHandler IsEnabledChanged;
 
         protected object DefaultStyleKey { get; set; }
@@ -134,7 +132,17 @@ namespace System.Windows.Controls
             return TemplateRoot.NameScope.TryGetValue(childName, out var found) ? found as DependencyObject : null;
         }
 
-        public bool Focus() { RaiseFocus(true); return true; }
+        static Control focused;
+        /// <summary>Takes the focus: the control that had it (in this run of the phone) hears LostFocus first.</summary>
+        public bool Focus()
+        {
+            if (focused == this) return true;
+            var old = focused;
+            focused = this;
+            if (old != null && old.Dispatcher == Dispatcher) old.RaiseFocus(false);
+            RaiseFocus(true);
+            return true;
+        }
 
         protected virtual void OnMouseLeftButtonDown(MouseButtonEventArgs e) { }
         protected virtual void OnMouseLeftButtonUp(MouseButtonEventArgs e) { }
