@@ -69,7 +69,7 @@ namespace StandIn.Phone
                     return true;
                 case "shutter": Microsoft.Phone.Camera.PressShutter(); return true;
                 case "barcode":
-                    if (arg.Length == 0 || !arg.All(char.IsAsciiDigit)) log.Add("barcode needs <digits>");
+                    if (arg.Length == 0 || arg.Length > 18 || !arg.All(char.IsAsciiDigit)) log.Add("barcode needs <digits> (at most 18)");
                     else if (!Microsoft.Phone.Camera.ShowBarcode(arg)) log.Add("barcode: no camera is scanning barcodes");
                     return true;
                 case "enter":

@@ -48,11 +48,11 @@ namespace StandIn.WebServices
                 .Select(c => (cover: c, score: Correlation(scanned, Thumbnail(File.ReadAllBytes(DataFile((string)c.Attribute("image")))))))
                 .OrderByDescending(x => x.score).FirstOrDefault();
             if (best.cover == null || best.score < MatchThreshold) return WebServices.Answer.Xml(Found());
-            var c0 = best.cover;
+            var cover = best.cover;
             return WebServices.Answer.Xml(Found(
-                new XElement("Content", c0.Elements(), new XElement("ImageUrl", "http://wmapi.lookupservice.example/" + (string)c0.Attribute("image"))),
-                new XElement("ComparePrice", new XElement("Price", (string)c0.Attribute("price"))),
-                new XElement("Reviews", new XElement("Review", new XElement("Rating", (string)c0.Attribute("rating"))))));
+                new XElement("Content", cover.Elements(), new XElement("ImageUrl", "http://wmapi.lookupservice.example/" + (string)cover.Attribute("image"))),
+                new XElement("ComparePrice", new XElement("Price", (string)cover.Attribute("price"))),
+                new XElement("Reviews", new XElement("Review", new XElement("Rating", (string)cover.Attribute("rating"))))));
         }
 
         /// <summary>The product of that barcode, its title HTML-encoded as the service sends titles.</summary>

@@ -38,6 +38,7 @@ namespace StandIn.WebServices
             if (host == "api.lookupservice.example" && path == "/user/login-device" && r.Method == "POST") return Login(r);
             if (host == "api.lookupservice.example" && path == "/update.xml") return WebServices.Answer.Text(200, "text/xml; charset=utf-8", File.ReadAllText(DataFile("update.xml")));
             if (host == "wmapi.lookupservice.example") return Scan(r, path);
+            if (GoogleAddress(r, host, path) is WebServices.Answer address) return address;
             var street = StreetAnswer(r, host, path);
             if (street != null) return street;
             if (host == "api.m.bing.net" && path == "/searchservice/search.svc/rest/") return BingRest(r);

@@ -112,12 +112,12 @@ namespace StandIn.WebServices
             return WebServices.Answer.Xml(new XElement(Search + "SearchResponse", new XElement(Search + "QueryResults", results)));
         }
 
-        /// <summary>The coordinate of the first address or place whose address holds every word of q; no domain results when none does.</summary>
+        /// <summary>The coordinate of the first address, or place by its name and address, holding every word of q; no domain results when none does.</summary>
         Answer Geocode(string q)
         {
             var words = q.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
             var candidates = Addresses().Select(a => (a.FormattedAddress, a.Latitude, a.Longitude))
-                .Concat(Places().Select(p => (p.FormattedAddress, p.Latitude, p.Longitude)));
+                .Concat(Places().Select(p => (FormattedAddress: p.Name + ", " + p.FormattedAddress, p.Latitude, p.Longitude)));
             var hit = candidates.Where(c => words.Length > 0 && words.All(w => Contains(c.FormattedAddress, w))).ToList();
             var results = new XElement(Search + "Results");
             if (hit.Count > 0)

@@ -353,7 +353,7 @@ namespace System.Windows.Controls
             foreach (var item in ShownItems)
             {
                 var container = IsItemItsOwnContainerOverride(item) ? (UIElement)item : (UIElement)GetContainerForItemOverride();
-                if (container != item) PrepareContainerForItemOverride(container, item);
+                PrepareContainerForItemOverride(container, item);
                 Containers.Add(container);
             }
             FillHost();
@@ -372,6 +372,7 @@ namespace System.Windows.Controls
         protected virtual void PrepareContainerForItemOverride(DependencyObject element, object item)
         {
             var template = ItemTemplate;
+            if (element == item) return;
             if (element is ContentControl cc) { cc.DataContext = item; cc.ContentTemplate = template; cc.Content = item; }
             else if (element is ContentPresenter cp) { cp.ContentTemplate = template; cp.Content = item; }
         }
@@ -447,7 +448,8 @@ namespace System.Windows.Controls
         internal ListBox Owner;
         public bool IsSelected { get; set; }
 
-        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        /// <summary>As on the phone, the press selects and is handled; the release bubbles on to the list's handlers.</summary>
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
             e.Handled = true;
             if (Owner != null) Owner.SelectedItem = Owner.ShownItems[Owner.Containers.IndexOf(this)];

@@ -174,6 +174,12 @@ namespace Microsoft.Phone.Controls
             Show(page, uri, NavigationMode.New);
         }
 
+        /// <summary>The app leaves for another (a launcher): the page hears OnNavigatedFrom.</summary>
+        internal void LeaveApp() { (Content as PhoneApplicationPage)?.NavigatedFrom(new NavigationEventArgs(null, new Uri("app://external/"), NavigationMode.New)); }
+
+        /// <summary>The user comes back to the app: its page hears OnNavigatedTo (Back).</summary>
+        internal void ReturnToApp() { if (Content is PhoneApplicationPage page) page.NavigatedTo(new NavigationEventArgs(page, CurrentSource, NavigationMode.Back)); }
+
         /// <summary>Asks the current page to let go; true when it cancelled.</summary>
         bool Leave(Uri uri, NavigationMode mode)
         {

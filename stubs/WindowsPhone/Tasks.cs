@@ -1,5 +1,6 @@
 // Stand-in for the phone's launchers (Microsoft.Phone.Tasks): Show prints what the phone would open; the app is
-// Deactivated while it is open and Activated when the user comes back.
+// Deactivated while it is open and Activated when the user comes back, its page hearing OnNavigatedFrom on leaving
+// and OnNavigatedTo (Back) on return, as on the phone.
 namespace Microsoft.Phone.Tasks
 {
     internal static class Launcher
@@ -9,8 +10,10 @@ namespace Microsoft.Phone.Tasks
             StandIn.Device.Print("task: " + what);
             System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
+                Microsoft.Phone.Controls.PhoneApplicationFrame.Current?.LeaveApp();
                 Microsoft.Phone.Shell.PhoneApplicationService.Current?.RaiseDeactivated();
                 Microsoft.Phone.Shell.PhoneApplicationService.Current?.RaiseActivated();
+                Microsoft.Phone.Controls.PhoneApplicationFrame.Current?.ReturnToApp();
             });
         }
     }
@@ -18,7 +21,8 @@ namespace Microsoft.Phone.Tasks
     public sealed class WebBrowserTask
     {
         public string URL { get; set; }
-        public void Show() { Launcher.Open("browser " + URL); }
+        /// <summary>WP7.0's browser task decodes the URL once: the address the browser opens.</summary>
+        public void Show() { Launcher.Open("browser " + System.Uri.UnescapeDataString(URL ?? "")); }
     }
 
     public sealed class EmailComposeTask

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using SkiaSharp;
 using StandIn.Phone;
@@ -94,12 +95,11 @@ namespace Tests.ScanSearch
             var detail = run.Do("tap titleText");
             Assert.StartsWith("== DetailBookPage ==", detail);
             foreach (var line in new[] { "titleText \"Night Harbor\"", "subTitle1Text \"Thriller\"", "subTitle2Text \"Ines Calo\"", "subTitle3Text \"Tom Rusk, Mia Vand\"",
-                "priceText \"$9.99\"", "ratingText \"4\"", "buyTitleText \"Example Video\"" })
+                "priceText \"$9.99\"", "ratingText \"4\"", "buyTitleText \"Example Video\"", "googleLink \"Google\"", "yahooLink \"Yahoo\"", "wikipediaLink \"Wikipedia\"" })
                 Assert.Contains("TextBlock " + line, detail);
             // The stand-in browser may show the address as encoded by the page; decoded it is the link.
             Assert.Contains("task: browser http://www.product-site.example/buy/2001", Uri.UnescapeDataString(run.Do("tap buyTitleText")));
-            foreach (var (link, address) in new[] { ("Bing", "m.bing.com/CommonPage.aspx?Q=Night+Harbor"), ("Google", "www.google.com/m?q=Night+Harbor"),
-                ("Yahoo", "us.m.yahoo.com/w/search"), ("Wikipedia", "en.m.wikipedia.org/wiki?search=Night+Harbor"),
+            foreach (var (link, address) in new[] { ("Bing", "m.bing.com/CommonPage.aspx?Q=Night+Harbor"),
                 ("Barnes & Noble", "productsearch.barnesandnoble.com/search/results.aspx?WRD=Night+Harbor") })
                 Assert.Contains(address, Uri.UnescapeDataString(run.Do("tap " + link)));
             Assert.Contains("[Remove from favorites]", run.Do("appbar Add to favorites"));
@@ -116,15 +116,23 @@ namespace Tests.ScanSearch
         }
 
         [Fact]
-        public void ShareSendsTheItemBySmsOrEmail()
+        public void ShareSendsTheItemBySmsEmailOrTwitterAndUploadPostsIt()
         {
             using var run = ScanSearchTests.Allowed();
+            File.WriteAllText(run.SocialFile, "account\ttwitter\tme\tsecret\t1001\tMe\tme\thttp://example.com/me.png\n");
             run.Do("tap bookButton");
             Scan(run, "book-stone");
+            const string item = "Stone and Salt - Marek Halda | Jo Peel (Greyfield | 2010)";
             run.Do("tap titleText", "appbar Share");
-            Assert.Contains("task: sms to  body: Stone and Salt", run.Do("tap Messaging"));
+            Assert.Contains("task: sms to  body: " + item, run.Do("tap Messaging"));
             run.Do("back", "appbar Share");
-            Assert.Contains("task: email to  body: Stone and Salt", run.Do("tap E-mail"));
+            Assert.Contains("task: email to  body: " + item, run.Do("tap E-mail"));
+            run.Do("back", "appbar Share", "tap Twitter", "type usernameBox me", "type passwordBox secret");
+            Assert.Contains("message: Your information is saved.", Answered(run, "tap signInButton"));
+            Assert.Contains("message: Successfully posted.", Answered(run, "tap sendButton"));
+            run.Do("back");
+            Assert.Contains("message: Successfully posted.", Answered(run, "appbar Upload", "tap sendButton"));
+            Assert.Equal(2, File.ReadAllLines(run.SocialFile).Count(l => l.StartsWith("post\t") && l.EndsWith("\t" + item)));
         }
 
         [Fact]

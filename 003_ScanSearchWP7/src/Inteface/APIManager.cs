@@ -745,7 +745,7 @@ namespace ScanSearchWP7.Inteface
 		{
 			if (AppConfigManager.sharedAppConfigManager.POISource == "Google") {
 				string baseapi = "http://ajax.googleapis.com/ajax/services/search/local?v=1.0&q={0}&sll={1},{2}&sspn=0.000001,0.000001&rsz=large&start={3}";
-				string api = string.Format (baseapi, address, latitude, longitude, "0");
+				string api = string.Format (CultureInfo.InvariantCulture, baseapi, HttpUtility.UrlEncode (address), latitude, longitude, "0");
 				
 				WebClient client = GetWebClient ();
 				client.OpenReadCompleted += new OpenReadCompletedEventHandler (clientFindLocation_OpenReadCompleted);
