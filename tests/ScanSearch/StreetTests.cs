@@ -284,9 +284,9 @@ namespace Tests.ScanSearch
             // Twenty places on a ring of 1 to 2 km: three pages of Bing's ten, three of Google's eight.
             var ring = Enumerable.Range(0, 20).Select(i => ("Place " + (char)('A' + i), 47.6062 + (0.009 + i * 0.0005) * Math.Cos(i * 0.3), -122.3321 + (0.012 + i * 0.0007) * Math.Sin(i * 0.3))).ToArray();
             using var run = Seattle(Restaurants(ring));
-            Assert.Equal(20, RadarPoints(run.Screen));
+            Assert.Equal(20, RadarPoints(Until(run, s => RadarPoints(s) == 20)));
             Source(run, "Google");
-            Assert.Equal(20, RadarPoints(Loaded(run)));
+            Assert.Equal(20, RadarPoints(Until(run, s => !s.Contains("SearchingMessageView") && RadarPoints(s) == 20)));
         }
 
         [Fact]

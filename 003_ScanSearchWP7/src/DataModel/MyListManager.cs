@@ -305,8 +305,8 @@ namespace ScanSearchWP7.DataModel
         }
 
         /// <summary>
-        /// With more than 200 items, or under 3 * 1024 * 1024 = 3,145,728 bytes free, one item is
-        /// removed from the end before the add. Any exception, including a failed save, returns
+        /// With more than 200 items, or under 3 * 1024 * 1024 = 3,145,728 bytes free, the oldest item
+        /// is removed before the add. Any exception, including a failed save, returns
         /// false and the caller adds nothing.
         /// </summary>
         private bool EnsureMemoryAvailability()
@@ -314,6 +314,7 @@ namespace ScanSearchWP7.DataModel
             try
             {
                 MyListManager myListManager = sharedMyListManager;
+                myListManager.SortByDate();
                 if (myListManager.MyListItems.Count > 200)
                 {
                     RemoveLastItem();
