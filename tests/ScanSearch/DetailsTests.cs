@@ -23,7 +23,8 @@ namespace Tests.ScanSearch
             var run = ScanSearchTests.Allowed();
             File.WriteAllText(run.SocialFile, Accounts);
             run.Do("gps 47.6062 -122.3321");
-            Until(run, "radarPoint");
+            Until(run, "SearchingMessageView"); // the fix starts a new search, which replaces the places shown before it
+            Until(run, s => s.Contains("radarPoint") && !s.Contains("SearchingMessageView"));
             return run;
         }
 
@@ -291,7 +292,8 @@ namespace Tests.ScanSearch
                 + "<LastIndex>201</LastIndex><MyListItems>" + items + "</MyListItems></MyListManager>");
             Restart(run);
             run.Do("gps 47.6062 -122.3321");
-            Until(run, "radarPoint");
+            Until(run, "SearchingMessageView"); // the fix starts a new search, which replaces the places shown before it
+            Until(run, s => s.Contains("radarPoint") && !s.Contains("SearchingMessageView"));
             Canlis(run);
             var history = run.Do("appbar Favorites", "tap History");
             foreach (var title in new[] { "Canlis", "Place 201", "Place 2" }) Assert.Contains("TextBlock \"" + title + "\"", history);
@@ -325,7 +327,8 @@ namespace Tests.ScanSearch
             Until(run, "SNSPostingPage");
             Restart(run);
             run.Do("gps 47.6062 -122.3321");
-            Until(run, "radarPoint");
+            Until(run, "SearchingMessageView"); // the fix starts a new search, which replaces the places shown before it
+            Until(run, s => s.Contains("radarPoint") && !s.Contains("SearchingMessageView"));
             Canlis(run);
             Assert.StartsWith("== SNSPostingPage ==", run.Do("appbar Share", "tap facebookButton"));
             run.Do("type messageBox Dinner at Canlis", "network none", "tap sendButton");

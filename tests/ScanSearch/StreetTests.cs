@@ -17,10 +17,11 @@ namespace Tests.ScanSearch
         /// <summary>A first start with location allowed, a fix at Seattle's centre and its restaurants loaded.</summary>
         static PhoneRun Seattle(string places = null)
         {
-            var run = ScanSearchTests.Allowed();
-            if (places != null) WebData(run, "places.txt", places);
-            run.Do("gps 47.6062 -122.3321");
-            Until(run, s => s.Contains("radarPoint") || s.Contains("message:"));
+            var run = new PhoneRun("ScanSearchWP7", "310-410");
+            if (places != null) WebData(run, "places.txt", places); // before the first search, which Allow starts
+            run.Do("tap Allow", "gps 47.6062 -122.3321");
+            Until(run, "SearchingMessageView"); // the fix starts a new search, which replaces the places shown before it
+            Until(run, s => (s.Contains("radarPoint") && !s.Contains("SearchingMessageView")) || s.Contains("message:"));
             return run;
         }
 
