@@ -1,10 +1,11 @@
 // Stand-in for the Nuance NMSP client SDK's audio recorder (com.nuance.nmsp.client.sdk.components.audiorecord)
 // and the audio parameter it records into. It records the phone's microphone: what the user says is the WAV
-// file given with the phone's `mic <wav>` command (16-bit PCM; the recorder works at 16 kHz mono), and silence
-// when none was given. The user says it all before tapping Done (stop()). With the end-point parameters
-// (ep.StopOnEndOfSpeech=TRUE) the recorder stops by itself at the end of speech: once speech has been heard,
-// at the first stretch of silence of ep.VadInterSpeechLength frames of 10 ms (70 when not given); when nothing
-// is speech it gives up and the command asks to try again. Every stop is reported as EVENT_STOP.
+// file given with the phone's `mic <wav>` command (16-bit PCM; the recorder works at 16 kHz mono), given before
+// the recording starts or while it listens (the first one said), and silence when none was given. Without
+// end-point detection it listens until Done (stop()). With the end-point parameters (ep.StopOnEndOfSpeech=TRUE)
+// the recorder stops by itself at the end of speech: once speech has been heard, at the first stretch of
+// silence of ep.VadInterSpeechLength frames of 10 ms (70 when not given); when nothing is speech, or nothing is
+// said for 5 seconds, it gives up and the command asks to try again. Every stop is reported as EVENT_STOP.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -91,11 +92,16 @@ namespace com.nuance.nmsp.client.sdk.components.audiorecord
 
     internal class MicRecorder : Recorder
     {
+        /// <summary>How long a recording with end-point detection waits for speech before it gives up.</summary>
+        static readonly TimeSpan SpeechWait = TimeSpan.FromSeconds(5);
+
         readonly NMSPAudioRecordListener listener;
         readonly AudioParam sink;
         readonly int endSilence;
-        short[] heard;
+        short[] heard; // null until something is said
         int state; // 0 not yet recording, 1 recording, 2 stopped
+        System.Windows.Deployment session;
+        System.Threading.Timer giveUp;
 
         internal MicRecorder(NMSPAudioRecordListener listener, AudioParam sink, int endSilence)
         {
@@ -110,8 +116,35 @@ namespace com.nuance.nmsp.client.sdk.components.audiorecord
             {
                 if (state != 0) return;
                 state = 1;
-                heard = WaveInput.Listen(PhoneState.TakeSpeech());
+                session = System.Windows.Deployment.Current;
+                var said = PhoneState.TakeSpeech();
+                if (said != null) heard = WaveInput.Listen(said);
+                else
+                {
+                    Microsoft.Xna.Framework.Audio.Microphone.SpeechGiven += Hear;
+                    if (endSilence > 0) giveUp = new System.Threading.Timer(_ => GiveUp(), null, SpeechWait, System.Threading.Timeout.InfiniteTimeSpan);
+                    return;
+                }
             }
+            EndPoint();
+        }
+
+        /// <summary>What the user says while the recording listens (the phone's `mic` during "Listening...").</summary>
+        void Hear()
+        {
+            lock (this)
+            {
+                if (state != 1 || heard != null || session != System.Windows.Deployment.Current) return;
+                var said = PhoneState.TakeSpeech();
+                if (said == null) return;
+                heard = WaveInput.Listen(said);
+            }
+            EndPoint();
+        }
+
+        /// <summary>With end-point detection on: stops at the end of what was heard, or with no speech.</summary>
+        void EndPoint()
+        {
             if (endSilence > 0)
                 SdkThread.Post(() =>
                 {
@@ -120,7 +153,13 @@ namespace com.nuance.nmsp.client.sdk.components.audiorecord
                 });
         }
 
-        public void stop() { if (Stop()) SdkThread.Post(() => Stopped(heard, false)); }
+        /// <summary>Nothing said for a while with end-point detection on (unless the phone has started anew since).</summary>
+        void GiveUp()
+        {
+            if (session == System.Windows.Deployment.Current && Stop()) SdkThread.Post(() => Stopped(new short[0], true));
+        }
+
+        public void stop() { if (Stop()) SdkThread.Post(() => Stopped(heard ?? new short[0], false)); }
 
         bool Stop()
         {
@@ -128,6 +167,8 @@ namespace com.nuance.nmsp.client.sdk.components.audiorecord
             {
                 if (state != 1) return false;
                 state = 2;
+                Microsoft.Xna.Framework.Audio.Microphone.SpeechGiven -= Hear;
+                giveUp?.Dispose();
                 return true;
             }
         }

@@ -159,6 +159,11 @@ namespace StandIn.Phone
                 case "hold":
                     var held = Find(arg);
                     if (held == null) { log.Add("nothing to hold: " + arg); return; }
+                    // The finger stays down a little over a second (the app's timers run), then the Hold gesture, then it lifts.
+                    var down = Centre(held);
+                    held.RaiseManipulationStarted(new ManipulationStartedEventArgs(held, down));
+                    Device.Wait(TimeSpan.FromSeconds(1.1), Crash, () => !Running);
+                    if (!Running) return;
                     var e = new GestureEventArgs();
                     held.RaiseRouted(RoutedKind.Hold, e);
                     for (UIElement el = held; el != null && !e.Handled; el = el.ParentCore as UIElement)
@@ -166,6 +171,7 @@ namespace StandIn.Phone
                         var menu = ContextMenuService.GetContextMenu(el);
                         if (menu != null) { menu.IsOpen = true; break; }
                     }
+                    held.RaiseManipulationCompleted(new ManipulationCompletedEventArgs(held, down, new Point(), new Point()));
                     break;
                 case "type":
                     var words = arg.Split(new[] { ' ' }, 2);

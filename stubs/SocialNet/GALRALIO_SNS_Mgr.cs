@@ -92,7 +92,7 @@ namespace GALRALIO_SocialNet
 
         public string GALRALIO_SNS_Mgr_Post_Result() { return Result("post"); }
 
-        /// <summary>A reply to post <paramref name="cmtid"/> (<paramref name="realName"/>, whom it answers, is already in the text).</summary>
+        /// <summary>A reply to post <paramref name="cmtid"/>, addressed to <paramref name="realName"/> (the nick it answers): kept as "@nick text".</summary>
         public string GALRALIO_SNS_Mgr_PostCmt(string username, string password, int type, string cmtid, string feed, string realName, string sessionkey, string sessionid)
         {
             return Start("postcmt", store =>
@@ -100,7 +100,8 @@ namespace GALRALIO_SocialNet
                 var me = store.Session(type, username, sessionkey, sessionid);
                 if (me == null) return ("SessionError", null);
                 if (!store.Posts.Any(p => p.Network == me.Network && p.Id == cmtid)) return ("NoSuchPost", null);
-                store.AddPost(me, feed, cmtid);
+                var mention = string.IsNullOrEmpty(realName) ? "" : "@" + realName + " ";
+                store.AddPost(me, (feed ?? "").StartsWith(mention) ? feed : mention + feed, cmtid);
                 return ("success", null);
             });
         }

@@ -181,7 +181,8 @@ namespace Microsoft.Phone.Controls
             var e = new NavigationEventArgs(page, uri, mode);
             (Content as PhoneApplicationPage)?.NavigatedFrom(e);
             page.NavigationService = service;
-            page.NavigationContext = new NavigationContext(Query(uri));
+            // Back on the same page instance keeps its context (and what the page took out of its QueryString).
+            if (mode != NavigationMode.Back || page.NavigationContext == null) page.NavigationContext = new NavigationContext(Query(uri));
             CurrentSource = uri;
             Content = page;
             Navigated?.Invoke(this, e);

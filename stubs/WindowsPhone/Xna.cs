@@ -91,8 +91,11 @@ namespace Microsoft.Xna.Framework.Audio
         public static string SpeechFile
         {
             get { lock (gate) return speech; }
-            set { lock (gate) speech = value; }
+            set { lock (gate) speech = value; if (value != null) SpeechGiven?.Invoke(); }
         }
+
+        /// <summary>Stand-in hook: raised when the user says something (`mic`), so a recording already listening hears it.</summary>
+        public static event Action SpeechGiven;
 
         /// <summary>The WAV file of what the user says into this recording, or null for silence; the next recording hears nothing until `mic` again.</summary>
         public static string TakeSpeech()

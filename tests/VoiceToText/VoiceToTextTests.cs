@@ -116,8 +116,8 @@ namespace Tests.VoiceToText
         public void SmsDictationShowsTheTextAndNextOpensTheSmsComposerWithIt()
         {
             using var run = WithoutEndpointDetection();
-            Assert.Contains("VtT_PopUp_TextBox \"Listening...\"", run.Do(Say(Report), "tap Messaging"));
-            var screen = run.Do("tap VtT_PopUp_Done_Btn");
+            Assert.Contains("VtT_PopUp_TextBox \"Listening...\"", run.Do("tap Messaging"));
+            var screen = run.Do(Say(Report), "tap VtT_PopUp_Done_Btn");
             Assert.Contains("VtT_RecogRes_Title_TextBlock \"Messaging\"", screen);
             var text = Box(screen);
             Assert.NotEmpty(text);

@@ -146,15 +146,16 @@ namespace Voice_to_Text
             TwitterComment_Items.Clear();
 
             IsTwitterCommentDataLoaded = true;
+            // userData is the tweet page's CmtID, Picture, NickName, RealName, Cmt, Time (Unix seconds).
+            string time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(Convert.ToDouble(userData[5])).ToLocalTime().ToString("g");
             //링크가 없을경우
             if (url == null)
             {
-                // userData needs at least 5 entries here.
                 TwitterComment_Items.Add(new ItemTWCommentViewModel()
                 {
-                    TwitterCommentSix = userData[1], //user_name(first)
+                    TwitterCommentSix = userData[3], //user_name(first)
                     TwitterCommentOne = userData[2], //user_id
-                    TwitterCommentTwo = userData[3],//date
+                    TwitterCommentTwo = time,//date
                     TwitterCommentThree = userData[4]//text(second)
                 });
             }
@@ -164,9 +165,9 @@ namespace Voice_to_Text
                 // link then gets its own row after it.
                 TwitterComment_Items.Add(new ItemTWCommentViewModel()
                 {
-                    TwitterCommentSix = userData[1], //user_name(first)
+                    TwitterCommentSix = userData[3], //user_name(first)
                     TwitterCommentOne = userData[2], //user_id
-                    TwitterCommentTwo = userData[3],//date
+                    TwitterCommentTwo = time,//date
                     TwitterCommentThree = userData[4],//text(second)
                     TwitterCommentFour = "Links"
                 });

@@ -202,8 +202,6 @@ namespace Voice_to_Text
                 NuanceCommand.Nuance_EndOfSpeech -= VtT_Nuance_EndOfSpeech;
                 VtT_SNS_AggreMgr.VtT_SNS_AggreTWMgrGetListResultShow -= VtT_RegAcc_TWGetList_Result;
 
-                _TB_RefreshMenuPopUpTimer.Tick -= VtT_Main_TB_RefreshMenuPopUp_Timer_Tick;
-
                 VtT_Nuance_cleanup();
             }
         }
@@ -288,7 +286,9 @@ namespace Voice_to_Text
                     }
 
                     // Stored credentials are used only if the last sign-in was recorded as
-                    // "Success". Otherwise they stay empty and the set-up-account button is shown.
+                    // "Success". Otherwise they are emptied (after a sign-out too) and the
+                    // set-up-account button is shown.
+                    _strTW_ID = _strTW_Pass = string.Empty;
                     if (_IsoObj.VtT_Isolate_Load("LGE_SETTING", "Twitter_SuccFail").Equals("Success"))
                     {
                         _strTW_ID = _IsoObj.VtT_Isolate_Load("LGE_SETTING", "Twitter_ID");
@@ -445,10 +445,10 @@ namespace Voice_to_Text
                 _listLoc = Twitter_ListBox.SelectedIndex;
                 string cmd = "/VtT_TwitterCommentPage.xaml?" +
                              "CmtID=" + _strlistTW[0][_listLoc] +
-                             "&Picture=" + _strlistTW[2][_listLoc] +
-                             "&NickName=" + _strlistTW[5][_listLoc] +
-                             "&RealName=" + _strlistTW[1][_listLoc] +
-                             "&Cmt=" + _strlistTW[3][_listLoc] +
+                             "&Picture=" + Uri.EscapeDataString(_strlistTW[2][_listLoc]) +
+                             "&NickName=" + Uri.EscapeDataString(_strlistTW[5][_listLoc]) +
+                             "&RealName=" + Uri.EscapeDataString(_strlistTW[1][_listLoc]) +
+                             "&Cmt=" + Uri.EscapeDataString(_strlistTW[3][_listLoc]) +
                              "&Time=" + _strlistTW[4][_listLoc];
 
                 NavigationService.Navigate(new Uri(cmd, UriKind.Relative));

@@ -420,7 +420,7 @@ namespace Voice_to_Text
                 {
                     RecogResWP7Progress.IsIndeterminate = false;
                     RecogResWP7Progress.Visibility = Visibility.Collapsed;
-                    MessageBox.Show(Voice_to_Text.Resources.Strings.STR_CONTENTS_UTILITY_CANTACCESS_ATT_NORMAL);
+                    MessageBox.Show(strResult.Equals("connectfail") ? Voice_to_Text.Resources.Strings.STR_CONTENTS_UTILITY_NOCONNECTION_ATT_NORMAL + "\n" + Voice_to_Text.Resources.Strings.STR_CONTENTS_UTILITY_YOU_ATT_NORMAL : Voice_to_Text.Resources.Strings.STR_CONTENTS_UTILITY_CANTACCESS_ATT_NORMAL);
 
                     VtT_RecogRes_Grid_PopUp.Visibility = Visibility.Collapsed;
                     VtT_RecogRes_Text_Grid_PopUp.Visibility = Visibility.Collapsed;
@@ -539,10 +539,9 @@ namespace Voice_to_Text
         {
             if (_vtt_recog_type.Equals("TWITTER"))
             {
-                // Length >= 140 is rejected, so at most 139 characters can be posted; a
-                // 140-character text shows the limit message. The posting helpers repeat this
-                // check.
-                if (this.VtT_RecogResult_TextBox.Text.Length >= 140)
+                // Up to 140 characters can be posted; a longer text shows the limit message. The
+                // posting helpers repeat this check.
+                if (this.VtT_RecogResult_TextBox.Text.Length > 140)
                 {
                     MessageBox.Show(Voice_to_Text.Resources.Strings.STR_POPUPMESSAGE_UTILITY_TWITTER_ATT_NORMAL);
                     return;
@@ -671,7 +670,7 @@ namespace Voice_to_Text
 
         private void VtT_RecogRes_PostingToSNS()
         {
-            if (this.VtT_RecogResult_TextBox.Text.Length >= 140)
+            if (this.VtT_RecogResult_TextBox.Text.Length > 140)
             {
                 MessageBox.Show(Voice_to_Text.Resources.Strings.STR_POPUPMESSAGE_UTILITY_TWITTER_ATT_NORMAL);
                 return;
@@ -714,7 +713,7 @@ namespace Voice_to_Text
 
         private void VtT_RecogRes_RePostingToSNS()
         {
-            if (this.VtT_RecogResult_TextBox.Text.Length >= 140)
+            if (this.VtT_RecogResult_TextBox.Text.Length > 140)
             {
                 MessageBox.Show(Voice_to_Text.Resources.Strings.STR_POPUPMESSAGE_UTILITY_TWITTER_ATT_NORMAL);
                 return;
@@ -877,8 +876,8 @@ namespace Voice_to_Text
             {
                 // 보관함에서 공유한 원본 글자수나 저장버튼없이 일단은 게시했을 때 140이 넘으면 
                 // 5. 메모장 > '공유' 선택 > Twitter 게시 경우, 
-                // 140자 이상의 Text를 게시 시도할 시 "Text는 140자 미만의 단문을 지원합니다." 토스트 메시지 출력되어야함.
-                if (_vtt_recog_type.Equals("SavedMemo") && this.VtT_RecogResult_TextBox.Text.Length >= 140)
+                // 140자 초과의 Text를 게시 시도할 시 "Text는 140자 이하의 단문을 지원합니다." 토스트 메시지 출력되어야함.
+                if (_vtt_recog_type.Equals("SavedMemo") && this.VtT_RecogResult_TextBox.Text.Length > 140)
                 {
                     // Saved memos can reach here with over-long text, since the Done check does
                     // not apply to them.

@@ -238,7 +238,7 @@ namespace Voice_to_Text
                         }
 
                         // Login failed: invalid user or password
-                        else if (strResult.Equals("Login failed: invalid user or password"))
+                        else if (strResult.Equals("loginfail"))
                         {
                             this.SaveAcc_InfoTextBox.Text = Strings.STR_CONTENTS_UTILITY_MAKE_ATT_NORMAL;
 
