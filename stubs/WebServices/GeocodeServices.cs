@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text.Json;
 
 namespace StandIn.WebServices
 {
@@ -20,30 +19,21 @@ namespace StandIn.WebServices
             var query = q.GetValueOrDefault("q") ?? "";
             double[] sll = Numbers(q.GetValueOrDefault("sll")), sspn = Numbers(q.GetValueOrDefault("sspn"));
             if (query.StartsWith("category:", StringComparison.OrdinalIgnoreCase) || sll.Length != 2 || sspn.Length != 2) return null;
-            if (Places().Any(p => Math.Abs(p.Latitude - sll[0]) <= sspn[0] / 2 && Math.Abs(p.Longitude - sll[1]) <= sspn[1] / 2 && Matches(p, query, false))) return null;
+            if (Places().Any(p => InSpan(p, sll, sspn) && Matches(p, query, false))) return null;
             var words = query.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
             var hit = Addresses().Select(a => (a.FormattedAddress, a.Latitude, a.Longitude, City: a.Locality))
                 .Concat(Places().Select(p => (p.FormattedAddress, p.Latitude, p.Longitude, p.City)))
                 .Where(c => words.Length > 0 && words.All(w => Contains(c.FormattedAddress, w))).Take(1).ToList();
             if (hit.Count == 0) return null;
-            var json = JsonSerializer.Serialize(new
+            return GoogleAnswer(hit.Select(c => (object)new
             {
-                responseData = new
-                {
-                    results = hit.Select(c => new
-                    {
-                        GsearchResultClass = "GlocalSearch",
-                        lat = c.Latitude.ToString(CultureInfo.InvariantCulture),
-                        lng = c.Longitude.ToString(CultureInfo.InvariantCulture),
-                        titleNoFormatting = c.FormattedAddress,
-                        streetAddress = c.FormattedAddress.Split(',')[0],
-                        city = c.City,
-                    }),
-                },
-                responseDetails = (string)null,
-                responseStatus = 200,
-            });
-            return WebServices.Answer.Text(200, "text/javascript; charset=utf-8", json);
+                GsearchResultClass = "GlocalSearch",
+                lat = c.Latitude.ToString(CultureInfo.InvariantCulture),
+                lng = c.Longitude.ToString(CultureInfo.InvariantCulture),
+                titleNoFormatting = c.FormattedAddress,
+                streetAddress = c.FormattedAddress.Split(',')[0],
+                city = c.City,
+            }));
         }
     }
 }

@@ -63,26 +63,26 @@ namespace StandIn.WebServices
             if (byCategory) query = query.Substring("category:".Length);
             var size = q.GetValueOrDefault("rsz") == "large" ? 8 : 4;
             int.TryParse(q.GetValueOrDefault("start"), out var start);
-            var found = Nearest(Places().Where(p => Math.Abs(p.Latitude - sll[0]) <= sspn[0] / 2 && Math.Abs(p.Longitude - sll[1]) <= sspn[1] / 2
-                && Matches(p, query, byCategory)), sll[0], sll[1]).Skip(start).Take(size);
-            var json = JsonSerializer.Serialize(new
+            var found = Nearest(Places().Where(p => InSpan(p, sll, sspn) && Matches(p, query, byCategory)), sll[0], sll[1]).Skip(start).Take(size);
+            return GoogleAnswer(found.Select(p => (object)new
             {
-                responseData = new
-                {
-                    results = found.Select(p => new
-                    {
-                        GsearchResultClass = "GlocalSearch",
-                        lat = p.Latitude.ToString(CultureInfo.InvariantCulture),
-                        lng = p.Longitude.ToString(CultureInfo.InvariantCulture),
-                        titleNoFormatting = p.Name,
-                        streetAddress = p.Street,
-                        city = p.City,
-                        phoneNumbers = new[] { new { type = "", number = p.Phone } },
-                    }),
-                },
-                responseDetails = (string)null,
-                responseStatus = 200,
-            });
+                GsearchResultClass = "GlocalSearch",
+                lat = p.Latitude.ToString(CultureInfo.InvariantCulture),
+                lng = p.Longitude.ToString(CultureInfo.InvariantCulture),
+                titleNoFormatting = p.Name,
+                streetAddress = p.Street,
+                city = p.City,
+                phoneNumbers = new[] { new { type = "", number = p.Phone } },
+            }));
+        }
+
+        /// <summary>Whether the place lies in the sspn box ("lat,lng" spans) around sll.</summary>
+        static bool InSpan(Place p, double[] sll, double[] sspn) { return Math.Abs(p.Latitude - sll[0]) <= sspn[0] / 2 && Math.Abs(p.Longitude - sll[1]) <= sspn[1] / 2; }
+
+        /// <summary>Google local search's JSON answer holding these results.</summary>
+        static Answer GoogleAnswer(IEnumerable<object> results)
+        {
+            var json = JsonSerializer.Serialize(new { responseData = new { results }, responseDetails = (string)null, responseStatus = 200 });
             return WebServices.Answer.Text(200, "text/javascript; charset=utf-8", json);
         }
 
