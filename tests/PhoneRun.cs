@@ -32,6 +32,15 @@ namespace Tests
             return Screen;
         }
 
+        /// <summary>Lets the phone run (at most 5 s) until the screen, or what was printed, shows what is awaited.</summary>
+        public string Until(Func<string, bool> done)
+        {
+            for (int i = 0; i < 50 && !done(Screen); i++) Do("wait 0.1");
+            return Screen;
+        }
+
+        public string Until(string text) { return Until(s => s.Contains(text)); }
+
         public void Dispose()
         {
             if (Directory.Exists(Folder)) Directory.Delete(Folder, true);

@@ -23,33 +23,23 @@ namespace Tests.ScanSearch
             var run = ScanSearchTests.Allowed();
             File.WriteAllText(run.SocialFile, Accounts);
             run.Do("gps 47.6062 -122.3321");
-            Until(run, "SearchingMessageView"); // the fix starts a new search, which replaces the places shown before it
-            Until(run, s => s.Contains("radarPoint") && !s.Contains("SearchingMessageView"));
+            run.Until("SearchingMessageView"); // the fix starts a new search, which replaces the places shown before it
+            run.Until(s => s.Contains("radarPoint") && !s.Contains("SearchingMessageView"));
             return run;
         }
-
-        /// <summary>Lets the phone run (at most 5 s) until the screen, or what was printed, shows what is awaited.</summary>
-        static string Until(PhoneRun run, Func<string, bool> done)
-        {
-            var printed = run.Screen;
-            for (int i = 0; i < 50 && !done(printed); i++) printed = run.Do("wait 0.1");
-            return printed;
-        }
-
-        static string Until(PhoneRun run, string text) { return Until(run, s => s.Contains(text)); }
 
         /// <summary>The address typed into the calibration page's search, and its answer awaited.</summary>
         static void SearchAddress(PhoneRun run, string address)
         {
             run.Do("type addressTextBox " + address, "enter addressTextBox");
-            Until(run, s => !s.Contains("loadingProgressBar"));
+            run.Until(s => !s.Contains("loadingProgressBar"));
         }
 
         /// <summary>The calibration page, once its map is shown.</summary>
         static string Calibration(PhoneRun run)
         {
             run.Do("tap calibrationButton");
-            return Until(run, s => MapOf(run) != null && !s.Contains("loadingProgressBar"));
+            return run.Until(s => MapOf(run) != null && !s.Contains("loadingProgressBar"));
         }
 
         /// <summary>The detail page of Canlis, from its summary in the land view.</summary>
@@ -123,7 +113,7 @@ namespace Tests.ScanSearch
                 run.Do("quit");
                 run.Phone = PhoneDevice.Start("ScanSearchWP7", new PhoneOptions { DataFolder = run.Folder, LG = US, WebData = web });
                 run.Screen = run.Phone.Do("wait 0");
-                Until(run, "task: marketplace");
+                run.Until("task: marketplace");
                 Assert.Contains("TextBlock \"Update now ", run.Do("appbar Settings"));
                 Assert.Contains("task: marketplace hub applications", run.Do("tap Update now"));
             }
@@ -153,10 +143,10 @@ namespace Tests.ScanSearch
             Assert.StartsWith("== SNSSignPage ==", run.Do("appbar Settings", "tap Set up ID"));
             Assert.Contains("TextBlock siteTitle \"Twitter\"", run.Screen);
             run.Do("type usernameBox me", "type passwordBox wrong", "tap signInButton");
-            Assert.Contains("message: Login failed. Check your ID and password.", Until(run, "message:"));
+            Assert.Contains("message: Login failed. Check your ID and password.", run.Until("message:"));
             Assert.Contains("== SNSSignPage ==", run.Screen);
             run.Do("type passwordBox secret", "tap signInButton");
-            Assert.Contains("message: Your information is saved.", Until(run, "message:"));
+            Assert.Contains("message: Your information is saved.", run.Until("message:"));
             Assert.Contains("== MainPage ==", run.Screen);
             Assert.Contains("TextBlock \"me ", run.Screen);
 
@@ -179,9 +169,9 @@ namespace Tests.ScanSearch
             Assert.Contains("appbar: [Done] [Road view]", run.Do("appbar Aerial view"));
             Assert.IsType<AerialMode>(MapOf(run).Mode);
             run.Do("appbar Done");
-            Assert.Contains("TextBlock addressText \"400 Broad St, Seattle, WA 98109\"", Until(run, "400 Broad St"));
+            Assert.Contains("TextBlock addressText \"400 Broad St, Seattle, WA 98109\"", run.Until("400 Broad St"));
             // Paseo, 4.2 km north of 400 Broad St, is within the 3 miles from there but not from downtown.
-            Assert.Equal(9, RadarPoints(Until(run, s => RadarPoints(s) == 9)));
+            Assert.Equal(9, RadarPoints(run.Until(s => RadarPoints(s) == 9)));
         }
 
         [Fact]
@@ -191,7 +181,7 @@ namespace Tests.ScanSearch
             Calibration(run);
             SearchAddress(run, "400 Broad St");
             run.Do("appbar Done");
-            Until(run, "400 Broad St");
+            run.Until("400 Broad St");
             Assert.Contains("400 Broad St", run.Do("gps 47.6062 -122.3321", "wait 0.5"));
             run.Do("appbar Settings", "tap Report bugs", "back", "wait 0.5");
             Assert.Contains("TextBlock addressText \"400 Broad St, Seattle, WA 98109\"", run.Screen);
@@ -292,8 +282,8 @@ namespace Tests.ScanSearch
                 + "<LastIndex>201</LastIndex><MyListItems>" + items + "</MyListItems></MyListManager>");
             Restart(run);
             run.Do("gps 47.6062 -122.3321");
-            Until(run, "SearchingMessageView"); // the fix starts a new search, which replaces the places shown before it
-            Until(run, s => s.Contains("radarPoint") && !s.Contains("SearchingMessageView"));
+            run.Until("SearchingMessageView"); // the fix starts a new search, which replaces the places shown before it
+            run.Until(s => s.Contains("radarPoint") && !s.Contains("SearchingMessageView"));
             Canlis(run);
             var history = run.Do("appbar Favorites", "tap History");
             foreach (var title in new[] { "Canlis", "Place 201", "Place 2" }) Assert.Contains("TextBlock \"" + title + "\"", history);
@@ -310,10 +300,10 @@ namespace Tests.ScanSearch
             Assert.Contains("task: email to  body: " + Place, run.Do("tap emailButton"));
             Assert.StartsWith("== SNSSignPage ==", run.Do("tap twitterButton"));
             run.Do("type usernameBox me", "type passwordBox secret", "tap signInButton");
-            Assert.Contains("== SNSPostingPage ==", Until(run, "SNSPostingPage"));
+            Assert.Contains("== SNSPostingPage ==", run.Until("SNSPostingPage"));
             Assert.Contains("TextBox messageBox [" + Place + "]", run.Screen);
             run.Do("tap sendButton");
-            Assert.Contains("message: Successfully posted.", Until(run, "message:"));
+            Assert.Contains("message: Successfully posted.", run.Until("message:"));
             Assert.Contains("== ShareListPage ==", run.Screen);
             Assert.Matches("^post\t1\ttwitter\t1001\t[0-9]+\t\t" + System.Text.RegularExpressions.Regex.Escape(Place) + "\n$", Posts(run));
         }
@@ -324,18 +314,18 @@ namespace Tests.ScanSearch
             using var run = Seattle();
             Canlis(run);
             run.Do("appbar Share", "tap facebookButton", "type usernameBox fb", "type passwordBox pw", "tap signInButton");
-            Until(run, "SNSPostingPage");
+            run.Until("SNSPostingPage");
             Restart(run);
             run.Do("gps 47.6062 -122.3321");
-            Until(run, "SearchingMessageView"); // the fix starts a new search, which replaces the places shown before it
-            Until(run, s => s.Contains("radarPoint") && !s.Contains("SearchingMessageView"));
+            run.Until("SearchingMessageView"); // the fix starts a new search, which replaces the places shown before it
+            run.Until(s => s.Contains("radarPoint") && !s.Contains("SearchingMessageView"));
             Canlis(run);
             Assert.StartsWith("== SNSPostingPage ==", run.Do("appbar Share", "tap facebookButton"));
             run.Do("type messageBox Dinner at Canlis", "network none", "tap sendButton");
-            Assert.Contains("message: Login failed. Check your ID and password.", Until(run, "message:"));
+            Assert.Contains("message: Login failed. Check your ID and password.", run.Until("message:"));
             Assert.Equal("", Posts(run));
             run.Do("network wifi", "tap sendButton");
-            Assert.Contains("message: Successfully posted.", Until(run, "message:"));
+            Assert.Contains("message: Successfully posted.", run.Until("message:"));
             Assert.Matches("^post\t1\tfacebook\t2001\t[0-9]+\t\tDinner at Canlis\n$", Posts(run));
         }
     }

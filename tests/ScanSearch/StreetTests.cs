@@ -20,8 +20,8 @@ namespace Tests.ScanSearch
             var run = new PhoneRun("ScanSearchWP7", "310-410");
             if (places != null) WebData(run, "places.txt", places); // before the first search, which Allow starts
             run.Do("tap Allow", "gps 47.6062 -122.3321");
-            Until(run, "SearchingMessageView"); // the fix starts a new search, which replaces the places shown before it
-            Until(run, s => (s.Contains("radarPoint") && !s.Contains("SearchingMessageView")) || s.Contains("message:"));
+            run.Until("SearchingMessageView"); // the fix starts a new search, which replaces the places shown before it
+            run.Until(s => (s.Contains("radarPoint") && !s.Contains("SearchingMessageView")) || s.Contains("message:"));
             return run;
         }
 
@@ -40,18 +40,8 @@ namespace Tests.ScanSearch
             PhoneDevice.WebServer.Services.DataFolder = folder;
         }
 
-        /// <summary>Lets the phone run (at most 5 s) until the screen, or what was printed, shows what is awaited.</summary>
-        static string Until(PhoneRun run, Func<string, bool> done)
-        {
-            var printed = run.Screen;
-            for (int i = 0; i < 50 && !done(printed); i++) printed = run.Do("wait 0.1");
-            return printed;
-        }
-
-        static string Until(PhoneRun run, string text) { return Until(run, s => s.Contains(text)); }
-
         /// <summary>Lets the phone run until the places asked for last are shown.</summary>
-        static string Loaded(PhoneRun run) { return Until(run, s => !s.Contains("SearchingMessageView") && RadarPoints(s) > 0); }
+        static string Loaded(PhoneRun run) { return run.Until(s => !s.Contains("SearchingMessageView") && RadarPoints(s) > 0); }
 
         static int RadarPoints(string screen) { return Regex.Matches(screen, "Ellipse radarPoint").Count; }
 
@@ -78,11 +68,11 @@ namespace Tests.ScanSearch
             Assert.Equal(8, RadarPoints(run.Screen));
             Assert.Contains("TextBlock distanceTextBlock \"3.0 miles\"", run.Screen);
             run.Do("compass 270");
-            var north = Until(run, Front("Canlis"));
+            var north = run.Until(Front("Canlis"));
             Assert.Contains(Front("Canlis"), north);
             Assert.DoesNotContain(Front("Il Terrazzo Carmine"), north);
             run.Do("compass 90");
-            var south = Until(run, Front("Il Terrazzo Carmine"));
+            var south = run.Until(Front("Il Terrazzo Carmine"));
             Assert.Contains(Front("Il Terrazzo Carmine"), south);
             Assert.DoesNotContain(Front("Canlis"), south);
         }
@@ -135,11 +125,11 @@ namespace Tests.ScanSearch
                 Assert.Contains("TextBlock \"" + name + " ", panel);
             run.Do("tap Coffee");
             Assert.Contains("Searching Coffee within 3.0 miles...", run.Screen);
-            Assert.Equal(5, RadarPoints(Until(run, "radarPoint")));
+            Assert.Equal(5, RadarPoints(run.Until("radarPoint")));
 
             ScanSearchTests.Restart(run, "310-410");
             run.Do("gps 47.6062 -122.3321", "tilt 0 0 -1");
-            Assert.Contains("Zeitgeist Coffee", Until(run, "Zeitgeist Coffee"));
+            Assert.Contains("Zeitgeist Coffee", run.Until("Zeitgeist Coffee"));
         }
 
         [Fact]
@@ -148,12 +138,12 @@ namespace Tests.ScanSearch
             using var run = Seattle();
             run.Do("tilt 0 0 -1", "appbar Search", "type searchText starbucks", "enter searchText");
             Assert.Contains("Searching starbucks within 3.0 miles...", run.Screen);
-            var found = Until(run, "radarPoint");
+            var found = run.Until("radarPoint");
             Assert.Equal(2, RadarPoints(found));
             Assert.Contains("Starbucks Pike Place", found);
 
             run.Do("appbar Search", "type searchText xyzzy", "enter searchText");
-            Assert.Contains("message: No places found nearby.", Until(run, "message:"));
+            Assert.Contains("message: No places found nearby.", run.Until("message:"));
             Assert.Equal(0, RadarPoints(run.Screen));
         }
 
@@ -187,7 +177,7 @@ namespace Tests.ScanSearch
             Assert.Contains("TextBlock addressText \"13 Rue de l'Ancienne Comédie 75006 Paris\"", summary);
             Assert.Contains("TextBlock telephoneText \"01 40 46 79 00\"", summary);
             paris.Do("appbar Category", "tap Hotel");
-            Assert.Contains("Hôtel de Crillon", Until(paris, "Hôtel de Crillon"));
+            Assert.Contains("Hôtel de Crillon", paris.Until("Hôtel de Crillon"));
         }
 
         [Fact]
@@ -198,7 +188,7 @@ namespace Tests.ScanSearch
             Assert.Contains("Slider rangeSlider", run.Screen);
             run.Do("drag rangeSlider -300 0", "back");
             Assert.Contains("TextBlock distanceTextBlock \"0.6 miles\"", run.Screen);
-            var near = Until(run, s => RadarPoints(s) == 6);
+            var near = run.Until(s => RadarPoints(s) == 6);
             Assert.Equal(6, RadarPoints(near));
             Assert.DoesNotContain("Canlis", near);
         }
@@ -208,7 +198,7 @@ namespace Tests.ScanSearch
         {
             using var run = Seattle();
             run.Do("tilt 0 0 1");
-            var sky = Until(run, "currentTemperatureTextBlock");
+            var sky = run.Until("currentTemperatureTextBlock");
             foreach (var text in new[] { "currentTemperatureTextBlock \"52°F\"", "cityNameTextBlock \"Seattle, WA\"", "skyConditionTextBlock \"Cloudy\"",
                 "forecast1TemperatureTextBlock \"44°F 55°F\"", "forecast4TemperatureTextBlock \"46°F 59°F\"" })
                 Assert.Contains(text, sky);
@@ -216,7 +206,7 @@ namespace Tests.ScanSearch
             Assert.Matches(@"task: browser http://m\.bing\.com/search/search\.aspx\?Q=weather&.*dl=Seattle", run.Do("tap cityNameTextBlock"));
 
             run.Do("appbar Settings", "tap Sky view temperature", "tap Celsius", "back", "back");
-            Assert.Contains("currentTemperatureTextBlock \"11°C\"", Until(run, "°C"));
+            Assert.Contains("currentTemperatureTextBlock \"11°C\"", run.Until("°C"));
             Assert.Contains("forecast1TemperatureTextBlock \"6°C 12°C\"", run.Screen);
         }
 
@@ -228,7 +218,7 @@ namespace Tests.ScanSearch
             Assert.Contains("message: No network connection.", run.Do("tap Coffee"));
             Assert.Equal(8, RadarPoints(run.Screen));
             run.Do("network wifi");
-            Assert.Equal(5, RadarPoints(Until(run, s => RadarPoints(s) == 5)));
+            Assert.Equal(5, RadarPoints(run.Until(s => RadarPoints(s) == 5)));
         }
 
         [Fact]
@@ -238,9 +228,9 @@ namespace Tests.ScanSearch
             run.Do("lock", "wait 10.2", "gps 48.8566 2.3522", "wait 0.5");
             Assert.Contains("addressText \"1000 4th Ave, Seattle, WA 98104\"", run.Screen);
             run.Do("unlock");
-            Assert.Equal(3, RadarPoints(Until(run, s => s.Contains("75004 Paris") && RadarPoints(s) == 3)));
+            Assert.Equal(3, RadarPoints(run.Until(s => s.Contains("75004 Paris") && RadarPoints(s) == 3)));
             run.Do("compass 180");
-            Assert.Contains(Front("Le Procope"), Until(run, Front("Le Procope")));
+            Assert.Contains(Front("Le Procope"), run.Until(Front("Le Procope")));
         }
 
         [Fact]
@@ -252,11 +242,11 @@ namespace Tests.ScanSearch
             Source(run, "Google");
             Loaded(run);
             run.Do("compass 0");
-            var east = Until(run, Front("East Place"));
+            var east = run.Until(Front("East Place"));
             Assert.Contains(Front("East Place"), east);
             Assert.DoesNotContain(Front("North Place"), east);
             run.Do("compass 270");
-            var north = Until(run, Front("North Place"));
+            var north = run.Until(Front("North Place"));
             Assert.Contains(Front("North Place"), north);
             Assert.DoesNotContain(Front("East Place"), north);
             Assert.Equal(2, RadarPoints(north));
@@ -272,7 +262,7 @@ namespace Tests.ScanSearch
             // Due north of the user: 1 km, 1.5 km and 4.4 km; a quarter of the range is 1.2 km.
             using var run = Seattle(Restaurants(("Near", 47.6152, -122.3321), ("Behind Near", 47.6197, -122.3321), ("Far", 47.6462, -122.3321)));
             run.Do("compass 270");
-            var north = Until(run, s => s.Contains(Front("Near")) && s.Contains(Front("Far")));
+            var north = run.Until(s => s.Contains(Front("Near")) && s.Contains(Front("Far")));
             Assert.Contains(Front("Near"), north);
             Assert.Contains(Front("Far"), north);
             Assert.DoesNotContain(Front("Behind Near"), north);
@@ -285,9 +275,9 @@ namespace Tests.ScanSearch
             // Twenty places on a ring of 1 to 2 km: three pages of Bing's ten, three of Google's eight.
             var ring = Enumerable.Range(0, 20).Select(i => ("Place " + (char)('A' + i), 47.6062 + (0.009 + i * 0.0005) * Math.Cos(i * 0.3), -122.3321 + (0.012 + i * 0.0007) * Math.Sin(i * 0.3))).ToArray();
             using var run = Seattle(Restaurants(ring));
-            Assert.Equal(20, RadarPoints(Until(run, s => RadarPoints(s) == 20)));
+            Assert.Equal(20, RadarPoints(run.Until(s => RadarPoints(s) == 20)));
             Source(run, "Google");
-            Assert.Equal(20, RadarPoints(Until(run, s => !s.Contains("SearchingMessageView") && RadarPoints(s) == 20)));
+            Assert.Equal(20, RadarPoints(run.Until(s => !s.Contains("SearchingMessageView") && RadarPoints(s) == 20)));
         }
 
         [Fact]
@@ -297,12 +287,12 @@ namespace Tests.ScanSearch
             WebData(run, "weather.txt", "Seattle, WA|47.6062|-122.3321|30|41|Heavy Snow|32/20/46;33/21/13;34/22/19;35/23/26\n"
                 + "Beijing, CHN|39.9042|116.4074|40|32|Sunny|43/28/32;45/30/32;41/27/26;39/25/34\n");
             run.Do("gps 47.6062 -122.3321", "tilt 0 0 1");
-            Until(run, "Heavy Snow");
+            run.Until("Heavy Snow");
             string Icon(string image) { return ImageOf(run, image)?.Replace("../Images/Weather/SV_widget_", "").Replace(".png", ""); }
             Assert.Equal(new[] { "snow", "snow", "snow", "sun", "cloud" }, new[] { "currentImage", "forecast1Image", "forecast2Image", "forecast3Image", "forecast4Image" }.Select(Icon));
 
             run.Do("gps 39.9042 116.4074");
-            Assert.Contains("TextBlock loadingMessage \"No weather data for this place.\"", Until(run, "No weather data"));
+            Assert.Contains("TextBlock loadingMessage \"No weather data for this place.\"", run.Until("No weather data"));
         }
     }
 }
