@@ -142,13 +142,15 @@ namespace StandIn.Phone
                 case "tap":
                     var tapped = FindWithNumbers(arg, out var point);
                     if (tapped == null) { log.Add("nothing to tap: " + arg); return; }
-                    var at = point ?? Centre(tapped);
-                    tapped.RaiseRouted(RoutedKind.MouseLeftButtonDown, new MouseButtonEventArgs { TouchPoint = at });
-                    tapped.RaiseManipulationStarted(new ManipulationStartedEventArgs(tapped, at));
-                    tapped.RaiseRouted(RoutedKind.MouseLeftButtonUp, new MouseButtonEventArgs { TouchPoint = at });
-                    tapped.RaiseManipulationCompleted(new ManipulationCompletedEventArgs(tapped, at, new Point(), new Point()));
-                    tapped.RaiseRouted(RoutedKind.Tap, new GestureEventArgs { TouchPoint = at });
-                    if (tapped is Control c) c.Focus();
+                    Tap(tapped, point ?? Centre(tapped));
+                    break;
+                case "check":
+                    var row = arg.Split(' ');
+                    var rows = row.Length == 2 ? Find(row[0]) as ItemsControl : null;
+                    var boxAt = rows != null && int.TryParse(row[1], out var index) && index >= 0 && index < rows.Containers.Count
+                        ? Visible(rows.Containers[index]).OfType<ToggleButton>().FirstOrDefault() : null;
+                    if (boxAt == null) log.Add("no check box in a list row: " + arg);
+                    else Tap(boxAt, Centre(boxAt));
                     break;
                 case "drag":
                     var dragged = FindWithNumbers(arg, out var by);
@@ -210,6 +212,17 @@ namespace StandIn.Phone
                     if (!DeviceInput(verb, arg)) log.Add("unknown command: " + verb);
                     break;
             }
+        }
+
+        /// <summary>A finger put down on the element at that point and lifted: press, release, then the Tap gesture.</summary>
+        static void Tap(UIElement tapped, Point at)
+        {
+            tapped.RaiseRouted(RoutedKind.MouseLeftButtonDown, new MouseButtonEventArgs { TouchPoint = at });
+            tapped.RaiseManipulationStarted(new ManipulationStartedEventArgs(tapped, at));
+            tapped.RaiseRouted(RoutedKind.MouseLeftButtonUp, new MouseButtonEventArgs { TouchPoint = at });
+            tapped.RaiseManipulationCompleted(new ManipulationCompletedEventArgs(tapped, at, new Point(), new Point()));
+            tapped.RaiseRouted(RoutedKind.Tap, new GestureEventArgs { TouchPoint = at });
+            if (tapped is Control c) c.Focus();
         }
 
         /// <summary>A name or text then two numbers: that element and the numbers (a point in it, or a drag); else the whole text names the element.</summary>

@@ -68,15 +68,6 @@ namespace Tests.ScanSearch
             Assert.Equal(longitude, map.Center.Longitude, 4);
         }
 
-        /// <summary>Ticks the check box of the item with that title in the list.</summary>
-        static void Check(PhoneRun run, string list, string title)
-        {
-            var box = Find<CheckBox>((DependencyObject)run.Phone.Page.FindName(list),
-                c => ((Panel)c.Parent).Children.Any(e => Find<TextBlock>(e, t => t.Text == title) != null));
-            box.IsChecked = true; // as a tap on it does
-            run.Do("wait 0");
-        }
-
         static int RadarPoints(string screen) { return screen.Split('\n').Count(l => l.Contains("Ellipse radarPoint")); }
 
         static string Posts(PhoneRun run) { return string.Concat(File.ReadAllLines(run.SocialFile).Where(l => l.StartsWith("post")).Select(l => l + "\n")); }
@@ -244,15 +235,14 @@ namespace Tests.ScanSearch
             Assert.True(history.IndexOf("\"Wild Ginger\"") < history.IndexOf("\"Canlis\""));
             Assert.Contains("TextBlock addressText \"2576 Aurora Ave N, Seattle, WA 98109\"", run.Do("tap Canlis"));
 
-            run.Do("back");
-            Check(run, "allList", "Canlis");
-            var left = run.Do("appbar Delete");
-            Assert.DoesNotContain("\"Canlis\"", left);
-            Assert.Contains("\"Wild Ginger\"", left);
-            run.Do("tap Favorites");
-            Check(run, "favoriteList", "Wild Ginger");
+            run.Do("back", "tap Favorites", "check favoriteList 0");
             Assert.Contains("TextBlock emptyFavoritesString", run.Do("appbar Delete"));
             Assert.Contains("\"Wild Ginger\"", run.Do("tap History"));
+            run.Do("tap Wild Ginger", "tap addToFavoriteButton", "back", "check allList 0", "check allList 1", "check allList 1");
+            var left = run.Do("appbar Delete");
+            Assert.DoesNotContain("\"Wild Ginger\"", left);
+            Assert.Contains("\"Canlis\"", left);
+            Assert.Contains("TextBlock emptyFavoritesString", run.Do("tap Favorites"));
         }
 
         [Fact]
