@@ -55,6 +55,9 @@ namespace StandIn.Phone
         {
             var phone = new PhoneDevice(app);
             CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
+            // The app's web requests, the web services stand-in and a test host share .NET's thread pool in this one
+            // process; it starts with a thread per core and adds more about once a second, so replies could lag.
+            System.Threading.ThreadPool.SetMinThreads(16, 16);
             var folder = options.DataFolder ?? Path.Combine(Path.GetTempPath(), "phone", app);
             Device.Reset(folder, options.MccMnc);
             Device.Output = phone.log.Add;
