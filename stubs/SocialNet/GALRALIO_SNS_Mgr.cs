@@ -1,5 +1,5 @@
-// Stand-in for the social network client library that 004 calls as GALRALIO_SocialNet.GALRALIO_SNS_Mgr (003 as
-// LGE_SocialNet.LGE_SNS_Mgr): sign-in, timeline, posts and replies on Twitter (type 1) and Facebook (type 0).
+// Stand-in for the social network client library that 004 and 003 call as GALRALIO_SocialNet.GALRALIO_SNS_Mgr:
+// sign-in, timeline, posts and replies on Twitter (type 1) and Facebook (type 0).
 // No service is reached: the work is done on one plain text file whose path the phone sets (StandIn.SocialFile,
 // the phone's --social option), read afresh for each request, new records appended. Each start call answers
 // "success" at once and does the work off the UI thread; its *_Result() answers "" while pending, then "success"
@@ -69,14 +69,14 @@ namespace GALRALIO_SocialNet
                 var me = store.Session(type, username, sessionKey, sessionID);
                 if (me == null) return ("SessionError", null);
                 var page = Page(store.Posts.Where(p => p.Network == me.Network), pagenum);
-                return ("success", type == 1 ? store.Rows(page) : store.FacebookRows(page));
+                return ("success", store.Rows(page));
             });
         }
 
         public string GALRALIO_SNS_Mgr_GetList_Result() { return Result("list"); }
         /// <summary>Six rows, each one field of every post: 0 id, 1 name, 2 photo URL, 3 text, 4 Unix time, 5 nick.</summary>
         public string[][] GALRALIO_SNS_Mgr_TWGetList() { return (string[][])Answer("list"); }
-        /// <summary>Thirteen rows: id, name, photo URL, text, Unix time, replies, likes, then the attachments (none kept), album, nick.</summary>
+        /// <summary>The same six rows: 004 asks for Twitter's timeline only, so no caller reads Facebook's wall.</summary>
         public string[][] GALRALIO_SNS_Mgr_FBGetList() { return (string[][])Answer("list"); }
 
         public string GALRALIO_SNS_Mgr_Post(string username, string password, string userID, int type, string feed, string sessionkey, string sessionid)
@@ -232,19 +232,6 @@ namespace GALRALIO_SocialNet
                 list.Select(p => p.Text).ToArray(),
                 list.Select(p => p.Time.ToString()).ToArray(),
                 list.Select(p => Author(p).Nick ?? "").ToArray(),
-            };
-        }
-
-        internal string[][] FacebookRows(IEnumerable<Post> posts)
-        {
-            var list = posts.ToList();
-            var rows = Rows(list);
-            string[] Each(string value) { return list.Select(p => value).ToArray(); }
-            return new[]
-            {
-                rows[0], rows[1], rows[2], rows[3], rows[4],
-                list.Select(p => Posts.Count(r => r.Network == p.Network && r.ReplyTo == p.Id).ToString()).ToArray(),
-                Each("0"), Each(""), new string[0], Each(""), Each("0"), Each(""), rows[5],
             };
         }
 

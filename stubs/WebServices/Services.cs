@@ -19,7 +19,6 @@ namespace StandIn.WebServices
         const double MaxAddressDistance = 50000;
 
         readonly string defaults = Path.Combine(AppContext.BaseDirectory, "WebServices");
-        readonly Dictionary<string, DateTime> sessions = new Dictionary<string, DateTime>();
 
         /// <summary>A folder whose files replace the default data files of the same name; null for the defaults.</summary>
         public string DataFolder;
@@ -45,22 +44,14 @@ namespace StandIn.WebServices
             return WebServices.Answer.NotFound(r);
         }
 
-        /// <summary>device_id = "WP7,version,unique id,country+operator,culture": a session key for 30 minutes.</summary>
+        /// <summary>device_id = "WP7,version,unique id,country+operator,culture": a new session key.</summary>
         Answer Login(Request r)
         {
             var form = Request.Fields(Encoding.UTF8.GetString(r.Body));
             var id = form.TryGetValue("device_id", out var v) ? v.Split(',') : new string[0];
             if (id.Length != 5 || id[0] != "WP7" || !Guid.TryParse(id[2], out _))
                 return WebServices.Answer.Xml(new XElement("Response", new XElement("Error", "Unknown device")));
-            var key = Guid.NewGuid().ToString("N");
-            lock (sessions) sessions[key] = DateTime.UtcNow.AddMinutes(30);
-            return WebServices.Answer.Xml(new XElement("Response", new XElement("Result", new XElement("SessionKey", key))));
-        }
-
-        /// <summary>Whether a session key handed out by Login is still valid.</summary>
-        public bool IsSession(string key)
-        {
-            lock (sessions) return key != null && sessions.TryGetValue(key, out var until) && until > DateTime.UtcNow;
+            return WebServices.Answer.Xml(new XElement("Response", new XElement("Result", new XElement("SessionKey", Guid.NewGuid().ToString("N")))));
         }
 
         Answer BingRest(Request r)

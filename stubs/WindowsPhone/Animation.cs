@@ -6,9 +6,9 @@ using System.Windows.Markup;
 
 namespace System.Windows.Media.Animation
 {
-    public enum ClockState { Active, Filling, Stopped }
+    public enum ClockState { Active, Stopped }
 
-    public enum EasingMode { EaseOut, EaseIn, EaseInOut }
+    public enum EasingMode { EaseOut, EaseIn }
 
     public interface IEasingFunction
     {
@@ -119,7 +119,6 @@ namespace System.Windows.Media.Animation
         int run;
 
         public static void SetTarget(Timeline timeline, DependencyObject target) { timeline.Target = target; }
-        public static void SetTargetName(Timeline element, string name) { element.SetValue(TargetNameProperty, name); }
         public static string GetTargetName(Timeline element) { return (string)element.GetValue(TargetNameProperty); }
         public static void SetTargetProperty(Timeline element, PropertyPath path) { element.SetValue(TargetPropertyProperty, path); }
         public static PropertyPath GetTargetProperty(Timeline element) { return (PropertyPath)element.GetValue(TargetPropertyProperty); }

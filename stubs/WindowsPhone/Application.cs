@@ -29,7 +29,6 @@ namespace System.Windows
         public IList ApplicationLifetimeObjects { get; private set; }
         public Interop.SilverlightHost Host { get; } = new Interop.SilverlightHost();
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
-        public event EventHandler Startup;
         public event EventHandler Exit;
 
         UIElement rootVisual;

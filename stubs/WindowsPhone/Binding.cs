@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace System.Windows.Data
 {
-    public enum BindingMode { OneWay = 1, OneTime = 2, TwoWay = 3 }
+    public enum BindingMode { OneWay = 1, TwoWay = 3 }
 
     public interface IValueConverter
     {
@@ -28,8 +28,6 @@ namespace System.Windows.Data
         public string StringFormat { get; set; }
         public object FallbackValue { get; set; }
         public object TargetNullValue { get; set; }
-        public bool ValidatesOnExceptions { get; set; }
-        public bool NotifyOnValidationError { get; set; }
     }
 
     public abstract class BindingExpressionBase
@@ -54,7 +52,6 @@ namespace System.Windows.Data
 
         internal BindingExpression(DependencyObject target, DependencyProperty dp, Binding binding) { Target = target; Property = dp; this.binding = binding; }
 
-        public Binding ParentBinding { get { return binding; } }
         internal override bool KeepsOnLocalSet { get { return binding.Mode == BindingMode.TwoWay; } }
         internal override bool UsesInheritedSource { get { return binding.Source == null; } }
 

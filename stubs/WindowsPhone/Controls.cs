@@ -44,8 +44,6 @@ namespace System.Windows.Controls
     {
         public static readonly DependencyProperty LeftProperty = DependencyProperty.RegisterAttached("Left", typeof(double), typeof(Canvas), null);
         public static readonly DependencyProperty TopProperty = DependencyProperty.RegisterAttached("Top", typeof(double), typeof(Canvas), null);
-        public static void SetLeft(UIElement element, double value) { element.SetValue(LeftProperty, value); }
-        public static void SetTop(UIElement element, double value) { element.SetValue(TopProperty, value); }
     }
 
     public partial class RowDefinition : DependencyObject { public GridLength Height { get; set; } }
@@ -60,7 +58,6 @@ namespace System.Windows.Controls
         public Grid() { RowDefinitions = new List<RowDefinition>(); ColumnDefinitions = new List<ColumnDefinition>(); }
         public List<RowDefinition> RowDefinitions { get; private set; }
         public List<ColumnDefinition> ColumnDefinitions { get; private set; }
-        public static void SetRow(UIElement element, int value) { element.SetValue(RowProperty, value); }
         public static void SetColumn(UIElement element, int value) { element.SetValue(ColumnProperty, value); }
     }
 
@@ -70,8 +67,6 @@ namespace System.Windows.Controls
         UIElement child;
         public UIElement Child { get { return child; } set { RemoveChild(child); child = value; AddChild(value); } }
         public Brush Background { get; set; }
-        public Brush BorderBrush { get; set; }
-        public Thickness BorderThickness { get; set; }
         public CornerRadius CornerRadius { get; set; }
         internal override IEnumerable<UIElement> VisualChildren { get { return child == null ? Enumerable.Empty<UIElement>() : new[] { child }; } }
     }
@@ -256,7 +251,6 @@ namespace System.Windows.Controls
 
     public partial class HyperlinkButton : ButtonBase
     {
-        public Uri NavigateUri { get; set; }
         public string TargetName { get; set; }
     }
 
@@ -271,7 +265,6 @@ namespace System.Windows.Controls
     }
 
     public partial class CheckBox : ToggleButton { }
-    public partial class RadioButton : ToggleButton { }
 
     public partial class ScrollViewer : ContentControl
     {
@@ -319,7 +312,6 @@ namespace System.Windows.Controls
         public DataTemplate ItemTemplate { get { return (DataTemplate)GetValue(ItemTemplateProperty); } set { SetValue(ItemTemplateProperty, value); } }
         public ItemsPanelTemplate ItemsPanel { get { return (ItemsPanelTemplate)GetValue(ItemsPanelProperty); } set { SetValue(ItemsPanelProperty, value); } }
         public ItemCollection Items { get; private set; }
-        public string DisplayMemberPath { get; set; }
 
         internal Panel Host;
         internal readonly List<object> ShownItems = new List<object>();

@@ -6,17 +6,12 @@ using System.Windows.Markup;
 
 namespace System.Windows.Media
 {
-    public enum SweepDirection { Counterclockwise, Clockwise }
-
     public abstract class PathSegment : DependencyObject { }
 
     public sealed class ArcSegment : PathSegment
     {
         public Point Point { get; set; }
         public Size Size { get; set; }
-        public double RotationAngle { get; set; }
-        public bool IsLargeArc { get; set; }
-        public SweepDirection SweepDirection { get; set; }
     }
 
     public sealed class LineSegment : PathSegment
@@ -31,8 +26,6 @@ namespace System.Windows.Media
     {
         public Point StartPoint { get; set; }
         public PathSegmentCollection Segments { get; set; } = new PathSegmentCollection();
-        public bool IsClosed { get; set; }
-        public bool IsFilled { get; set; } = true;
     }
 
     public sealed class PathFigureCollection : Collection<PathFigure> { }

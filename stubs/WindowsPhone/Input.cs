@@ -7,19 +7,18 @@ using System.Windows.Input;
 
 namespace System.Windows.Input
 {
-    public enum Key { None = 0, Back = 1, Tab = 2, Enter = 3, Shift = 4, Space = 9, Unknown = 255 }
+    public enum Key { None = 0, Back = 1, Tab = 2, Enter = 3, Unknown = 255 }
 
     public class KeyEventArgs : RoutedEventArgs
     {
         public KeyEventArgs(Key key) { Key = key; }
         public Key Key { get; private set; }
-        public int PlatformKeyCode { get { return (int)Key; } }
         public bool Handled { get { return HandledCore; } set { HandledCore = value; } }
     }
 
     public delegate void KeyEventHandler(object sender, KeyEventArgs e);
 
-    public enum InputScopeNameValue { Default, Url, EmailSmtpAddress, Number, TelephoneNumber, Text, Search, NameOrPhoneNumber, Chat }
+    public enum InputScopeNameValue { Default, Url, Number, Text, Search }
 
     public class InputScopeName : DependencyObject
     {

@@ -29,7 +29,7 @@ namespace System.Windows
 
 namespace System.Windows.Media
 {
-    public enum Stretch { None, Fill, Uniform, UniformToFill }
+    public enum Stretch { None, Fill, Uniform }
 }
 
 namespace System.Windows.Controls

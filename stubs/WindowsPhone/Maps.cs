@@ -27,7 +27,7 @@ namespace Microsoft.Phone.Controls.Maps.Core
 
 namespace Microsoft.Phone.Controls.Maps
 {
-    public enum AnimationLevel { None, UserInput, Full }
+    public enum AnimationLevel { None, Full }
 
     /// <summary>How the map shows the world; the mode holds the zoom level (1..21).</summary>
     public abstract class MapMode
@@ -82,7 +82,6 @@ namespace Microsoft.Phone.Controls.Maps
     {
         public static readonly DependencyProperty PositionProperty = DependencyProperty.RegisterAttached("Position", typeof(GeoCoordinate), typeof(MapLayer), null);
         public static GeoCoordinate GetPosition(DependencyObject element) { return (GeoCoordinate)element.GetValue(PositionProperty); }
-        public static void SetPosition(DependencyObject element, GeoCoordinate value) { element.SetValue(PositionProperty, value); }
     }
 
     [ContentProperty("Children")]

@@ -35,8 +35,6 @@ namespace System.Windows.Media
         public static Color White { get { return Color.FromArgb(255, 255, 255, 255); } }
         public static Color Red { get { return Color.FromArgb(255, 255, 0, 0); } }
         public static Color Gray { get { return Color.FromArgb(255, 128, 128, 128); } }
-        public static Color LightGray { get { return Color.FromArgb(255, 211, 211, 211); } }
-        public static Color DarkGray { get { return Color.FromArgb(255, 169, 169, 169); } }
     }
 
     public partial class Brush : DependencyObject { }

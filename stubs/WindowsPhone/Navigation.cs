@@ -11,7 +11,7 @@ using Microsoft.Phone.Shell;
 
 namespace System.Windows.Navigation
 {
-    public enum NavigationMode { New, Back, Forward, Refresh, Reset }
+    public enum NavigationMode { New, Back, Refresh, Reset }
 
     public partial class NavigationEventArgs : EventArgs
     {
@@ -60,7 +60,7 @@ namespace System.Windows.Navigation
 
 namespace Microsoft.Phone.Controls
 {
-    public enum PageOrientation { None = 0, Portrait = 1, Landscape = 2, PortraitUp = 5, PortraitDown = 9, LandscapeLeft = 18, LandscapeRight = 34 }
+    public enum PageOrientation { None = 0, Portrait = 1, Landscape = 2, PortraitUp = 5, LandscapeLeft = 18, LandscapeRight = 34 }
     public enum SupportedPageOrientation { Portrait = 1, Landscape = 2, PortraitOrLandscape = 3 }
 
     public partial class OrientationChangedEventArgs : EventArgs
@@ -129,7 +129,6 @@ namespace Microsoft.Phone.Controls
         public bool CanGoBack { get { return back.Count > 0; } }
         public Uri CurrentSource { get; private set; }
         public Uri Source { get { return CurrentSource; } set { Navigate(value); } }
-        public IEnumerable<Uri> BackStack { get { return back.Select(b => b.uri); } }
 
         internal override IEnumerable<UIElement> VisualChildren { get { return Content is UIElement page ? new[] { page } : Enumerable.Empty<UIElement>(); } }
 

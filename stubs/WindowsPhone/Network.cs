@@ -12,7 +12,7 @@ namespace Microsoft.Phone.Net.NetworkInformation
     }
 
     public enum ConnectState { Disconnected, Connected }
-    public enum NetworkNotificationType { InterfaceConnected, InterfaceDisconnected, CharacteristicUpdate }
+    public enum NetworkNotificationType { InterfaceConnected, InterfaceDisconnected }
 
     /// <summary>The phone's connection: the type of the network that serves Internet requests.</summary>
     public class NetworkInterface
@@ -26,7 +26,6 @@ namespace Microsoft.Phone.Net.NetworkInformation
         internal NetworkInterfaceInfo(NetworkInterfaceType type, ConnectState state) { InterfaceType = type; InterfaceState = state; }
         public NetworkInterfaceType InterfaceType { get; private set; }
         public ConnectState InterfaceState { get; private set; }
-        public string InterfaceName { get { return InterfaceType == NetworkInterfaceType.Wireless80211 ? "wifi" : "cellular"; } }
     }
 
     public sealed class NetworkNotificationEventArgs : EventArgs
@@ -40,9 +39,6 @@ namespace Microsoft.Phone.Net.NetworkInformation
     {
         static NetworkInterfaceType last = NetworkInterfaceType.Wireless80211;
 
-        public static bool IsNetworkAvailable { get { return NetworkInterface.GetIsNetworkAvailable(); } }
-        public static bool IsWiFiEnabled { get { return DeviceInputs.Network == NetworkInterfaceType.Wireless80211; } }
-        public static bool IsCellularDataEnabled { get { return DeviceInputs.Network == NetworkInterfaceType.MobileBroadbandGsm || DeviceInputs.Network == NetworkInterfaceType.MobileBroadbandCdma; } }
 
         static EventHandler<NetworkNotificationEventArgs> changed;
 

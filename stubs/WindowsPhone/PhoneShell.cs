@@ -1,5 +1,5 @@
 // Stand-in for the phone shell members 003 uses beyond the others: the application bar's colours, idle detection
-// (PhoneApplicationService.UserIdleDetectionMode, ApplicationIdleDetectionMode), the frame's orientation (its
+// (PhoneApplicationService.UserIdleDetectionMode), the frame's orientation (its
 // page's) and an animation's AutoReverse (animations take no time here, so it changes nothing that is seen).
 using System.Windows.Media;
 using Microsoft.Phone.Controls;
@@ -11,7 +11,6 @@ namespace Microsoft.Phone.Shell
     public partial class PhoneApplicationService
     {
         public IdleDetectionMode UserIdleDetectionMode { get; set; }
-        public IdleDetectionMode ApplicationIdleDetectionMode { get; set; }
     }
 
     public partial class ApplicationBar

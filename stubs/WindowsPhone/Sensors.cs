@@ -10,7 +10,6 @@ namespace System.Device.Location
 {
     public enum GeoPositionStatus { Ready, Initializing, NoData, Disabled }
     public enum GeoPositionAccuracy { Default, High }
-    public enum GeoPositionPermission { Unknown, Granted, Denied }
 
     public class GeoCoordinate : IEquatable<GeoCoordinate>
     {
@@ -109,7 +108,6 @@ namespace System.Device.Location
         public GeoPositionAccuracy DesiredAccuracy { get; private set; }
         public double MovementThreshold { get; set; }
         public GeoPositionStatus Status { get; private set; }
-        public GeoPositionPermission Permission { get { return DeviceInputs.LocationOn ? GeoPositionPermission.Granted : GeoPositionPermission.Denied; } }
         public GeoPosition<GeoCoordinate> Position { get; private set; }
 
         public event EventHandler<GeoPositionChangedEventArgs<GeoCoordinate>> PositionChanged;
@@ -124,12 +122,6 @@ namespace System.Device.Location
             DeviceInputs.PositionChanged += Update;
             if (DeviceInputs.LocationOn) SetStatus(GeoPositionStatus.Initializing);
             Update();
-        }
-
-        public bool TryStart(bool suppressPermissionPrompt, TimeSpan timeout)
-        {
-            Start(suppressPermissionPrompt);
-            return DeviceInputs.LocationOn;
         }
 
         public void Stop()
@@ -180,7 +172,7 @@ namespace System.Device.Location
 
 namespace Microsoft.Devices.Sensors
 {
-    public enum SensorState { NotSupported, Ready, Initializing, NoData, NoPermissions, Disabled }
+    public enum SensorState { Ready, Initializing, NoData, Disabled }
 
     public class AccelerometerReadingEventArgs : EventArgs
     {

@@ -108,13 +108,6 @@ namespace System.Windows
         public Type Type { get; set; }
     }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class TemplateVisualStateAttribute : Attribute
-    {
-        public string Name { get; set; }
-        public string GroupName { get; set; }
-    }
-
     /// <summary>Converts XAML attribute text and bound values to a property's type.</summary>
     internal static class ValueConverter
     {
@@ -183,8 +176,6 @@ namespace System.Windows
         public GridLength(double value, GridUnitType type) { Value = value; GridUnitType = type; }
         public double Value { get; private set; }
         public GridUnitType GridUnitType { get; private set; }
-        public bool IsStar { get { return GridUnitType == GridUnitType.Star; } }
-        public bool IsAuto { get { return GridUnitType == GridUnitType.Auto; } }
         public static GridLength Auto { get { return new GridLength(1, GridUnitType.Auto); } }
 
         internal static GridLength Parse(string t)
@@ -202,7 +193,6 @@ namespace System.Windows
         Duration(int kind) { span = null; this.kind = kind; }
         public static Duration Forever { get { return new Duration(1); } }
         public static Duration Automatic { get { return new Duration(2); } }
-        public bool HasTimeSpan { get { return span.HasValue; } }
         public TimeSpan TimeSpan { get { return span ?? TimeSpan.Zero; } }
         public static implicit operator Duration(TimeSpan timeSpan) { return new Duration(timeSpan); }
     }

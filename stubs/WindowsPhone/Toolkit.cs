@@ -13,7 +13,6 @@ namespace Microsoft.Phone.Controls
             new PropertyMetadata(null, OnContextMenuChanged));
 
         public static ContextMenu GetContextMenu(DependencyObject element) { return (ContextMenu)element.GetValue(ContextMenuProperty); }
-        public static void SetContextMenu(DependencyObject element, ContextMenu value) { element.SetValue(ContextMenuProperty, value); }
 
         static void OnContextMenuChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

@@ -235,13 +235,6 @@ namespace System.Windows
             return null;
         }
 
-        public BindingExpressionBase SetBinding(DependencyProperty dp, Binding binding)
-        {
-            var expr = new BindingExpression(this, dp, binding);
-            SetBindingExpression(dp, expr);
-            return expr;
-        }
-
         internal override object GetUnsetValue(DependencyProperty dp)
         {
             if (dp == DataContextProperty)

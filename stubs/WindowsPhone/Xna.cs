@@ -26,7 +26,7 @@ namespace Microsoft.Xna.Framework
 
 namespace Microsoft.Xna.Framework.Audio
 {
-    public enum SoundState { Playing, Paused, Stopped }
+    public enum SoundState { Playing, Stopped }
 
     public sealed class SoundEffect
     {

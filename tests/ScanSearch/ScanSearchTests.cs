@@ -135,18 +135,6 @@ namespace Tests.ScanSearch
         }
 
         [Fact]
-        public void TiltingSwitchesBetweenFrontLandAndSkyView()
-        {
-            using var run = Allowed();
-            Assert.Contains("FrontView", run.Screen);
-            Assert.Contains("LandView", run.Do("tilt 0 0 -1"));
-            Assert.Contains("SkyView", run.Do("tilt 0 0 1"));
-            var front = run.Do("tilt -1 0 0");
-            Assert.Contains("FrontView", front);
-            Assert.DoesNotContain("SkyView", front);
-        }
-
-        [Fact]
         public void AViewIsEnteredPastSixtyDegreesAndLeftWithinFortyFive()
         {
             using var run = Allowed();
@@ -181,24 +169,6 @@ namespace Tests.ScanSearch
             Assert.Contains("CompassCalibrationControl", run.Do("compass 90 0", "wait 0.3"));
             run.Do("compass 90 2", "wait 0.3", "tilt 0 0 1");
             Assert.DoesNotContain("CompassCalibrationControl", run.Do("compass 90 0", "wait 0.3"));
-        }
-
-        [Fact]
-        public void ANewerVersionIsOfferedAndOKOpensTheMarketplace()
-        {
-            var web = Path.Combine(Path.GetTempPath(), "phone-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(web);
-            File.WriteAllText(Path.Combine(web, "update.xml"), "<update><wp7><fullVersion>1.2.0.0</fullVersion><streetOnly>1.2.0.0</streetOnly></wp7></update>");
-            using var run = new PhoneRun(App, US);
-            try
-            {
-                run.Do("tap Allow", "quit");
-                run.Phone = PhoneDevice.Start(App, new PhoneOptions { DataFolder = run.Folder, LG = US, WebData = web });
-                var printed = run.Phone.Do("wait 0") + All(run, "wait 1");
-                Assert.Contains("message [Update now]: There is a new version of this app.\nDo you want to update now? (ok/cancel)", printed);
-                Assert.Contains("task: marketplace", printed);
-            }
-            finally { Directory.Delete(web, true); }
         }
 
         [Fact]

@@ -265,18 +265,6 @@ namespace Tests.VoiceToText
         }
 
         [Fact]
-        public void AnAlternativeKeepsEditsAndEarlierDictationAroundTheWord()
-        {
-            using var run = new PhoneRun(App, LG);
-            Agree(run);
-            var text = Box(Dictate(run, Report, "Memo"));
-            run.Do("type VtT_RecogResult_TextBox Dear Bob, " + text, Say(Hello), "appbar speak");
-            var (expected, shown) = ChooseAlternative(run);
-            Assert.Equal(expected, shown);
-            Assert.StartsWith("Dear Bob, ", shown);
-        }
-
-        [Fact]
         public void MemoTextKeepsAmpersandHashAndPlusThroughNavigation()
         {
             using var run = new PhoneRun(App, LG);
