@@ -39,7 +39,6 @@ namespace Microsoft.Phone.Net.NetworkInformation
     {
         static NetworkInterfaceType last = NetworkInterfaceType.Wireless80211;
 
-
         static EventHandler<NetworkNotificationEventArgs> changed;
 
         /// <summary>Raised on a worker thread when the phone's connection changes: the old one went, the new one came.</summary>
