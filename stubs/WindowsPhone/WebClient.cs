@@ -52,7 +52,7 @@ namespace System.Net
         public void DownloadStringAsync(Uri address, object userToken)
         {
             Start(address, HttpMethod.Get, null, (body, error, cancelled) =>
-                DownloadStringCompleted?.Invoke(this, new DownloadStringCompletedEventArgs(body == null ? null : Text(body), error, cancelled, userToken)));
+                DownloadStringCompleted?.Invoke(this, new DownloadStringCompletedEventArgs(body == null ? null : Text(body.Value), error, cancelled, userToken)));
         }
 
         public void OpenReadAsync(Uri address) { OpenReadAsync(address, null); }
@@ -66,17 +66,17 @@ namespace System.Net
         public void UploadStringAsync(Uri address, string method, string data, object userToken)
         {
             Start(address, new HttpMethod(method ?? "POST"), Encoding.GetBytes(data), (body, error, cancelled) =>
-                UploadStringCompleted?.Invoke(this, new UploadStringCompletedEventArgs(body == null ? null : Text(body), error, cancelled, userToken)));
+                UploadStringCompleted?.Invoke(this, new UploadStringCompletedEventArgs(body == null ? null : Text(body.Value), error, cancelled, userToken)));
         }
 
         public void CancelAsync() { cancel.Cancel(); }
 
         /// <summary>The answer's text in its declared charset, else in <see cref="Encoding"/>.</summary>
-        string Text((byte[] bytes, string charset)? body)
+        string Text((byte[] bytes, string charset) body)
         {
             var encoding = Encoding;
-            if (body.Value.charset != null) try { encoding = Encoding.GetEncoding(body.Value.charset.Trim('"')); } catch (ArgumentException) { }
-            return encoding.GetString(body.Value.bytes);
+            if (body.charset != null) try { encoding = Encoding.GetEncoding(body.charset.Trim('"')); } catch (ArgumentException) { }
+            return encoding.GetString(body.bytes);
         }
 
         /// <summary>Sends the request off the UI thread; its answer (or error) reaches <paramref name="done"/> on the UI thread.</summary>
@@ -99,7 +99,7 @@ namespace System.Net
                     body = (await response.Content.ReadAsByteArrayAsync(cancel.Token), response.Content.Headers.ContentType?.CharSet);
                 }
                 catch (Exception e) { error = cancel.IsCancellationRequested ? new WebException("The request was canceled.", WebExceptionStatus.RequestCanceled) : e as WebException ?? new WebException(e.Message, e); }
-                dispatcher.BeginInvoke(() => done(error == null ? body : null, error, cancel.IsCancellationRequested));
+                dispatcher.BeginInvoke(() => done(body, error, cancel.IsCancellationRequested)); // body stays null on an error
             });
         }
     }
