@@ -1,7 +1,8 @@
 // Stand-in for the Silverlight for Windows Phone Toolkit's date picker pieces: DateTimePickerBase (a button that
 // opens its PickerPageUri and takes the page's Value back), DateTimeValueChangedEventArgs, and in .Primitives the
 // picker page base, the LoopingSelector wheel, ILoopingSelectorDataSource and DateTimeWrapper.
-// The wheel shows its selected item and three neighbours on each side as toggle buttons; tapping one selects it.
+// The wheel shows its selected item and three neighbours on each side as toggle buttons; tapping one selects it,
+// and the wheel shows the data source's new selection when the source raises SelectionChanged.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -105,7 +106,7 @@ namespace Microsoft.Phone.Controls.Primitives
         const int Neighbours = 3;
 
         public static readonly DependencyProperty DataSourceProperty = DependencyProperty.Register("DataSource", typeof(ILoopingSelectorDataSource), typeof(LoopingSelector),
-            new PropertyMetadata(null, (d, e) => ((LoopingSelector)d).ShowItems()));
+            new PropertyMetadata(null, (d, e) => ((LoopingSelector)d).OnDataSourceChanged((ILoopingSelectorDataSource)e.OldValue, (ILoopingSelectorDataSource)e.NewValue)));
 
         public ILoopingSelectorDataSource DataSource { get { return (ILoopingSelectorDataSource)GetValue(DataSourceProperty); } set { SetValue(DataSourceProperty, value); } }
         public Size ItemSize { get; set; }
@@ -119,6 +120,16 @@ namespace Microsoft.Phone.Controls.Primitives
             ShowItems();
             return panel;
         }
+
+        /// <summary>As the toolkit's wheel, it shows its data source's selection again whenever the source reports a change.</summary>
+        void OnDataSourceChanged(ILoopingSelectorDataSource oldSource, ILoopingSelectorDataSource newSource)
+        {
+            if (oldSource != null) oldSource.SelectionChanged -= OnSelectionChanged;
+            if (newSource != null) newSource.SelectionChanged += OnSelectionChanged;
+            ShowItems();
+        }
+
+        void OnSelectionChanged(object sender, SelectionChangedEventArgs e) { ShowItems(); }
 
         internal void ShowItems()
         {
@@ -134,7 +145,7 @@ namespace Microsoft.Phone.Controls.Primitives
             foreach (var item in items)
             {
                 var button = new ToggleButton { Content = Label(source, item), IsChecked = item == selected };
-                button.Click += (s, e) => { source.SelectedItem = item; ShowItems(); };
+                button.Click += (s, e) => source.SelectedItem = item;
                 panel.Children.Add(button);
             }
         }

@@ -52,7 +52,7 @@ namespace Tests.WorldHolidays
         static string PickYear(PhoneRun run, int year)
         {
             var wheel = Wheel(run.Do("tap DateTimeButton"));
-            while (!wheel.Contains(year.ToString())) wheel = Wheel(run.Do("tap " + wheel[year < int.Parse(wheel[3]) ? 0 : 6]));
+            for (int turns = 0; turns < 50 && !wheel.Contains(year.ToString()); turns++) wheel = Wheel(run.Do("tap " + wheel[year < int.Parse(wheel[3]) ? 0 : 6]));
             return run.Do("tap " + year, "appbar done");
         }
 
@@ -98,7 +98,7 @@ namespace Tests.WorldHolidays
         {
             using var run = new PhoneRun("WorldHolidays");
             var screen = run.Do("tap DateTimeButton");
-            while (!Wheel(screen).Contains("2010")) screen = run.Do("tap " + Wheel(screen)[0]);
+            for (int turns = 0; turns < 50 && !Wheel(screen).Contains("2010"); turns++) screen = run.Do("tap " + Wheel(screen)[0]);
             Assert.Equal(new[] { "2048", "2049", "2050", "2010", "2011", "2012", "2013" }, Wheel(run.Do("tap 2010")));
             Assert.Equal(new[] { "2047", "2048", "2049", "2050", "2010", "2011", "2012" }, Wheel(run.Do("tap 2050")));
             Assert.Equal("2050", Year(run.Do("appbar done")));

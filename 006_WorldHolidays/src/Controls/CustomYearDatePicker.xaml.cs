@@ -23,7 +23,7 @@ namespace WorldHolidays.Controls
             this.lsMonth = new LoopingSelector();
             this.lsMonth.DataSource = new MonthDataSource();
             this.lsDay = new LoopingSelector();
-            this.lsDay.DataSource = new MonthDataSource();
+            this.lsDay.DataSource = new DayDataSource();
             // Selector order here must match the order returned by
             // GetSelectorsOrderedByCulturePattern below.
             base.InitializeDateTimePickerPage(this.PrimarySelector, this.lsMonth, this.lsDay);

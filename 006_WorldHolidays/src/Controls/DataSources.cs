@@ -45,14 +45,19 @@ namespace WorldHolidays.Controls
             }
             set
             {
-                // A new wrapper holding the same DateTime does not replace the current one.
+                // A new wrapper holding the same DateTime does not replace the current one; a new date
+                // raises SelectionChanged.
                 if (value != _selectedItem)
                 {
                     var newSelectedItem = (DateTimeWrapper)value;
                     if (newSelectedItem == null || _selectedItem == null ||
                         newSelectedItem.DateTime != _selectedItem.DateTime)
                     {
+                        object previousSelectedItem = _selectedItem;
                         _selectedItem = newSelectedItem;
+                        var handler = SelectionChanged;
+                        if (handler != null)
+                            handler(this, new SelectionChangedEventArgs(new object[] { previousSelectedItem }, new object[] { _selectedItem }));
                     }
                 }
             }

@@ -39,7 +39,9 @@ namespace WorldHolidays.Models
                         string.Format("WorldHolidays;component/Data/{0}.xml", year),
                         UriKind.RelativeOrAbsolute));
                     XmlSerializer xs = new XmlSerializer(typeof(WorldHolidaysYearData));
-                    WorldHolidaysYearData result = xs.Deserialize(sri.Stream) as WorldHolidaysYearData;
+                    WorldHolidaysYearData result;
+                    using (sri.Stream)
+                        result = xs.Deserialize(sri.Stream) as WorldHolidaysYearData;
                     CachedData = result;
                     CachedYear = year;
                 }
