@@ -81,6 +81,8 @@ namespace Tests.VoiceToText
             Assert.Contains("SaveAcc_InfoTextBox \"Make sure your user name and password are right.\"", screen);
             Assert.DoesNotContain("message:", screen);
             Assert.Contains("Twitter_Acc \"me\"", run.Do("type VtT_SNS_SignIn_Password secret", "appbar sign in", "wait 1.1"));
+            // the password is kept encrypted, not as it was typed
+            Assert.DoesNotContain("secret", File.ReadAllText(Directory.GetFiles(run.Folder, "Twitter_Pass", SearchOption.AllDirectories).Single()));
             Assert.Single(Timeline(run.Do("back", "wait 1.2")));
             run.Do("tap Settings", "tap VtT_Setting_TW_Btn", "appbar sign out");
             Assert.Contains("Twitter_Acc \"No account\"", run.Do("back"));

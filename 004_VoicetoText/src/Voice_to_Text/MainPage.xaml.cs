@@ -292,7 +292,7 @@ namespace Voice_to_Text
                     if (_IsoObj.VtT_Isolate_Load("LGE_SETTING", "Twitter_SuccFail").Equals("Success"))
                     {
                         _strTW_ID = _IsoObj.VtT_Isolate_Load("LGE_SETTING", "Twitter_ID");
-                        _strTW_Pass = _IsoObj.VtT_Isolate_Load("LGE_SETTING", "Twitter_Pass");
+                        _strTW_Pass = _IsoObj.VtT_Isolate_LoadProtected("LGE_SETTING", "Twitter_Pass");
                         _sessionTWKey = _IsoObj.VtT_Isolate_Load("LGE_SETTING", "TWSession_Key");
                         _sessionTWID = _IsoObj.VtT_Isolate_Load("LGE_SETTING", "TWSession_ID");
                         _userTWID = _IsoObj.VtT_Isolate_Load("LGE_SETTING", "TWUser_ID");

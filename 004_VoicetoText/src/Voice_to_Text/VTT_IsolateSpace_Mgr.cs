@@ -10,6 +10,8 @@ using System.IO.IsolatedStorage;
 using System.IO;
 using Path = System.IO.Path;
 using System.Windows.Resources;
+using System.Security.Cryptography;
+using System.Text;
 
 
 
@@ -276,6 +278,35 @@ namespace Voice_to_Text
             catch (IsolatedStorageException)
             {
                return; 
+            }
+        }
+
+        /// <summary>
+        /// Stores a secret such as a password encrypted with ProtectedData, as one Base64 line.
+        /// </summary>
+        public void VtT_Isolate_SaveProtected(String strDirName, String strFileName, String strValue)
+        {
+            VtT_Isolate_Save(strDirName, strFileName, Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(strValue), null)));
+        }
+
+        /// <summary>
+        /// Reads back a secret stored by VtT_Isolate_SaveProtected. A missing file, or a value this
+        /// phone cannot decrypt, gives "".
+        /// </summary>
+        public String VtT_Isolate_LoadProtected(String strDirName, String strFileName)
+        {
+            try
+            {
+                byte[] plain = ProtectedData.Unprotect(Convert.FromBase64String(VtT_Isolate_Load(strDirName, strFileName)), null);
+                return Encoding.UTF8.GetString(plain, 0, plain.Length);
+            }
+            catch (FormatException)
+            {
+                return "";
+            }
+            catch (CryptographicException)
+            {
+                return "";
             }
         }
 

@@ -358,7 +358,7 @@ namespace Voice_to_Text
                 if (IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "Twitter_SuccFail").Equals("Success"))
                 {
                     _strRecogTW_ID = IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "Twitter_ID");
-                    _strRecogTW_Pass = IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "Twitter_Pass");
+                    _strRecogTW_Pass = IsolateMgr.VtT_Isolate_LoadProtected("LGE_SETTING", "Twitter_Pass");
                     _sessionTWKey = IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "TWSession_Key");
                     _sessionTWID = IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "TWSession_ID");
                     _userTWID = IsolateMgr.VtT_Isolate_Load("LGE_SETTING", "TWUser_ID");

@@ -75,7 +75,7 @@ namespace Voice_to_Text
             {
                 this.ApplicationName.Text = "TWITTER";
                 this._strSaveAccList[0] = homeScreen.VtT_Isolate_Load("LGE_SETTING", "Twitter_ID");
-                this._strSaveAccList[1] = homeScreen.VtT_Isolate_Load("LGE_SETTING", "Twitter_Pass");
+                this._strSaveAccList[1] = homeScreen.VtT_Isolate_LoadProtected("LGE_SETTING", "Twitter_Pass");
 
                 // 기존 저장되어있는 계정 정보 
                 if (!this._strSaveAccList.GetValue(0).Equals(string.Empty) && !this._strSaveAccList.GetValue(1).Equals(string.Empty))
@@ -220,7 +220,7 @@ namespace Voice_to_Text
                             var idLgeName = SNS_type + "_ID";
                             homeScreen.VtT_Isolate_Save("LGE_SETTING", idLgeName, this.VtT_SNS_SignIn_UserName.Text);
                             var passLgeName = SNS_type + "_Pass";
-                            homeScreen.VtT_Isolate_Save("LGE_SETTING", passLgeName, this.VtT_SNS_SignIn_Password.Password);
+                            homeScreen.VtT_Isolate_SaveProtected("LGE_SETTING", passLgeName, this.VtT_SNS_SignIn_Password.Password);
                             if (SNS_type.Equals("Twitter"))
                             {
                                 homeScreen.VtT_Isolate_Save("LGE_SETTING", "TWSession_Key", BasicInfo[0]);
@@ -247,7 +247,7 @@ namespace Voice_to_Text
                             var idLgeName = SNS_type + "_ID";
                             homeScreen.VtT_Isolate_Save("LGE_SETTING", idLgeName, this.VtT_SNS_SignIn_UserName.Text);
                             var passLgeName = SNS_type + "_Pass";
-                            homeScreen.VtT_Isolate_Save("LGE_SETTING", passLgeName, this.VtT_SNS_SignIn_Password.Password);
+                            homeScreen.VtT_Isolate_SaveProtected("LGE_SETTING", passLgeName, this.VtT_SNS_SignIn_Password.Password);
                         }
 
                         // 취소 
