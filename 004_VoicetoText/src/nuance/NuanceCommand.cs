@@ -247,6 +247,9 @@ namespace nuance
 					// ignore return code -- if there was a serious error, the ResourceListener
 					// notification will be invoked
 				}
+				// A freed resource takes no more commands, so the shared reference gets a new one
+				// for the next recording.
+				nuance_nmasResource = NMASResourceFactory.createNMASResource(nuance_manager, this, null/*parameter*/, "LGEcommand");
 			}
 		}
 
