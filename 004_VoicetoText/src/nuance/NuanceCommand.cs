@@ -187,12 +187,13 @@ namespace nuance
 			try
 			{
 				// The audio parameter is the recorder's sink, so it must exist before the recorder
-				// is created. If creation throws InvalidOperationException, the method returns
-				// quietly: nothing records and no command is sent.
+				// is created. If creation throws InvalidOperationException, nothing records and no
+				// command is sent; the error is shown like a query error.
 				nuance_recorder = NMSPAudioManager.createRecorder(this, nuance_audioParam/*our sink*/, nuance_manager, ParamList);
 			}
-			catch (System.InvalidOperationException)
+			catch (System.InvalidOperationException e)
 			{
+				NuanceCommand.Nuance_CommandResultShow("Error: " + e.Message);
 				return;
 			}
 
