@@ -91,6 +91,7 @@ namespace Voice_to_Text
             _sTimer.Tick -= SNSGetPhoto_ResultTimer_Complete;
             _sTimer.Tick -= SNSGetCmt_ResultTimer_Complete;
             _sTimer.Tick -= SNSPostCmt_ResultTimer_Complete;
+            _sTimer.Tick -= SNSGetPhotoCmt_ResultTimer_Complete;
             _sTimer.Tick -= SNSPostPhotoCmt_ResultTimer_Complete;
             _sTimer.Tick -= SNSPostLike_ResultTimer_Complete;
         }
@@ -106,9 +107,9 @@ namespace Voice_to_Text
         /// </summary>
         public string GALRALIO_VtT_SNS_PostLike(string username, string password, string likemark, string cmtid, string sessionkey, string sessionid)
         {
-            // Cancel then Initial clears any earlier request before this one is sent, since the
-            // timer and the manager are shared by all requests.
-            _snsMgr.GALRALIO_SNS_Mgr_Cancel();
+            // Cancel then Initial clears any earlier request, its polling handler included, before
+            // this one is sent, since the timer and the manager are shared by all requests.
+            GALRALIO_VtT_SNS_Cancel();
             _snsMgr.GALRALIO_SNS_Mgr_Initial();
 
             // Need to check available time until waiting for reply.
@@ -216,7 +217,7 @@ namespace Voice_to_Text
         /// </summary>
         public string GALRALIO_VtT_SNS_PostPhotoCmt(string username, string password, string photoid, string feed, string sessionkey, string sessionid)
         {
-            _snsMgr.GALRALIO_SNS_Mgr_Cancel();
+            GALRALIO_VtT_SNS_Cancel();
             _snsMgr.GALRALIO_SNS_Mgr_Initial();
 
             // Need to check available time until waiting for reply.
@@ -312,7 +313,7 @@ namespace Voice_to_Text
         /// </summary>
         public string GALRALIO_VtT_SNS_PostCmt(string username, string password, int type, string cmtid, string feed, string realName, string sessionkey, string sessionid)
         {
-            _snsMgr.GALRALIO_SNS_Mgr_Cancel();
+            GALRALIO_VtT_SNS_Cancel();
             _snsMgr.GALRALIO_SNS_Mgr_Initial();
 
             // Need to check available time until waiting for reply.
@@ -407,7 +408,7 @@ namespace Voice_to_Text
         /// </summary>
         public string GALRALIO_VtT_SNS_GetCmt(string username, string password, int type, string cmtid, int pagenum, string sessionkey, string sessionid)
         {
-            _snsMgr.GALRALIO_SNS_Mgr_Cancel();
+            GALRALIO_VtT_SNS_Cancel();
             _snsMgr.GALRALIO_SNS_Mgr_Initial();
 
             // Need to check available time until waiting for reply.
@@ -503,7 +504,7 @@ namespace Voice_to_Text
         /// </summary>
         public string GALRALIO_VtT_SNS_GetPhotoCmt(string username, string password, string photoid, int pagenum, string sessionkey, string sessionid)
         {
-            _snsMgr.GALRALIO_SNS_Mgr_Cancel();
+            GALRALIO_VtT_SNS_Cancel();
             _snsMgr.GALRALIO_SNS_Mgr_Initial();
 
             // Need to check available time until waiting for reply.
@@ -596,7 +597,7 @@ namespace Voice_to_Text
         /// </summary>
         public string GALRALIO_VtT_SNS_GetPhoto(string username, string password, string photoid, string sessionkey, string sessionid)
         {
-            _snsMgr.GALRALIO_SNS_Mgr_Cancel();
+            GALRALIO_VtT_SNS_Cancel();
             _snsMgr.GALRALIO_SNS_Mgr_Initial();
 
             /* Need to check available time until waiting for reply. */
@@ -690,7 +691,7 @@ namespace Voice_to_Text
         /// </summary>
         public string GALRALIO_VtT_SNS_GetList(string username, string password, int type, int pagenum, string sessionKey, string sessionID)
         {
-            _snsMgr.GALRALIO_SNS_Mgr_Cancel();
+            GALRALIO_VtT_SNS_Cancel();
             _snsMgr.GALRALIO_SNS_Mgr_Initial();
 
             _boolResult = true;
@@ -826,7 +827,7 @@ namespace Voice_to_Text
         /// </summary>
         public string GALRALIO_VtT_SNS_Posting(string username, string password, string userID, int type, string feed, string sessionkey, string sessionid)
         {
-            _snsMgr.GALRALIO_SNS_Mgr_Cancel();
+            GALRALIO_VtT_SNS_Cancel();
             _snsMgr.GALRALIO_SNS_Mgr_Initial();
 
             // Need to check available time until waiting for reply.
@@ -922,7 +923,7 @@ namespace Voice_to_Text
         /// </summary>
         public string GALRALIO_VtT_SNS_Login(string username, string password, int type)
         {
-            _snsMgr.GALRALIO_SNS_Mgr_Cancel();
+            GALRALIO_VtT_SNS_Cancel();
             _snsMgr.GALRALIO_SNS_Mgr_Initial();
             /* Need to check available time until waiting for reply. */
             _boolResult = true;
