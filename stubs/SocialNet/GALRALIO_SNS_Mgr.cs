@@ -131,6 +131,7 @@ namespace GALRALIO_SocialNet
         public string GALRALIO_SNS_Mgr_PostPhotoCmt(string username, string password, string photoid, string feed, string sessionkey, string sessionid) { return Start("postphotocmt", NoPhotos); }
         public string GALRALIO_SNS_Mgr_PostPhotoCmt_Result() { return Result("postphotocmt"); }
         public string GALRALIO_SNS_Mgr_PostLike(string username, string password, string likemark, string cmtid, string sessionkey, string sessionid) { return Start("like", NoPhotos); }
+        public string GALRALIO_SNS_Mgr_PostLike_Result() { return Result("like"); }
 
         static (string, object) NoPhotos(Store store) { return ("NoPhotos", null); }
 

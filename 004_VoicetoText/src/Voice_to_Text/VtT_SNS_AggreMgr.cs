@@ -155,7 +155,7 @@ namespace Voice_to_Text
 
             string strResult = string.Empty;
 
-            strResult = _snsMgr.GALRALIO_SNS_Mgr_PostPhotoCmt_Result();
+            strResult = _snsMgr.GALRALIO_SNS_Mgr_PostLike_Result();
 
             // This tick is counted before the result is examined. On tick 120, about two minutes
             // at one tick per second, the listener gets "timeout" whatever strResult holds.
