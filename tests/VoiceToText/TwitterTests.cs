@@ -133,6 +133,12 @@ namespace Tests.VoiceToText
             var rows = Timeline(run.Do("select VtT_Main_TB_Refresh 0", "wait 1.2"));
             Assert.Equal(2, rows.Length);
             Assert.EndsWith("|Fresh news", rows[0]);
+            // a dictation that found no connection leaves later refreshes working
+            File.AppendAllLines(run.SocialFile, new[] { Post(3, "1002", Now, "Later news") });
+            run.Do("network none", Say("hello_world"), "tap Messaging", "wait 0.1", "network wifi");
+            var screen = run.Do("hold Main_TB_Title_TextBox", "select VtT_Main_TB_Refresh 0", "wait 1.2");
+            Assert.Equal(3, Timeline(screen).Length);
+            Assert.DoesNotContain("MainWP7Progress", screen);
         }
 
         [Fact]

@@ -315,6 +315,7 @@ namespace Voice_to_Text
                             // Input is locked before the request so a tap cannot start recording
                             // or navigate while the fetch runs.
                             _boolAllEnable = false;
+                            _boolMainAggre_Cancel = false;
                             VtT_SNS_AggreMgrObj.GALRALIO_VtT_SNS_GetList(_strTW_ID, _strTW_Pass, 1, 1, _sessionTWKey, _sessionTWID);	//Twitter
                         }
                     }
@@ -376,6 +377,7 @@ namespace Voice_to_Text
                     MainWP7Progress.IsIndeterminate = true;
                     MainWP7Progress.Visibility = Visibility.Visible;
                     _boolAllEnable = false;
+                    _boolMainAggre_Cancel = false;
                     VtT_SNS_AggreMgr VtT_SNS_AggreMgrObj = new VtT_SNS_AggreMgr();
                     VtT_SNS_AggreMgrObj.GALRALIO_VtT_SNS_GetList(_strTW_ID, _strTW_Pass, 1, 1, _sessionTWKey, _sessionTWID);	//Twitter
                 }
@@ -660,9 +662,9 @@ namespace Voice_to_Text
             DependencyObject dispatcher = Deployment.Current;
             dispatcher.Dispatcher.BeginInvoke(() =>
             {
-                // _boolMainAggre_Cancel is set when recognition reports a lost connection. A
-                // timeline result arriving after that is dropped, but input is still re-enabled so
-                // the page does not stay locked.
+                // _boolMainAggre_Cancel is set when recognition reports a lost connection and
+                // cleared when a new fetch starts. A timeline result arriving while it is set is
+                // dropped, but input is still re-enabled so the page does not stay locked.
                 if (_boolMainAggre_Cancel)
                 {
                     _boolAllEnable = true;
