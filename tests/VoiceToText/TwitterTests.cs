@@ -156,7 +156,9 @@ namespace Tests.VoiceToText
         public void VoiceReplyStartsWithTheNickAndIsStoredAsAnAnswerToTheTweet()
         {
             using var run = SignedIn();
-            var text = Box(run.Do("select Twitter_ListBox 0", "appbar reply", Say("hello_world"), "wait 0.1"));
+            // Back while the reply listens cancels it and gives the buttons back
+            Assert.Contains("appbar: [reply] [retweet]\n", run.Do("select Twitter_ListBox 0", "appbar reply", "back"));
+            var text = Box(run.Do("appbar reply", Say("hello_world"), "wait 0.1"));
             Assert.StartsWith("@bobby ", text);
             Assert.True(text.Length > "@bobby ".Length);
             Assert.StartsWith("== VtT_TwitterCommentPage ==", run.Do("appbar post", "wait 1.2"));

@@ -185,6 +185,9 @@ namespace Voice_to_Text
                 e.Cancel = true;
                 VtT_TwitterComment_Cancel_Recording();
                 VtT_TwitterComment_Hide_PopUp();
+
+                AppBtn_Reply.IsEnabled = true;
+                AppBtn_ReTweet.IsEnabled = true;
             }
             else
             {
