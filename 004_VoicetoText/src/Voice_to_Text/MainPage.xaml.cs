@@ -916,6 +916,8 @@ namespace Voice_to_Text
                 {
                     VtT_PopUp_Speak_Btn.Content = Voice_to_Text.Resources.Strings.STR_CONTENTS_UTILITY_SPEAK_ATT_SHORT;
                     VtT_PopUp.Height = 180;
+                    VtT_PopUp_Speak_Btn.Margin = new Thickness(14, 100, 0, 0);
+                    VtT_PopUp_ErrCancel_Btn.Margin = new Thickness(240, 100, 0, 0);
                     VtT_PopUp_TextBox.FontSize = 25;
                     VtT_PopUp_TextBox.Text = Voice_to_Text.Resources.Strings.STR_CONTENTS_SERVICEMENU_SORRY1_ATT_NORMAL;
                 }

@@ -470,6 +470,8 @@ namespace Voice_to_Text
                                 Voice_to_Text.Resources.Strings.STR_CONTENTS_SERVICEMENU_SORRY1_ATT_NORMAL;
                             VtT_TwitterComment_PopUp_Speak_Btn.Content = Voice_to_Text.Resources.Strings.STR_CONTENTS_UTILITY_SPEAK_ATT_SHORT;
                             VtT_TwitterComment_PopUp.Height = SelOff_Height;
+                            VtT_TwitterComment_PopUp_Speak_Btn.Margin = NoneSelOff_Left;
+                            VtT_TwitterComment_PopUp_ErrCancel_Btn.Margin = NoneSelOff_Right;
                         }
                         else if(strError.CompareTo("Timed out waiting for result") == 0)
                         {
