@@ -862,8 +862,9 @@ namespace Voice_to_Text
                     else
                     {
 
-                        // A null result creates a fresh command, so the next recording starts from
-                        // a new command object.
+                        // A null result shuts the command down and creates a fresh one, so the
+                        // next recording starts from a new command object.
+                        nuance_command.Nuance_shutdown();
                         nuance_command = new NuanceResolveDictationCommand(this);
                     }
                 });

@@ -415,7 +415,8 @@ namespace Voice_to_Text
                 else
                 {
                     // A null result keeps the popup state and replaces the command for the next
-                    // attempt.
+                    // attempt, once the old one is shut down.
+                    nuance_command.Nuance_shutdown();
                     nuance_command = new NuanceResolveDictationCommand(this);
                 }
 
