@@ -21,7 +21,7 @@ namespace Voice_to_Text
                 if (value != _TwitterComment_One)
                 {
                     _TwitterComment_One = value;
-                    NotifyPropertyChanged("TwitterComment_One");
+                    NotifyPropertyChanged("TwitterCommentOne");
                 }
             }
         }
@@ -34,7 +34,7 @@ namespace Voice_to_Text
                 if (value != _TwitterComment_Two)
                 {
                     _TwitterComment_Two = value;
-                    NotifyPropertyChanged("TwitterComment_Two");
+                    NotifyPropertyChanged("TwitterCommentTwo");
                 }
             }
         }
@@ -48,7 +48,7 @@ namespace Voice_to_Text
                 if (value != _TwitterComment_Three)
                 {
                     _TwitterComment_Three = value;
-                    NotifyPropertyChanged("TwitterComment_Three");
+                    NotifyPropertyChanged("TwitterCommentThree");
                 }
             }
         }
@@ -62,7 +62,7 @@ namespace Voice_to_Text
                 if (value != _TwitterComment_Four)
                 {
                     _TwitterComment_Four = value;
-                    NotifyPropertyChanged("TwitterComment_Four");
+                    NotifyPropertyChanged("TwitterCommentFour");
                 }
             }
         }
@@ -76,7 +76,7 @@ namespace Voice_to_Text
                 if (value != _TwitterComment_Five)
                 {
                     _TwitterComment_Five = value;
-                    NotifyPropertyChanged("TwitterComment_Five");
+                    NotifyPropertyChanged("TwitterCommentFive");
                 }
             }
         }
@@ -89,7 +89,7 @@ namespace Voice_to_Text
                 if (value != _TwitterComment_Six)
                 {
                     _TwitterComment_Six = value;
-                    NotifyPropertyChanged("TwitterComment_Six");
+                    NotifyPropertyChanged("TwitterCommentSix");
                 }
             }
         }
