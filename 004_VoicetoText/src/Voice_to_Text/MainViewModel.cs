@@ -107,10 +107,11 @@ namespace Voice_to_Text
                         nCount1 = nCount1 + 2;
                         nCount2++;
                     }
-                    else if (nImageNum == 3)
+                    else
                     {
+                        // Three or more: the first three show, and the cursor moves past all of them.
                         FB_Items.Add(new Facebook_ItemViewModel() { FacebookOne = strFB[2][j], FacebookTwo = strFB[12][j], FacebookThree = strFB[5][j], FacebookFour = strCalcTime[j], FacebookFive = strFB[3][j], FacebookSix = strFB[8][nCount1], FacebookSeven = strFB[8][nCount1 + 1], FacebookEight = strFB[8][nCount1 + 2] });
-                        nCount1 = nCount1 + 3;
+                        nCount1 = nCount1 + nImageNum;
                         nCount2++;
                     }
                 }
