@@ -62,17 +62,20 @@ namespace nuance
                 dictationFromArray.sentenceAt(0);
 
                 // Fire dictation result callback.
-                Nuance_CommandResult(dictationFromArray);
+                if (Nuance_CommandResult != null)
+                    Nuance_CommandResult(dictationFromArray);
             }
             catch (System.Collections.Generic.KeyNotFoundException) 
             {
                 // KeyNotFoundException is itself a SystemException, so both catches send the same
                 // message.
-                Nuance_CommandResultShow("No dictation result returned!");
+                if (Nuance_CommandResultShow != null)
+                    Nuance_CommandResultShow("No dictation result returned!");
             }
             catch (System.SystemException) 
             {
-                Nuance_CommandResultShow("No dictation result returned!");
+                if (Nuance_CommandResultShow != null)
+                    Nuance_CommandResultShow("No dictation result returned!");
             }
         }
 
