@@ -13,6 +13,7 @@ using System.Windows.Threading;
 
 using Microsoft.Xna.Framework.Audio;
 using System.IO.IsolatedStorage;
+using System.IO;
 using nuance;
 
 namespace Voice_to_Text
@@ -139,10 +140,10 @@ namespace Voice_to_Text
             // Activated does not follow Launching, and static fields may be lost while the app is
             // in the background. Both handlers therefore load the same cues and culture, and the
             // two blocks must stay identical.
-            _soundListen = SoundEffect.FromStream(TitleContainer.OpenStream("ListeningEarcon.wav"));
-            _soundProcess = SoundEffect.FromStream(TitleContainer.OpenStream("ProcessingEarcon.wav"));
-            _soundDone = SoundEffect.FromStream(TitleContainer.OpenStream("DoneListeningEarcon.wav"));
-            _soundCancel = SoundEffect.FromStream(TitleContainer.OpenStream("CancelledEarcon.wav"));
+            using (Stream stream = TitleContainer.OpenStream("ListeningEarcon.wav")) _soundListen = SoundEffect.FromStream(stream);
+            using (Stream stream = TitleContainer.OpenStream("ProcessingEarcon.wav")) _soundProcess = SoundEffect.FromStream(stream);
+            using (Stream stream = TitleContainer.OpenStream("DoneListeningEarcon.wav")) _soundDone = SoundEffect.FromStream(stream);
+            using (Stream stream = TitleContainer.OpenStream("CancelledEarcon.wav")) _soundCancel = SoundEffect.FromStream(stream);
 
             // Each cue gets one reusable instance so callers can stop it. The processing cue
             // repeats until its instance is stopped.
@@ -168,10 +169,10 @@ namespace Voice_to_Text
         // This code will not execute when the application is first launched
         private void Application_Activated(object sender, ActivatedEventArgs e)
         {
-            _soundListen = SoundEffect.FromStream(TitleContainer.OpenStream("ListeningEarcon.wav"));
-            _soundProcess = SoundEffect.FromStream(TitleContainer.OpenStream("ProcessingEarcon.wav"));
-            _soundDone = SoundEffect.FromStream(TitleContainer.OpenStream("DoneListeningEarcon.wav"));
-            _soundCancel = SoundEffect.FromStream(TitleContainer.OpenStream("CancelledEarcon.wav"));
+            using (Stream stream = TitleContainer.OpenStream("ListeningEarcon.wav")) _soundListen = SoundEffect.FromStream(stream);
+            using (Stream stream = TitleContainer.OpenStream("ProcessingEarcon.wav")) _soundProcess = SoundEffect.FromStream(stream);
+            using (Stream stream = TitleContainer.OpenStream("DoneListeningEarcon.wav")) _soundDone = SoundEffect.FromStream(stream);
+            using (Stream stream = TitleContainer.OpenStream("CancelledEarcon.wav")) _soundCancel = SoundEffect.FromStream(stream);
 
             _soundListeninst = _soundListen.CreateInstance();
             _soundProcessinst = _soundProcess.CreateInstance();
