@@ -81,6 +81,8 @@ namespace Tests.VoiceToText
             Assert.Contains("SaveAcc_InfoTextBox \"Make sure your user name and password are right.\"", screen);
             Assert.DoesNotContain("message:", screen);
             Assert.Contains("Twitter_Acc \"me\"", run.Do("type VtT_SNS_SignIn_Password secret", "appbar sign in", "wait 1.1"));
+            // the password is kept encrypted, not as it was typed
+            Assert.DoesNotContain("secret", File.ReadAllText(Directory.GetFiles(run.Folder, "Twitter_Pass", SearchOption.AllDirectories).Single()));
             Assert.Single(Timeline(run.Do("back", "wait 1.2")));
             run.Do("tap Settings", "tap VtT_Setting_TW_Btn", "appbar sign out");
             Assert.Contains("Twitter_Acc \"No account\"", run.Do("back"));
@@ -131,6 +133,12 @@ namespace Tests.VoiceToText
             var rows = Timeline(run.Do("select VtT_Main_TB_Refresh 0", "wait 1.2"));
             Assert.Equal(2, rows.Length);
             Assert.EndsWith("|Fresh news", rows[0]);
+            // a dictation that found no connection leaves later refreshes working
+            File.AppendAllLines(run.SocialFile, new[] { Post(3, "1002", Now, "Later news") });
+            run.Do("network none", Say("hello_world"), "tap Messaging", "wait 0.1", "network wifi");
+            var screen = run.Do("hold Main_TB_Title_TextBox", "select VtT_Main_TB_Refresh 0", "wait 1.2");
+            Assert.Equal(3, Timeline(screen).Length);
+            Assert.DoesNotContain("MainWP7Progress", screen);
         }
 
         [Fact]
@@ -148,7 +156,9 @@ namespace Tests.VoiceToText
         public void VoiceReplyStartsWithTheNickAndIsStoredAsAnAnswerToTheTweet()
         {
             using var run = SignedIn();
-            var text = Box(run.Do("select Twitter_ListBox 0", "appbar reply", Say("hello_world"), "wait 0.1"));
+            // Back while the reply listens cancels it and gives the buttons back
+            Assert.Contains("appbar: [reply] [retweet]\n", run.Do("select Twitter_ListBox 0", "appbar reply", "back"));
+            var text = Box(run.Do("appbar reply", Say("hello_world"), "wait 0.1"));
             Assert.StartsWith("@bobby ", text);
             Assert.True(text.Length > "@bobby ".Length);
             Assert.StartsWith("== VtT_TwitterCommentPage ==", run.Do("appbar post", "wait 1.2"));

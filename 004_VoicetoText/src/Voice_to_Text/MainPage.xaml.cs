@@ -292,7 +292,7 @@ namespace Voice_to_Text
                     if (_IsoObj.VtT_Isolate_Load("LGE_SETTING", "Twitter_SuccFail").Equals("Success"))
                     {
                         _strTW_ID = _IsoObj.VtT_Isolate_Load("LGE_SETTING", "Twitter_ID");
-                        _strTW_Pass = _IsoObj.VtT_Isolate_Load("LGE_SETTING", "Twitter_Pass");
+                        _strTW_Pass = _IsoObj.VtT_Isolate_LoadProtected("LGE_SETTING", "Twitter_Pass");
                         _sessionTWKey = _IsoObj.VtT_Isolate_Load("LGE_SETTING", "TWSession_Key");
                         _sessionTWID = _IsoObj.VtT_Isolate_Load("LGE_SETTING", "TWSession_ID");
                         _userTWID = _IsoObj.VtT_Isolate_Load("LGE_SETTING", "TWUser_ID");
@@ -315,6 +315,7 @@ namespace Voice_to_Text
                             // Input is locked before the request so a tap cannot start recording
                             // or navigate while the fetch runs.
                             _boolAllEnable = false;
+                            _boolMainAggre_Cancel = false;
                             VtT_SNS_AggreMgrObj.GALRALIO_VtT_SNS_GetList(_strTW_ID, _strTW_Pass, 1, 1, _sessionTWKey, _sessionTWID);	//Twitter
                         }
                     }
@@ -376,6 +377,7 @@ namespace Voice_to_Text
                     MainWP7Progress.IsIndeterminate = true;
                     MainWP7Progress.Visibility = Visibility.Visible;
                     _boolAllEnable = false;
+                    _boolMainAggre_Cancel = false;
                     VtT_SNS_AggreMgr VtT_SNS_AggreMgrObj = new VtT_SNS_AggreMgr();
                     VtT_SNS_AggreMgrObj.GALRALIO_VtT_SNS_GetList(_strTW_ID, _strTW_Pass, 1, 1, _sessionTWKey, _sessionTWID);	//Twitter
                 }
@@ -660,9 +662,9 @@ namespace Voice_to_Text
             DependencyObject dispatcher = Deployment.Current;
             dispatcher.Dispatcher.BeginInvoke(() =>
             {
-                // _boolMainAggre_Cancel is set when recognition reports a lost connection. A
-                // timeline result arriving after that is dropped, but input is still re-enabled so
-                // the page does not stay locked.
+                // _boolMainAggre_Cancel is set when recognition reports a lost connection and
+                // cleared when a new fetch starts. A timeline result arriving while it is set is
+                // dropped, but input is still re-enabled so the page does not stay locked.
                 if (_boolMainAggre_Cancel)
                 {
                     _boolAllEnable = true;
@@ -860,8 +862,9 @@ namespace Voice_to_Text
                     else
                     {
 
-                        // A null result creates a fresh command, so the next recording starts from
-                        // a new command object.
+                        // A null result shuts the command down and creates a fresh one, so the
+                        // next recording starts from a new command object.
+                        nuance_command.Nuance_shutdown();
                         nuance_command = new NuanceResolveDictationCommand(this);
                     }
                 });
@@ -914,6 +917,8 @@ namespace Voice_to_Text
                 {
                     VtT_PopUp_Speak_Btn.Content = Voice_to_Text.Resources.Strings.STR_CONTENTS_UTILITY_SPEAK_ATT_SHORT;
                     VtT_PopUp.Height = 180;
+                    VtT_PopUp_Speak_Btn.Margin = new Thickness(14, 100, 0, 0);
+                    VtT_PopUp_ErrCancel_Btn.Margin = new Thickness(240, 100, 0, 0);
                     VtT_PopUp_TextBox.FontSize = 25;
                     VtT_PopUp_TextBox.Text = Voice_to_Text.Resources.Strings.STR_CONTENTS_SERVICEMENU_SORRY1_ATT_NORMAL;
                 }

@@ -185,6 +185,9 @@ namespace Voice_to_Text
                 e.Cancel = true;
                 VtT_TwitterComment_Cancel_Recording();
                 VtT_TwitterComment_Hide_PopUp();
+
+                AppBtn_Reply.IsEnabled = true;
+                AppBtn_ReTweet.IsEnabled = true;
             }
             else
             {
@@ -412,7 +415,8 @@ namespace Voice_to_Text
                 else
                 {
                     // A null result keeps the popup state and replaces the command for the next
-                    // attempt.
+                    // attempt, once the old one is shut down.
+                    nuance_command.Nuance_shutdown();
                     nuance_command = new NuanceResolveDictationCommand(this);
                 }
 
@@ -467,6 +471,8 @@ namespace Voice_to_Text
                                 Voice_to_Text.Resources.Strings.STR_CONTENTS_SERVICEMENU_SORRY1_ATT_NORMAL;
                             VtT_TwitterComment_PopUp_Speak_Btn.Content = Voice_to_Text.Resources.Strings.STR_CONTENTS_UTILITY_SPEAK_ATT_SHORT;
                             VtT_TwitterComment_PopUp.Height = SelOff_Height;
+                            VtT_TwitterComment_PopUp_Speak_Btn.Margin = NoneSelOff_Left;
+                            VtT_TwitterComment_PopUp_ErrCancel_Btn.Margin = NoneSelOff_Right;
                         }
                         else if(strError.CompareTo("Timed out waiting for result") == 0)
                         {
