@@ -1666,6 +1666,10 @@ namespace ScanSearchWP7
                     removalList.Clear();
                 }
                 //------------------
+                // No list at all is shown as an empty one, so the searching message goes and the
+                // failure popup below is shown.
+                if (items == null)
+                    items = new List<POIItem>();
                 items.Sort((POIItem a, POIItem b) =>
                 {
                     // Sort the items by the distance from the device
