@@ -278,6 +278,12 @@ namespace Tests.ScanSearch
             var history = run.Do("appbar Favorites", "tap History");
             foreach (var title in new[] { "Canlis", "Place 201", "Place 2" }) Assert.Contains("TextBlock \"" + title + "\"", history);
             Assert.DoesNotContain("TextBlock \"Place 1\"", history);
+
+            // A list file cut short reads as an empty list.
+            run.Do("quit");
+            File.WriteAllText(Path.Combine(folder, "mylist.dat"), "<MyListManager xmlns=\"http://schemas.datacontract.org/2004/07/ScanSearchWP7.DataModel\"><LastIndex>2");
+            Restart(run);
+            Assert.Contains("TextBlock emptyHistoryString", run.Do("appbar Favorites", "tap History"));
         }
 
         [Fact]

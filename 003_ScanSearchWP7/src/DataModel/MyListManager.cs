@@ -62,8 +62,16 @@ namespace ScanSearchWP7.DataModel
                         if (inFile.Length > 0)
                         {
                             DataContractSerializer ser = new DataContractSerializer(typeof(MyListManager));
-                            var myListManager = ser.ReadObject(inFile) as MyListManager;
-                            Debug.WriteLine("MyList was successfully loaded (size={0}, time={1})", inFile.Position, Debug.GetCurrentTimestampInMs() - start);
+                            MyListManager myListManager = null;
+                            try
+                            {
+                                myListManager = ser.ReadObject(inFile) as MyListManager;
+                                Debug.WriteLine("MyList was successfully loaded (size={0}, time={1})", inFile.Position, Debug.GetCurrentTimestampInMs() - start);
+                            }
+                            catch (Exception e)
+                            {
+                                Debug.WriteLine("MyList could not be read : " + e.Message);
+                            }
                             if (myListManager != null)
                             {
                                 return myListManager;
