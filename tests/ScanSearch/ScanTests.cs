@@ -70,6 +70,10 @@ namespace Tests.ScanSearch
             Shows(run, "Blue Hours", "Nora Vesk", "Jazz", "2010");
             run.Do("back", "tap bookButton");
             Assert.Contains(NotFound, Scan(run, "movie-harbor"));
+            // A cover whose review has no rating is still found.
+            StreetTests.WebData(run, "catalog.xml", "<catalog><cover kind=\"book\" image=\"covers/book-river.jpg\" price=\"$1\"><ContentId>9</ContentId><Title>No Stars</Title></cover></catalog>");
+            run.Do("back");
+            Assert.Contains("TextBlock titleText \"No Stars\"", Scan(run, "book-river"));
         }
 
         [Fact]

@@ -127,32 +127,32 @@ namespace ScanSearchWP7.Inteface
 			List<POIItem> poiList = new List<POIItem>();
 			
 			POIItem poi = new POIItem();
-			poi.Latitude = latitude + 200/AppConfigManager.GetMeterPerLatitude(latitude);
+			poi.Latitude = latitude + 200d/AppConfigManager.GetMeterPerLatitude(latitude);
 			poi.Longitude = longitude;
 			poi.Title = "North";
 			poiList.Add(poi);
 			
 			poi = new POIItem();
 			poi.Latitude = latitude;
-			poi.Longitude = longitude + 200/AppConfigManager.GetMeterPerLongitude(latitude);
+			poi.Longitude = longitude + 200d/AppConfigManager.GetMeterPerLongitude(latitude);
 			poi.Title = "East";
 			poiList.Add(poi);
 			
 			poi = new POIItem();
 			poi.Latitude = latitude;
-			poi.Longitude = longitude - 200/AppConfigManager.GetMeterPerLongitude(latitude);
+			poi.Longitude = longitude - 200d/AppConfigManager.GetMeterPerLongitude(latitude);
 			poi.Title = "West";
 			poiList.Add(poi);
 			
 			poi = new POIItem();
-			poi.Latitude = latitude + 220/AppConfigManager.GetMeterPerLatitude(latitude);
-			poi.Longitude = longitude - 10/AppConfigManager.GetMeterPerLongitude(latitude);
+			poi.Latitude = latitude + 220d/AppConfigManager.GetMeterPerLatitude(latitude);
+			poi.Longitude = longitude - 10d/AppConfigManager.GetMeterPerLongitude(latitude);
 			poi.Title = "North2";
 			poiList.Add(poi);
 			
 			poi = new POIItem();
-			poi.Latitude = latitude + 220/AppConfigManager.GetMeterPerLatitude(latitude);
-			poi.Longitude = longitude + 10/AppConfigManager.GetMeterPerLongitude(latitude);
+			poi.Latitude = latitude + 220d/AppConfigManager.GetMeterPerLatitude(latitude);
+			poi.Longitude = longitude + 10d/AppConfigManager.GetMeterPerLongitude(latitude);
 			poi.Title = "North3";
 			poiList.Add(poi);
 			
@@ -709,9 +709,9 @@ namespace ScanSearchWP7.Inteface
 										var rateElem = reviewElem.Element ("Rating");
 										string valr = (elem = rateElem) != null ? elem.Value : "";
 										// Strips the "평점" label so the remainder parses as a
-										// number, e.g. "평점4.5" gives 4.5.
+										// number, e.g. "평점4.5" gives 4.5; no number leaves 0.
 										valr = valr.Replace ("평점", "");
-										stars = double.Parse (valr);
+										double.TryParse (valr, NumberStyles.Float, CultureInfo.InvariantCulture, out stars);
 									}
 								}
 
@@ -882,6 +882,8 @@ namespace ScanSearchWP7.Inteface
 					}
 				} catch (Exception e) {
 					Debug.WriteLine ("SNSSignInAsync()" + e.Message);
+					if (SNSSignInCompleted != null)
+						SNSSignInCompleted (this, false);
 				}
 			}
 			);
@@ -892,49 +894,55 @@ namespace ScanSearchWP7.Inteface
 		{
 			System.Threading.Thread th = new System.Threading.Thread (() => {			// async 쓰레드로
 				Debug.WriteLine ("Starting SNSPostAsync thread");
-				GALRALIO_SNS_Mgr sns_Manager = new GALRALIO_SNS_Mgr ();
-				int lge_sns_type = 0;
-				switch (snsType) {
-				case SNSType.Twitter:
-					lge_sns_type = 1;
-					break;
-				case SNSType.FaceBook:
-					lge_sns_type = 0;
-					break;
-				}
-
-				Debug.WriteLine ("Posting to {0} message : {1}", (lge_sns_type == 1 ? "Twitter" : "Facebook"), message);
-
-				string ret = sns_Manager.GALRALIO_SNS_Mgr_Post (username, password, lge_sns_userID, lge_sns_type, message, lge_sns_sessionKey, lge_sns_sessionID);
-				Debug.WriteLine ("LGE_SNS_Mgr_Post returned " + ret);
-				
-				if (SNSPostCompleted == null)
-					return;
-				
-				if (String.IsNullOrEmpty (ret) || ret == "fail") {
-					SNSPostCompleted (sns_Manager, false);
-					return;
-				}
-				
-				string post_result = "";
-				// Same polling limit as sign-in: up to 90 one-second attempts. Anything other than
-				// "success", including a timeout, is reported as failure.
-				for (int i = 0; i < 90; ++i) {
-					post_result = sns_Manager.GALRALIO_SNS_Mgr_Post_Result ();
-					if (!String.IsNullOrEmpty (post_result)) {
+				try {
+					GALRALIO_SNS_Mgr sns_Manager = new GALRALIO_SNS_Mgr ();
+					int lge_sns_type = 0;
+					switch (snsType) {
+					case SNSType.Twitter:
+						lge_sns_type = 1;
+						break;
+					case SNSType.FaceBook:
+						lge_sns_type = 0;
 						break;
 					}
-					Thread.Sleep (1000);
-				}
+
+					Debug.WriteLine ("Posting to {0} message : {1}", (lge_sns_type == 1 ? "Twitter" : "Facebook"), message);
+
+					string ret = sns_Manager.GALRALIO_SNS_Mgr_Post (username, password, lge_sns_userID, lge_sns_type, message, lge_sns_sessionKey, lge_sns_sessionID);
+					Debug.WriteLine ("LGE_SNS_Mgr_Post returned " + ret);
 				
-				Debug.WriteLine ("LGE_SNS_Mgr_Post_Result returned : " + post_result);
+					if (SNSPostCompleted == null)
+						return;
 				
-				if (post_result == "success") {
-					SNSPostCompleted (sns_Manager, true);
-				} else {
-					SNSPostCompleted (sns_Manager, false);
+					if (String.IsNullOrEmpty (ret) || ret == "fail") {
+						SNSPostCompleted (sns_Manager, false);
+						return;
+					}
+				
+					string post_result = "";
+					// Same polling limit as sign-in: up to 90 one-second attempts. Anything other than
+					// "success", including a timeout, is reported as failure.
+					for (int i = 0; i < 90; ++i) {
+						post_result = sns_Manager.GALRALIO_SNS_Mgr_Post_Result ();
+						if (!String.IsNullOrEmpty (post_result)) {
+							break;
+						}
+						Thread.Sleep (1000);
+					}
+				
+					Debug.WriteLine ("LGE_SNS_Mgr_Post_Result returned : " + post_result);
+				
+					if (post_result == "success") {
+						SNSPostCompleted (sns_Manager, true);
+					} else {
+						SNSPostCompleted (sns_Manager, false);
+					}
+					return;
+				} catch (Exception e) {
+					Debug.WriteLine ("SNSPostAsync()" + e.Message);
+					if (SNSPostCompleted != null)
+						SNSPostCompleted (this, false);
 				}
-				return;
 			}
 			);
 			th.Start ();
