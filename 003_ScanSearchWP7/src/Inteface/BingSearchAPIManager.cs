@@ -44,6 +44,7 @@ namespace ScanSearchWP7.Inteface
         public bool CancelPOILoading = false;
         private int poiPageCount = 0;
         private int successfulPoiPageCount = 0;
+        private List<POIItem> pendingPoiList;
 
         private AutoResetEvent msnWeatherAsyncEvent;
 
@@ -398,7 +399,9 @@ namespace ScanSearchWP7.Inteface
 <SearchRadius>{5}</SearchRadius></QueryInformation></Queries></ClientRequest>";
             
             // Both counters are instance fields that the upload handler increments, so they are
-            // reset at the start of each call before any request goes out.
+            // reset at the start of each call before any request goes out. The list marks this
+            // call's answers, so late answers to an earlier call count for none.
+            List<POIItem> poi_list = pendingPoiList = new List<POIItem>();
             successfulPoiPageCount = poiPageCount = 0;
 
             // An empty query or one starting with "category:" is sent as a single space. The
@@ -411,8 +414,6 @@ namespace ScanSearchWP7.Inteface
             radius /= 1609;     // convert to (float) mile
 
             Utils.Debug.WriteLine("Try to get poi at ({0}, {1}), q={2}, id={3}, r={4}", latitude, longitude, query, localId, radius);
-
-            List<POIItem> poi_list = new List<POIItem>();
 
             const int MAX_RETRY = 3;
             const int COUNT_PER_PAGE = 10;
@@ -493,6 +494,8 @@ namespace ScanSearchWP7.Inteface
         // called in async manner depending on network latency
         private void getPOIItem_UploadStringCompleted(object sender, UploadStringCompletedEventArgs e)
         {
+            if (e.UserState != pendingPoiList)
+                return;
             try
             {
                 if (e.Error == null)
@@ -502,7 +505,8 @@ namespace ScanSearchWP7.Inteface
                     // Reached only when parsePOIData returns without throwing. A missing-element
                     // response is caught inside parsePOIData, so it still counts here as a
                     // successful page.
-                    ++successfulPoiPageCount;
+                    if (e.UserState == pendingPoiList)
+                        ++successfulPoiPageCount;
                 }
                 else
                 {
@@ -513,10 +517,11 @@ namespace ScanSearchWP7.Inteface
             {
                 Utils.Debug.WriteLine("Error in getPOIItem_UploadStringCompleted :" + err.Message);
             }
-            // Counted on every completion, including failed or throwing ones, so the wait loop in
-            // GetPOIItems can reach MAX_RETRY. Only successfulPoiPageCount tells good pages from
-            // bad.
-            ++poiPageCount;
+            // Counted on every completion of the current call, including failed or throwing ones,
+            // so the wait loop in GetPOIItems can reach MAX_RETRY. Only successfulPoiPageCount
+            // tells good pages from bad.
+            if (e.UserState == pendingPoiList)
+                ++poiPageCount;
         }
         private void parsePOIData(string xmldata, List<POIItem> poi_list)
         {

@@ -28,6 +28,9 @@ namespace ScanSearchWP7.Inteface
             string poi_url = searchUrlBase + string.Format(CultureInfo.InvariantCulture,
                 "bhv=searchspa&act={0}&xc={1}&yc={2}&rad={3}&geosort=on", category_string, longitude, latitude, radius);
             // Reset on each call; the handler raises them and the wait below reads poiPageCount.
+            // The list marks this call's answer, so a late answer to an earlier call counts for
+            // none.
+            List<POIItem> poi_list = pendingPoiList = new List<POIItem>();
             poiPageCount = 0;
             successfulPoiPageCount = 0;
 
@@ -38,7 +41,6 @@ namespace ScanSearchWP7.Inteface
             radius = radius / 1609d;
 
             Debug.WriteLine("Try to get poi at ({0}, {1}), q={2}, category={3}, r={4}", latitude, longitude, query, category_string, radius);
-            List<POIItem> poi_list = new List<POIItem>();
 
             Debug.WriteLine("Request url : " + poi_url);
 
@@ -83,6 +85,8 @@ namespace ScanSearchWP7.Inteface
         /// </summary>
         private void getPOIItem_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.UserState != pendingPoiList)
+                return;
             try
             {
                 if (e.Error == null)
@@ -91,7 +95,8 @@ namespace ScanSearchWP7.Inteface
                     parsePOIData(e.Result, poi_List);
                     // Counted even if parsing stopped partway, since parsePOIData catches its own
                     // errors; only a failure in XElement.Parse skips this.
-                    successfulPoiPageCount++;
+                    if (e.UserState == pendingPoiList)
+                        successfulPoiPageCount++;
                 }
                 else
                     Debug.WriteLine(e.Error);
@@ -102,7 +107,8 @@ namespace ScanSearchWP7.Inteface
                 Debug.WriteLine("Error in getPOIItem_UploadStringCompleted :" + ex.Message);
             }
             // Raised on errors too, so the waiting loop ends.
-            poiPageCount++;
+            if (e.UserState == pendingPoiList)
+                poiPageCount++;
         }
 
         /// <summary>
@@ -194,6 +200,7 @@ namespace ScanSearchWP7.Inteface
         }
         private string searchUrlBase = "http://local.search.ke.voila.fr/fr/windowsphone7/xml/fullxml?";
         int poiPageCount = 0, successfulPoiPageCount = 0;
+        List<POIItem> pendingPoiList;
     }
 
 }
