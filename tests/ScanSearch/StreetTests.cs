@@ -32,7 +32,7 @@ namespace Tests.ScanSearch
         }
 
         /// <summary>Web services data files of the run's own that replace the default ones.</summary>
-        static void WebData(PhoneRun run, string file, string text)
+        internal static void WebData(PhoneRun run, string file, string text)
         {
             var folder = Path.Combine(run.Folder, "web");
             Directory.CreateDirectory(folder);
@@ -47,13 +47,16 @@ namespace Tests.ScanSearch
 
         static string Front(string title) { return "TextBlock Title \"" + title + "\""; }
 
-        /// <summary>The source of the image named so in the app's views.</summary>
-        static string ImageOf(PhoneRun run, string name)
+        /// <summary>The element named so in the app's views.</summary>
+        static DependencyObject Named(PhoneRun run, string name)
         {
             DependencyObject Find(DependencyObject e) => e is FrameworkElement f && f.Name == name ? e
                 : Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(e)).Select(i => Find(VisualTreeHelper.GetChild(e, i))).FirstOrDefault(c => c != null);
-            return ((Find(run.Phone.Page) as Image)?.Source as BitmapImage)?.UriSource?.OriginalString;
+            return Find(run.Phone.Page);
         }
+
+        /// <summary>The source of the image named so in the app's views.</summary>
+        static string ImageOf(PhoneRun run, string name) { return ((Named(run, name) as Image)?.Source as BitmapImage)?.UriSource?.OriginalString; }
 
         /// <summary>Picks the information source in the settings panel.</summary>
         static void Source(PhoneRun run, string source)
@@ -93,6 +96,11 @@ namespace Tests.ScanSearch
 
             Assert.Contains("Image myLocationButton", run.Do("drag bgImage1 0 400", "wait 0.1"));
             Assert.DoesNotContain("Image myLocationButton", run.Do("tap myLocationButton", "wait 0.1"));
+
+            // 1600 px down, the rings that stay below the screen's bottom edge (1360 px beyond it) are not drawn.
+            run.Do("drag bgImage1 0 800", "drag bgImage1 0 800", "wait 0.1");
+            var arcs = ((Canvas)Named(run, "ellipseContainer")).Children.OfType<System.Windows.Shapes.Path>();
+            Assert.Equal(new[] { 1500.0, 1650, 1800 }, arcs.Select(p => ((ArcSegment)((PathGeometry)p.Data).Figures[0].Segments[0]).Size.Width));
         }
 
         [Fact]

@@ -292,7 +292,8 @@ namespace ScanSearchWP7.Views
                         int radius = halfInterval * i;
 
                         // Rings under 640 px are drawn whole. Larger ones are drawn only as one
-                        // arc between the two screen edges at the corner facing the centre.
+                        // arc between the two screen edges at the corner facing the centre, and
+                        // not at all while they stay beyond either edge.
                         if (radius < 640)
                         {
                             Ellipse ellipse = new Ellipse();
@@ -306,7 +307,7 @@ namespace ScanSearchWP7.Views
 
                             ellipseContainer.Children.Add(ellipse);
                         }
-                        else
+                        else if (radius > onScreenX && radius > onScreenY)
                         {
                             // onScreenX and onScreenY are how far the scaled centre lies beyond
                             // half the width (320) and half the height (240). xOffset and yOffset
