@@ -1538,6 +1538,10 @@ namespace ScanSearchWP7
                 // the check that drops its results.
                 sharedAPIManager.CancelPOILoading = false;
                 threadPOI = new Thread(ThreadMakePOIControls);
+                // The ID may be one a canceled thread had before it ended; the new thread is not
+                // canceled.
+                lock (canceledThreadList)
+                    canceledThreadList.Remove(threadPOI.ManagedThreadId);
                 threadPOI.Start(searchStr);
             }
             ));
@@ -1773,14 +1777,18 @@ namespace ScanSearchWP7
         // ------------ POI 가져오는 thread의 Id 넣기,빼기, 대조
         static internal void AddToCanceledThreadList(int thread_id)
         {
-            canceledThreadList.Add(thread_id);
+            lock (canceledThreadList)
+                canceledThreadList.Add(thread_id);
         }
 
         static internal bool IsThreadCanceled(int thread_id)
         {
-            if (canceledThreadList.Contains(thread_id))
+            lock (canceledThreadList)
             {
-                return true;
+                if (canceledThreadList.Contains(thread_id))
+                {
+                    return true;
+                }
             }
             return false;
         }
@@ -2191,6 +2199,11 @@ namespace ScanSearchWP7
                 catch (Exception exp)
                 {
                     Debug.WriteLine(exp.Message);
+                    // No scan was started, so the next press may start one.
+                    lock (this)
+                    {
+                        isAlreadyRequestedImageMatching = false;
+                    }
                 }
             }
             ));
@@ -2227,6 +2240,8 @@ namespace ScanSearchWP7
                             threadScanBarcode();
                         }
                     );
+                lock (canceledThreadList)
+                    canceledThreadList.Remove(barcodeScanThread.ManagedThreadId);
 	            barcodeScanThread.Start();
             }            
         }
@@ -2363,7 +2378,7 @@ namespace ScanSearchWP7
                 // The driver is put back to mode 0 only when scanning was stopped from outside.
                 // After a successful read, barcodeScanning is still true here, so the mode is left
                 // as set.
-                if (cam != null && barcodeScanning == false)
+                if (cam != null && barcodeScanning == false && !IsThreadCanceled(thread_id))
                 {
                     cam.SetCustomProperty(modeGuid, 0);
                     Debug.WriteLine("Set camera driver to normal mode");
@@ -2373,9 +2388,10 @@ namespace ScanSearchWP7
             {
                 Debug.WriteLine("Error in setting barcode scan mode : " + e.ToString());
             }
-            // Always cleared on the way out, so the next BarcodeCanStart starts a new thread
-            // instead of seeing a running scan.
-            barcodeScanning = false;
+            // Cleared on the way out, so the next BarcodeCanStart starts a new thread instead of
+            // seeing a running scan; a thread that a newer one replaced leaves it to that one.
+            if (!IsThreadCanceled(thread_id))
+                barcodeScanning = false;
             
             // Exit if Application is in background mode
             if (!App.isApplicationForeground)
