@@ -185,6 +185,7 @@ namespace ScanSearchWP7.Inteface
 			int meterPerLon = AppConfigManager.GetMeterPerLongitude (latitude);
 
 			string baseapi = "http://ajax.googleapis.com/ajax/services/search/local?v=1.0&q={0}&sll={1},{2}&sspn={4},{5}&rsz=large&start={3}";
+			query = HttpUtility.UrlEncode (query);
 			// sspn is the search span in degrees: twice the radius divided by metres per degree.
 			// For example, radius 500 m with 111000 m per degree of latitude gives 1000 / 111000 ≈
 			// 0.009. InvariantCulture keeps '.' as the decimal separator in the URL whatever the
@@ -318,7 +319,8 @@ namespace ScanSearchWP7.Inteface
 			if (e.Error != null) {
 				// A failed request still counts as received, so the waiting loop can finish once
 				// all four requests have answered. Only parsed pages raise validPageCount.
-				resultContext.receivedPageCount++;
+				lock (resultContext.poiList)
+					resultContext.receivedPageCount++;
 			} else {
 				try {
 					// All four completion callbacks add to the same list, so it is locked while a
@@ -342,7 +344,8 @@ namespace ScanSearchWP7.Inteface
 					}
 				} catch {
 					// A page that fails to parse still counts as received, so the wait can end.
-					resultContext.receivedPageCount++;
+					lock (resultContext.poiList)
+						resultContext.receivedPageCount++;
 				}
 			}
 		}
@@ -503,6 +506,9 @@ namespace ScanSearchWP7.Inteface
 			
 			string[] ret;
 			
+			// Made before the request, as the answer may come before the request call returns.
+			if (updateCheckAsyncEvent == null)
+				updateCheckAsyncEvent = new AutoResetEvent (false);
 			try {
 				WebClient updateCheckerClient = GetWebClient ();
 				updateCheckerClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler (updateCheckerClient_DownloadStringCompleted);
@@ -515,8 +521,6 @@ namespace ScanSearchWP7.Inteface
 				return false;
 			}
 
-			if (updateCheckAsyncEvent == null)
-				updateCheckAsyncEvent = new AutoResetEvent (false);
 			// Blocks the caller until updateCheckerClient_DownloadStringCompleted calls Set, so
 			// this must not run on the thread that delivers the WebClient completion.
 			updateCheckAsyncEvent.WaitOne ();
@@ -615,13 +619,17 @@ namespace ScanSearchWP7.Inteface
 			Debug.WriteLine ("Sending request to image matching server. Size={0} bytes.", imageStream.Length);
 			Dictionary<string, object> arg = new Dictionary<string, object> ();
 			arg.Add ("upload_img", imageStream);
-			arg.Add ("latitude", latitude.ToString ());
-			arg.Add ("longitude", longitude.ToString ());
+			arg.Add ("latitude", latitude.ToString (CultureInfo.InvariantCulture));
+			arg.Add ("longitude", longitude.ToString (CultureInfo.InvariantCulture));
 			
-			string returnStr = HttpClient.SendHttpMultipart (url, arg); 
-			// This method disposes the caller's stream once the upload is done, so the stream
-			// can't be reused afterwards.
-			imageStream.Dispose ();
+			string returnStr;
+			// This method disposes the caller's stream once the upload is done or has failed,
+			// so the stream can't be reused afterwards.
+			try {
+				returnStr = HttpClient.SendHttpMultipart (url, arg); 
+			} finally {
+				imageStream.Dispose ();
+			}
 
 			// null means the server gave no response. An empty MatchingResultItem means the reply
 			// was unparsable or lacked Result/Content. A missing ContentId makes long.Parse throw,
@@ -765,7 +773,9 @@ namespace ScanSearchWP7.Inteface
 				List<POIItem> resultPoi = new List<POIItem> ();
 				
 				DataContractJsonSerializer ser = new DataContractJsonSerializer (typeof(GooglePOIResults));
-				GooglePOIResults results = ser.ReadObject (e.Result) as GooglePOIResults;
+				GooglePOIResults results;
+				using (Stream stream = e.Result)
+					results = ser.ReadObject (stream) as GooglePOIResults;
 				foreach (GoogleResult goo in results.responseData.results) {
 					POIItem poi = new POIItem ();
 					poi.Latitude = goo.lat;

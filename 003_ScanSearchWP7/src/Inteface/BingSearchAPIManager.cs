@@ -63,8 +63,13 @@ namespace ScanSearchWP7.Inteface
             }
 
             Utils.Debug.WriteLine("Try to get weather of {0} using Bing ", cityName);
-            string url = searchUrlBase + String.Format("&q=weather,{0}&domains=Weather", cityName);
+            string url = searchUrlBase + String.Format("&q=weather,{0}&domains=Weather", HttpUtility.UrlEncode(cityName));
 
+            // Made before the request, as the answer may come before the request call returns.
+            if (weatherAsyncEvent == null)
+            {
+                weatherAsyncEvent = new AutoResetEvent(false);
+            }
             try
             {
                 WebClient webClient = APIManager.sharedAPIManager.GetWebClient();
@@ -75,11 +80,6 @@ namespace ScanSearchWP7.Inteface
             {
                 Utils.Debug.WriteLine("Error in sending request for weather :" + err);
                 return weatherInfo;
-            }
-
-            if (weatherAsyncEvent == null)
-            {
-                weatherAsyncEvent = new AutoResetEvent(false);
             }
 
             // Blocks until weatherClient_DownloadStringCompleted sets the event, so this call has
@@ -666,6 +666,11 @@ namespace ScanSearchWP7.Inteface
             string url = string.Format(CultureInfo.InvariantCulture, "http://weather.partners.msn.com/find.aspx?outputview=standard&weasearchstr={0},{1}&culture={2}&weadegreetype=F&src=galralio-windowsph7", latitude, longitude, MainPage.currentCulture.Name);
             Utils.Debug.WriteLine("Try to get weather of {0},{1} using MSN weather (url={2})", latitude, longitude, url);
 
+            // Made before the request, as the answer may come before the request call returns.
+            if(msnWeatherAsyncEvent == null)
+            {
+                msnWeatherAsyncEvent = new AutoResetEvent(false);
+            }
             try
             {
                 WebClient webClient = APIManager.sharedAPIManager.GetWebClient();
@@ -676,11 +681,6 @@ namespace ScanSearchWP7.Inteface
             {
                 Utils.Debug.WriteLine("Error in sending request for weather :" + err);
                 return weatherInfo;
-            }
-
-            if(msnWeatherAsyncEvent == null)
-            {
-                msnWeatherAsyncEvent = new AutoResetEvent(false);
             }
 
             // Same blocking pattern as the city-name overload.
