@@ -97,6 +97,8 @@ namespace ScanSearchWP7.Views
         {
             base.OnNavigatedTo(e);
             Debug.WriteLine("CalibrationLocationPage: OnNavigatedTo");
+            // Back on the page, the answer to a search still in progress is taken again.
+            APIManager.sharedAPIManager.FindLocationCompleted += new APIManager.FindLocationHandler(this.apiManager_FindLocationCompleted);
         }
 
         protected override void OnNavigatedFrom(NavigationEventArgs e)
@@ -106,6 +108,8 @@ namespace ScanSearchWP7.Views
             // A search still in progress leaves the progress bar visible, so it is hidden when
             // leaving the page.
             loadingProgressBar.Visibility = Visibility.Collapsed;
+            // The shared manager keeps no handler of a page that is gone.
+            APIManager.sharedAPIManager.FindLocationCompleted -= new APIManager.FindLocationHandler(this.apiManager_FindLocationCompleted);
         }
 
         private void CalibrationLocationPage_OrientationChanged(object sender, OrientationChangedEventArgs e)
@@ -292,8 +296,9 @@ namespace ScanSearchWP7.Views
                     mapControl = null;
                 }
 
-                // Centres on the sensor position at zoom 15 and marks it with a pin.
-                if (mapControl != null)
+                // Centres on the sensor position at zoom 15 and marks it with a pin, once: a later
+                // Loaded keeps the pin and the user's view.
+                if (mapControl != null && mapControl.Children.Count == 0)
                 {
                     SensorManager sm = SensorManager.sharedSensorManager;
 
@@ -303,7 +308,7 @@ namespace ScanSearchWP7.Views
 
                     Pushpin pin = new Pushpin();
                     pin.Location = location;
-                    pin.PositionOrigin = new PositionOrigin(0.0, 100.0);
+                    pin.PositionOrigin = new PositionOrigin(0.0, 1.0);
 
                     mapControl.SetView(location, 15);
                     mapControl.Children.Add(pin);
