@@ -177,10 +177,11 @@ namespace ScanSearchWP7.Sensors
                     else
                         degree = maxAngle;
                     //only update if confidence is enough and new value is modified enough to avoid fluctuation around values
-                    if (maxCount > COMPASS_STEADY_THRESHOLD && Math.Abs((long)previousDegree - degree) >= 4 && Math.Abs((long)previousDegree - 360 - degree) >= 4)
+                    if (maxCount > COMPASS_STEADY_THRESHOLD && Math.Abs((long)previousDegree - degree) >= 4 && Math.Abs((long)previousDegree - 360 - degree) >= 4 && Math.Abs((long)degree - 360 - previousDegree) >= 4)
                     {
                         // Accepted only when at least 8 of 12 readings agree and the change is at
-                        // least 4°; a previous 358 and a new 1 count as 3 apart and are ignored.
+                        // least 4°; a previous 358 and a new 1, or the other way round, count as 3
+                        // apart and are ignored.
                         previousDegree = degree;
                     }
                     // Returns the last accepted value, not the new estimate.

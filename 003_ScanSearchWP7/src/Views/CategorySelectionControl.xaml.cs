@@ -166,14 +166,14 @@ namespace ScanSearchWP7.Views
         {
             Button senderButton = sender as Button;
             CategoryInfoItem selectedItem = senderButton.Tag as CategoryInfoItem;
-            // The new item is marked first, then the previous one is cleared. Tapping the item
-            // that is already selected skips the refresh.
+            // The new item is marked first, then the previous one, if any, is cleared. Tapping
+            // the item that is already selected skips the refresh.
             selectedItem.IsSelected = true;
 
-            if (this._selectedItem != null &&
-                this._selectedItem != selectedItem)
+            if (this._selectedItem != selectedItem)
             {
-                this._selectedItem.IsSelected = false;
+                if (this._selectedItem != null)
+                    this._selectedItem.IsSelected = false;
                 this.updateCategoryList();
             }
 
