@@ -127,32 +127,32 @@ namespace ScanSearchWP7.Inteface
 			List<POIItem> poiList = new List<POIItem>();
 			
 			POIItem poi = new POIItem();
-			poi.Latitude = latitude + 200/AppConfigManager.GetMeterPerLatitude(latitude);
+			poi.Latitude = latitude + 200d/AppConfigManager.GetMeterPerLatitude(latitude);
 			poi.Longitude = longitude;
 			poi.Title = "North";
 			poiList.Add(poi);
 			
 			poi = new POIItem();
 			poi.Latitude = latitude;
-			poi.Longitude = longitude + 200/AppConfigManager.GetMeterPerLongitude(latitude);
+			poi.Longitude = longitude + 200d/AppConfigManager.GetMeterPerLongitude(latitude);
 			poi.Title = "East";
 			poiList.Add(poi);
 			
 			poi = new POIItem();
 			poi.Latitude = latitude;
-			poi.Longitude = longitude - 200/AppConfigManager.GetMeterPerLongitude(latitude);
+			poi.Longitude = longitude - 200d/AppConfigManager.GetMeterPerLongitude(latitude);
 			poi.Title = "West";
 			poiList.Add(poi);
 			
 			poi = new POIItem();
-			poi.Latitude = latitude + 220/AppConfigManager.GetMeterPerLatitude(latitude);
-			poi.Longitude = longitude - 10/AppConfigManager.GetMeterPerLongitude(latitude);
+			poi.Latitude = latitude + 220d/AppConfigManager.GetMeterPerLatitude(latitude);
+			poi.Longitude = longitude - 10d/AppConfigManager.GetMeterPerLongitude(latitude);
 			poi.Title = "North2";
 			poiList.Add(poi);
 			
 			poi = new POIItem();
-			poi.Latitude = latitude + 220/AppConfigManager.GetMeterPerLatitude(latitude);
-			poi.Longitude = longitude + 10/AppConfigManager.GetMeterPerLongitude(latitude);
+			poi.Latitude = latitude + 220d/AppConfigManager.GetMeterPerLatitude(latitude);
+			poi.Longitude = longitude + 10d/AppConfigManager.GetMeterPerLongitude(latitude);
 			poi.Title = "North3";
 			poiList.Add(poi);
 			
@@ -185,6 +185,7 @@ namespace ScanSearchWP7.Inteface
 			int meterPerLon = AppConfigManager.GetMeterPerLongitude (latitude);
 
 			string baseapi = "http://ajax.googleapis.com/ajax/services/search/local?v=1.0&q={0}&sll={1},{2}&sspn={4},{5}&rsz=large&start={3}";
+			query = HttpUtility.UrlEncode (query);
 			// sspn is the search span in degrees: twice the radius divided by metres per degree.
 			// For example, radius 500 m with 111000 m per degree of latitude gives 1000 / 111000 ≈
 			// 0.009. InvariantCulture keeps '.' as the decimal separator in the URL whatever the
@@ -318,7 +319,8 @@ namespace ScanSearchWP7.Inteface
 			if (e.Error != null) {
 				// A failed request still counts as received, so the waiting loop can finish once
 				// all four requests have answered. Only parsed pages raise validPageCount.
-				resultContext.receivedPageCount++;
+				lock (resultContext.poiList)
+					resultContext.receivedPageCount++;
 			} else {
 				try {
 					// All four completion callbacks add to the same list, so it is locked while a
@@ -342,7 +344,8 @@ namespace ScanSearchWP7.Inteface
 					}
 				} catch {
 					// A page that fails to parse still counts as received, so the wait can end.
-					resultContext.receivedPageCount++;
+					lock (resultContext.poiList)
+						resultContext.receivedPageCount++;
 				}
 			}
 		}
@@ -503,6 +506,9 @@ namespace ScanSearchWP7.Inteface
 			
 			string[] ret;
 			
+			// Made before the request, as the answer may come before the request call returns.
+			if (updateCheckAsyncEvent == null)
+				updateCheckAsyncEvent = new AutoResetEvent (false);
 			try {
 				WebClient updateCheckerClient = GetWebClient ();
 				updateCheckerClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler (updateCheckerClient_DownloadStringCompleted);
@@ -515,8 +521,6 @@ namespace ScanSearchWP7.Inteface
 				return false;
 			}
 
-			if (updateCheckAsyncEvent == null)
-				updateCheckAsyncEvent = new AutoResetEvent (false);
 			// Blocks the caller until updateCheckerClient_DownloadStringCompleted calls Set, so
 			// this must not run on the thread that delivers the WebClient completion.
 			updateCheckAsyncEvent.WaitOne ();
@@ -615,13 +619,17 @@ namespace ScanSearchWP7.Inteface
 			Debug.WriteLine ("Sending request to image matching server. Size={0} bytes.", imageStream.Length);
 			Dictionary<string, object> arg = new Dictionary<string, object> ();
 			arg.Add ("upload_img", imageStream);
-			arg.Add ("latitude", latitude.ToString ());
-			arg.Add ("longitude", longitude.ToString ());
+			arg.Add ("latitude", latitude.ToString (CultureInfo.InvariantCulture));
+			arg.Add ("longitude", longitude.ToString (CultureInfo.InvariantCulture));
 			
-			string returnStr = HttpClient.SendHttpMultipart (url, arg); 
-			// This method disposes the caller's stream once the upload is done, so the stream
-			// can't be reused afterwards.
-			imageStream.Dispose ();
+			string returnStr;
+			// This method disposes the caller's stream once the upload is done or has failed,
+			// so the stream can't be reused afterwards.
+			try {
+				returnStr = HttpClient.SendHttpMultipart (url, arg); 
+			} finally {
+				imageStream.Dispose ();
+			}
 
 			// null means the server gave no response. An empty MatchingResultItem means the reply
 			// was unparsable or lacked Result/Content. A missing ContentId makes long.Parse throw,
@@ -709,9 +717,9 @@ namespace ScanSearchWP7.Inteface
 										var rateElem = reviewElem.Element ("Rating");
 										string valr = (elem = rateElem) != null ? elem.Value : "";
 										// Strips the "평점" label so the remainder parses as a
-										// number, e.g. "평점4.5" gives 4.5.
+										// number, e.g. "평점4.5" gives 4.5; no number leaves 0.
 										valr = valr.Replace ("평점", "");
-										stars = double.Parse (valr);
+										double.TryParse (valr, NumberStyles.Float, CultureInfo.InvariantCulture, out stars);
 									}
 								}
 
@@ -765,7 +773,9 @@ namespace ScanSearchWP7.Inteface
 				List<POIItem> resultPoi = new List<POIItem> ();
 				
 				DataContractJsonSerializer ser = new DataContractJsonSerializer (typeof(GooglePOIResults));
-				GooglePOIResults results = ser.ReadObject (e.Result) as GooglePOIResults;
+				GooglePOIResults results;
+				using (Stream stream = e.Result)
+					results = ser.ReadObject (stream) as GooglePOIResults;
 				foreach (GoogleResult goo in results.responseData.results) {
 					POIItem poi = new POIItem ();
 					poi.Latitude = goo.lat;
@@ -882,6 +892,8 @@ namespace ScanSearchWP7.Inteface
 					}
 				} catch (Exception e) {
 					Debug.WriteLine ("SNSSignInAsync()" + e.Message);
+					if (SNSSignInCompleted != null)
+						SNSSignInCompleted (this, false);
 				}
 			}
 			);
@@ -892,49 +904,55 @@ namespace ScanSearchWP7.Inteface
 		{
 			System.Threading.Thread th = new System.Threading.Thread (() => {			// async 쓰레드로
 				Debug.WriteLine ("Starting SNSPostAsync thread");
-				GALRALIO_SNS_Mgr sns_Manager = new GALRALIO_SNS_Mgr ();
-				int lge_sns_type = 0;
-				switch (snsType) {
-				case SNSType.Twitter:
-					lge_sns_type = 1;
-					break;
-				case SNSType.FaceBook:
-					lge_sns_type = 0;
-					break;
-				}
-
-				Debug.WriteLine ("Posting to {0} message : {1}", (lge_sns_type == 1 ? "Twitter" : "Facebook"), message);
-
-				string ret = sns_Manager.GALRALIO_SNS_Mgr_Post (username, password, lge_sns_userID, lge_sns_type, message, lge_sns_sessionKey, lge_sns_sessionID);
-				Debug.WriteLine ("LGE_SNS_Mgr_Post returned " + ret);
-				
-				if (SNSPostCompleted == null)
-					return;
-				
-				if (String.IsNullOrEmpty (ret) || ret == "fail") {
-					SNSPostCompleted (sns_Manager, false);
-					return;
-				}
-				
-				string post_result = "";
-				// Same polling limit as sign-in: up to 90 one-second attempts. Anything other than
-				// "success", including a timeout, is reported as failure.
-				for (int i = 0; i < 90; ++i) {
-					post_result = sns_Manager.GALRALIO_SNS_Mgr_Post_Result ();
-					if (!String.IsNullOrEmpty (post_result)) {
+				try {
+					GALRALIO_SNS_Mgr sns_Manager = new GALRALIO_SNS_Mgr ();
+					int lge_sns_type = 0;
+					switch (snsType) {
+					case SNSType.Twitter:
+						lge_sns_type = 1;
+						break;
+					case SNSType.FaceBook:
+						lge_sns_type = 0;
 						break;
 					}
-					Thread.Sleep (1000);
-				}
+
+					Debug.WriteLine ("Posting to {0} message : {1}", (lge_sns_type == 1 ? "Twitter" : "Facebook"), message);
+
+					string ret = sns_Manager.GALRALIO_SNS_Mgr_Post (username, password, lge_sns_userID, lge_sns_type, message, lge_sns_sessionKey, lge_sns_sessionID);
+					Debug.WriteLine ("LGE_SNS_Mgr_Post returned " + ret);
 				
-				Debug.WriteLine ("LGE_SNS_Mgr_Post_Result returned : " + post_result);
+					if (SNSPostCompleted == null)
+						return;
 				
-				if (post_result == "success") {
-					SNSPostCompleted (sns_Manager, true);
-				} else {
-					SNSPostCompleted (sns_Manager, false);
+					if (String.IsNullOrEmpty (ret) || ret == "fail") {
+						SNSPostCompleted (sns_Manager, false);
+						return;
+					}
+				
+					string post_result = "";
+					// Same polling limit as sign-in: up to 90 one-second attempts. Anything other than
+					// "success", including a timeout, is reported as failure.
+					for (int i = 0; i < 90; ++i) {
+						post_result = sns_Manager.GALRALIO_SNS_Mgr_Post_Result ();
+						if (!String.IsNullOrEmpty (post_result)) {
+							break;
+						}
+						Thread.Sleep (1000);
+					}
+				
+					Debug.WriteLine ("LGE_SNS_Mgr_Post_Result returned : " + post_result);
+				
+					if (post_result == "success") {
+						SNSPostCompleted (sns_Manager, true);
+					} else {
+						SNSPostCompleted (sns_Manager, false);
+					}
+					return;
+				} catch (Exception e) {
+					Debug.WriteLine ("SNSPostAsync()" + e.Message);
+					if (SNSPostCompleted != null)
+						SNSPostCompleted (this, false);
 				}
-				return;
 			}
 			);
 			th.Start ();
