@@ -648,6 +648,13 @@ namespace ZenvoVo.Phone.Controls
         private void OnScrollStoryboardCompleted(object sender, EventArgs e)
         {
             _isScrolling = false;
+
+            // A finished storyboard holds its end value over X until stopped, so the direct moves
+            // of X would be lost; the end value is kept as X itself.
+            var translateTransform = ContainerPanel.RenderTransform as TranslateTransform;
+            double x = translateTransform.X;
+            ScrollStoryboard.Stop();
+            translateTransform.X = x;
         }
 
         protected void UpdateItemStyle()

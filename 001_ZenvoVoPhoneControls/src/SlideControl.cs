@@ -526,6 +526,8 @@ namespace ZenvoVo.Phone.Controls
         {
             int newIndex = _newIndex;
             SelectedItem = (_containerPanel.Children[newIndex] as ContentPresenter).Content;
+            // A finished storyboard holds its end value over X until stopped, which would hide the jump.
+            _scrollStoryboard.Stop();
             ScrollTo(2, false);
 
             _containerPanel.IsHitTestVisible = true;
