@@ -152,6 +152,7 @@ namespace System.Windows
             child.ParentCore = this;
             child.OnInheritedContextChanged();
             if (IsLoaded) child.RaiseLoaded();
+            (this as FrameworkElement)?.QueueLayoutUpdated();
         }
 
         internal void RemoveChild(UIElement child)
@@ -160,6 +161,7 @@ namespace System.Windows
             child.ParentCore = null;
             if (child.IsLoaded) child.RaiseUnloaded();
             child.OnInheritedContextChanged();
+            (this as FrameworkElement)?.QueueLayoutUpdated();
         }
 
         internal virtual void OnInheritedContextChanged() { }
@@ -250,6 +252,9 @@ namespace System.Windows
             if (e.Property == DataContextProperty) PropagateDataContext();
             if (e.Property == WidthProperty || e.Property == HeightProperty) RaiseSizeChanged();
         }
+
+        /// <summary>The layout pass that follows a change of the live tree, as on the phone: LayoutUpdated comes through the dispatcher.</summary>
+        internal void QueueLayoutUpdated() { if (IsLoaded) Dispatcher?.BeginInvoke(() => LayoutUpdated?.Invoke(this, EventArgs.Empty)); }
 
         internal void RaiseSizeChanged() { SizeChanged?.Invoke(this, new SizeChangedEventArgs(new Size(), new Size(ActualWidth, ActualHeight))); }
 
