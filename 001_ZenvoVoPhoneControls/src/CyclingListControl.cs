@@ -526,7 +526,7 @@ namespace ZenvoVo.Phone.Controls
             }
 
             // While this flag is set, style updates and scroll-on-select are skipped until the
-            // size-change handler clears it.
+            // layout handler clears it.
             _isUpdatingContainer = true;
 
             ContainerPanel.Children.Clear();
@@ -556,15 +556,16 @@ namespace ZenvoVo.Phone.Controls
 
             ContainerPanel.Children.Add(ItemsPanel);
             // The strip's size is only known after layout, so the rest of the setup waits for the
-            // next size change and then unhooks itself.
-            ContainerPanel.SizeChanged += this.ContainerPanel_SizeChanged;
+            // next layout pass, which comes whether or not the size changed, and then unhooks itself.
+            ContainerPanel.LayoutUpdated -= this.ContainerPanel_LayoutUpdated;
+            ContainerPanel.LayoutUpdated += this.ContainerPanel_LayoutUpdated;
         }
 
-        private void ContainerPanel_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void ContainerPanel_LayoutUpdated(object sender, EventArgs e)
         {
             _isUpdatingContainer = false;
 
-            ContainerPanel.SizeChanged -= this.ContainerPanel_SizeChanged;
+            ContainerPanel.LayoutUpdated -= this.ContainerPanel_LayoutUpdated;
 
             // The copies are clamped to the control size, so each holds at most one screen of
             // content.

@@ -67,6 +67,9 @@ namespace Tests.ZenvoVo
             Assert.Equal("Wed", Regex.Match(screen, "SelectedDay \"(\\w+)\"").Groups[1].Value);
             Assert.Single(Regex.Matches(screen, "SelectedDay"));
             Assert.Contains("day: Thu", run.Do("drag Cycling -100 0"));
+            dynamic cycling = run.Phone.Page.FindName("Cycling");      // the app's own load of the controls
+            cycling.ItemsSource = new[] { "Sat", "Sun", "Thu" };   // no wider than the control: the panel keeps its size
+            Assert.Contains("SelectedDay \"Thu\"", run.Do("wait 0"));
         }
 
         [Fact]
