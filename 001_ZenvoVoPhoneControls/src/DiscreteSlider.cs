@@ -232,6 +232,9 @@ namespace ZenvoVo.Phone.Controls
 			{
 				throw new Exception("Maximum must be greater than Minimum");
 			}
+			// Value is kept within the new range, and the fill is redrawn for it.
+			Value = Math.Min(Value, newMaximum);
+			updateSlideVisual();
 		}
 
 		/// <summary>
@@ -246,6 +249,8 @@ namespace ZenvoVo.Phone.Controls
             {
                 throw new Exception("Minimum cannot be greater than or equal to Maximum");
             }
+            Value = Math.Max(Value, newMinimum);
+            updateSlideVisual();
 		}
 
 		private void updateSlideVisual()

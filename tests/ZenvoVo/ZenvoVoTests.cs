@@ -1,5 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
+using System.Windows.Controls;
+using System.Windows.Media;
 using Xunit;
 using ZenvoVo.Phone.Controls;
 
@@ -24,6 +26,9 @@ namespace Tests.ZenvoVo
         {
             using var run = new PhoneRun("ZenvoVoExample");
             Assert.Contains("slider: 100", run.Do("tap Slider 450 20"));
+            dynamic shown = run.Phone.Page.FindName("Slider");
+            shown.Maximum = 200;                                    // Value 100 stays: half filled
+            Assert.Equal(0.5, ((Grid)((Border)VisualTreeHelper.GetChild(shown, 0)).Child).ColumnDefinitions[0].Width.Value);
             Assert.Contains("slider: 0", run.Do("drag Slider -1000 0"));
             var slider = new DiscreteSlider { Maximum = 20, Minimum = 10 };
             double raised = 0;
@@ -31,6 +36,8 @@ namespace Tests.ZenvoVo
             slider.Value = 35;
             Assert.Equal(20, slider.Value);
             Assert.Equal(20, raised);
+            slider.Maximum = 15;
+            Assert.Equal(15, slider.Value);
             Assert.ThrowsAny<Exception>(() => slider.Maximum = 10);
             Assert.ThrowsAny<Exception>(() => new DiscreteSlider().Minimum = 100);
         }
