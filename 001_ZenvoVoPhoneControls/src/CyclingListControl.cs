@@ -326,9 +326,9 @@ namespace ZenvoVo.Phone.Controls
             ScrollStoryboard.Children.Add(animation);
             ScrollStoryboard.Completed += OnScrollStoryboardCompleted;
 
-            // The clip uses Width and Height, not the actual size, so it matches only when those
-            // are set explicitly.
-            Clip = new RectangleGeometry { Rect =  new Rect(0, 0, this.Width, this.Height) };
+            // The clip follows the actual size, so it needs no explicit Width and Height and keeps up
+            // with later resizes.
+            SizeChanged += (s, e) => Clip = new RectangleGeometry { Rect =  new Rect(0, 0, this.ActualWidth, this.ActualHeight) };
 
             UpdateItemContainer();
         }

@@ -86,6 +86,9 @@ namespace Tests.ZenvoVo
             Assert.Contains("day: Fri", run.Do("drag Cycling 100 0"));
             Assert.Contains("day: Mon", run.Do("drag Cycling -100 0"));
             Assert.Contains("day: Mon", run.Do("drag Cycling -60 0"));
+            dynamic cycling = run.Phone.Page.FindName("Cycling");
+            cycling.Width = 300;
+            Assert.Equal(300, cycling.Clip.Rect.Width);
         }
 
         [Fact]
