@@ -249,6 +249,9 @@ namespace ZenvoVo.Phone.Controls
             if (!_dragging)
                 return;
 
+            // The gesture ends here, so a later one that starts during the slide stays ignored.
+            _dragging = false;
+
             if (_scrollStoryboard.GetCurrentState() == ClockState.Active)
                 return;
 
