@@ -667,11 +667,11 @@ namespace ZenvoVo.Phone.Controls
                     return;
                 }
 
-                // Presenters and Items share indexes because both are built in one pass over
-                // Items, which this loop relies on.
-                for (int i = 0; i < Items.Count; i++)
+                // Each presenter is styled by its own content, so an Items list changed directly,
+                // no longer matching the presenters, cannot leave presenters unstyled.
+                for (int i = 0; i < CyclingListItems.Count; i++)
                 {
-                    if (this.SelectedItem == Items[i])
+                    if (this.SelectedItem == CyclingListItems[i].Content)
                     {
                         CyclingListItems[i].ContentTemplate = SelectedItemTemplate;
                     }
