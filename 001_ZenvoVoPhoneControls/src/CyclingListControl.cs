@@ -326,9 +326,9 @@ namespace ZenvoVo.Phone.Controls
             ScrollStoryboard.Children.Add(animation);
             ScrollStoryboard.Completed += OnScrollStoryboardCompleted;
 
-            // The clip uses Width and Height, not the actual size, so it matches only when those
-            // are set explicitly.
-            Clip = new RectangleGeometry { Rect =  new Rect(0, 0, this.Width, this.Height) };
+            // The clip follows the actual size, so it needs no explicit Width and Height and keeps up
+            // with later resizes.
+            SizeChanged += (s, e) => Clip = new RectangleGeometry { Rect =  new Rect(0, 0, this.ActualWidth, this.ActualHeight) };
 
             UpdateItemContainer();
         }
@@ -526,7 +526,7 @@ namespace ZenvoVo.Phone.Controls
             }
 
             // While this flag is set, style updates and scroll-on-select are skipped until the
-            // size-change handler clears it.
+            // layout handler clears it.
             _isUpdatingContainer = true;
 
             ContainerPanel.Children.Clear();
@@ -556,15 +556,16 @@ namespace ZenvoVo.Phone.Controls
 
             ContainerPanel.Children.Add(ItemsPanel);
             // The strip's size is only known after layout, so the rest of the setup waits for the
-            // next size change and then unhooks itself.
-            ContainerPanel.SizeChanged += this.ContainerPanel_SizeChanged;
+            // next layout pass, which comes whether or not the size changed, and then unhooks itself.
+            ContainerPanel.LayoutUpdated -= this.ContainerPanel_LayoutUpdated;
+            ContainerPanel.LayoutUpdated += this.ContainerPanel_LayoutUpdated;
         }
 
-        private void ContainerPanel_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void ContainerPanel_LayoutUpdated(object sender, EventArgs e)
         {
             _isUpdatingContainer = false;
 
-            ContainerPanel.SizeChanged -= this.ContainerPanel_SizeChanged;
+            ContainerPanel.LayoutUpdated -= this.ContainerPanel_LayoutUpdated;
 
             // The copies are clamped to the control size, so each holds at most one screen of
             // content.
@@ -648,6 +649,13 @@ namespace ZenvoVo.Phone.Controls
         private void OnScrollStoryboardCompleted(object sender, EventArgs e)
         {
             _isScrolling = false;
+
+            // A finished storyboard holds its end value over X until stopped, so the direct moves
+            // of X would be lost; the end value is kept as X itself.
+            var translateTransform = ContainerPanel.RenderTransform as TranslateTransform;
+            double x = translateTransform.X;
+            ScrollStoryboard.Stop();
+            translateTransform.X = x;
         }
 
         protected void UpdateItemStyle()
@@ -659,11 +667,11 @@ namespace ZenvoVo.Phone.Controls
                     return;
                 }
 
-                // Presenters and Items share indexes because both are built in one pass over
-                // Items, which this loop relies on.
-                for (int i = 0; i < Items.Count; i++)
+                // Each presenter is styled by its own content, so an Items list changed directly,
+                // no longer matching the presenters, cannot leave presenters unstyled.
+                for (int i = 0; i < CyclingListItems.Count; i++)
                 {
-                    if (this.SelectedItem == Items[i])
+                    if (this.SelectedItem == CyclingListItems[i].Content)
                     {
                         CyclingListItems[i].ContentTemplate = SelectedItemTemplate;
                     }

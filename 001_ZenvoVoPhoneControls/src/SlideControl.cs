@@ -249,6 +249,9 @@ namespace ZenvoVo.Phone.Controls
             if (!_dragging)
                 return;
 
+            // The gesture ends here, so a later one that starts during the slide stays ignored.
+            _dragging = false;
+
             if (_scrollStoryboard.GetCurrentState() == ClockState.Active)
                 return;
 
@@ -526,6 +529,8 @@ namespace ZenvoVo.Phone.Controls
         {
             int newIndex = _newIndex;
             SelectedItem = (_containerPanel.Children[newIndex] as ContentPresenter).Content;
+            // A finished storyboard holds its end value over X until stopped, which would hide the jump.
+            _scrollStoryboard.Stop();
             ScrollTo(2, false);
 
             _containerPanel.IsHitTestVisible = true;
