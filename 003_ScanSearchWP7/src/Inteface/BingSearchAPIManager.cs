@@ -494,8 +494,6 @@ namespace ScanSearchWP7.Inteface
         // called in async manner depending on network latency
         private void getPOIItem_UploadStringCompleted(object sender, UploadStringCompletedEventArgs e)
         {
-            if (e.UserState != pendingPoiList)
-                return;
             try
             {
                 if (e.Error == null)

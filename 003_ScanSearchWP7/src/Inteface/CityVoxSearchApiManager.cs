@@ -85,8 +85,6 @@ namespace ScanSearchWP7.Inteface
         /// </summary>
         private void getPOIItem_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
-            if (e.UserState != pendingPoiList)
-                return;
             try
             {
                 if (e.Error == null)
