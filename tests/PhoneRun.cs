@@ -44,7 +44,7 @@ namespace Tests
         public void Dispose()
         {
             if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
-            File.Delete(SocialFile);
+            if (File.Exists(SocialFile)) File.Delete(SocialFile);
         }
     }
 }
