@@ -22,7 +22,7 @@ namespace ZenvoVo.Phone.Controls
             set { SetValue(ThumbBrushProperty, value); }
         }
 
-		public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register("Maximum", typeof(int), typeof(DiscreteSlider), new PropertyMetadata((int)100, OnMaximumPropertyChanged));
+		public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register("Maximum", typeof(int), typeof(DiscreteSlider), new PropertyMetadata(100, OnMaximumPropertyChanged));
 		/// <summary>
         /// Gets or sets the slider's maximum value.
         /// </summary>
@@ -37,7 +37,7 @@ namespace ZenvoVo.Phone.Controls
             source.OnMaximumChanged((int)e.OldValue, (int)e.NewValue);
         }
 
-		public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register("Minimum", typeof(int), typeof(DiscreteSlider), new PropertyMetadata((int)0, OnMinimumPropertyChanged));
+		public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register("Minimum", typeof(int), typeof(DiscreteSlider), new PropertyMetadata(0, OnMinimumPropertyChanged));
 		/// <summary>
         /// Gets or sets the slider's minimum value.
         /// </summary>

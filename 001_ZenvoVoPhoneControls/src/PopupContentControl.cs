@@ -78,15 +78,15 @@ namespace ZenvoVo.Phone.Controls
         return;
 
       var frame = Application.Current.RootVisual as PhoneApplicationFrame;
-      var transitionFrame = frame.Content as PhoneApplicationPage;
-      if (transitionFrame == null)
+      var page = frame.Content as PhoneApplicationPage;
+      if (page == null)
         return;
 
-      var transform = TransformToVisual(transitionFrame);
+      var transform = TransformToVisual(page);
       transform.Transform(new Point(0, 0));
 
-      _layoutRoot.Width = transitionFrame.ActualWidth;
-      _layoutRoot.Height = transitionFrame.ActualHeight;
+      _layoutRoot.Width = page.ActualWidth;
+      _layoutRoot.Height = page.ActualHeight;
     }
 
     #endregion
@@ -101,15 +101,15 @@ namespace ZenvoVo.Phone.Controls
         return;
 
       var frame = Application.Current.RootVisual as PhoneApplicationFrame;
-      var transitionFrame = frame.Content as PhoneApplicationPage;
-      if (transitionFrame == null)
+      var page = frame.Content as PhoneApplicationPage;
+      if (page == null)
         return;
 
-      if (transitionFrame.ApplicationBar != null)
+      if (page.ApplicationBar != null)
       {
         // Deferred through the dispatcher, so IsOpen is read when the delegate runs, not when it
         // is queued.
-        Application.Current.RootVisual.Dispatcher.BeginInvoke(() => transitionFrame.ApplicationBar.IsVisible = !IsOpen); 
+        Application.Current.RootVisual.Dispatcher.BeginInvoke(() => page.ApplicationBar.IsVisible = !IsOpen); 
       }
 
       if (IsOpen)

@@ -69,7 +69,7 @@ namespace ZenvoVo.Phone.Controls
 
         public object SelectedItem
         {
-            get { return (object)GetValue(SelectedItemProperty); }
+            get { return GetValue(SelectedItemProperty); }
             set { SetValue(SelectedItemProperty, value); }
         }
 
@@ -238,7 +238,7 @@ namespace ZenvoVo.Phone.Controls
             }
             else
             {
-                ((_containerPanel.RenderTransform as TranslateTransform)).X += e.DeltaManipulation.Translation.X;
+                (_containerPanel.RenderTransform as TranslateTransform).X += e.DeltaManipulation.Translation.X;
             }
         }
 
@@ -323,7 +323,7 @@ namespace ZenvoVo.Phone.Controls
                 }
             };
 
-            Storyboard.SetTarget(animation, _containerPanel as FrameworkElement);
+            Storyboard.SetTarget(animation, _containerPanel);
             Storyboard.SetTargetProperty(animation, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.X)"));
             _scrollStoryboard.Children.Add(animation);
             _scrollStoryboard.Completed += new EventHandler(onScrollStoryboardCompleted);
@@ -414,11 +414,11 @@ namespace ZenvoVo.Phone.Controls
             (_containerPanel.Children[3] as ContentPresenter).Content = Items[right];
             (_containerPanel.Children[4] as ContentPresenter).Content = Items[rightRight];
 
-            ((_containerPanel.Children[0] as ContentPresenter)).IsHitTestVisible = false;
-            ((_containerPanel.Children[1] as ContentPresenter)).IsHitTestVisible = false;
-            ((_containerPanel.Children[3] as ContentPresenter)).IsHitTestVisible = false;
-            ((_containerPanel.Children[4] as ContentPresenter)).IsHitTestVisible = false;
-            ((_containerPanel.Children[2] as ContentPresenter)).IsHitTestVisible = true;
+            (_containerPanel.Children[0] as ContentPresenter).IsHitTestVisible = false;
+            (_containerPanel.Children[1] as ContentPresenter).IsHitTestVisible = false;
+            (_containerPanel.Children[3] as ContentPresenter).IsHitTestVisible = false;
+            (_containerPanel.Children[4] as ContentPresenter).IsHitTestVisible = false;
+            (_containerPanel.Children[2] as ContentPresenter).IsHitTestVisible = true;
         }
 
         protected void ScrollTo(int index, bool useTransition)
@@ -527,8 +527,7 @@ namespace ZenvoVo.Phone.Controls
         /// </summary>
         private void onScrollStoryboardCompleted(object sender, EventArgs e)
         {
-            int newIndex = _newIndex;
-            SelectedItem = (_containerPanel.Children[newIndex] as ContentPresenter).Content;
+            SelectedItem = (_containerPanel.Children[_newIndex] as ContentPresenter).Content;
             // A finished storyboard holds its end value over X until stopped, which would hide the jump.
             _scrollStoryboard.Stop();
             ScrollTo(2, false);
