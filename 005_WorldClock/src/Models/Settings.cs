@@ -25,8 +25,7 @@ namespace WorldClock.Models
             if (IsolatedStorageSettings.ApplicationSettings.Contains("SavedList"))
             {
                 string xml = IsolatedStorageSettings.ApplicationSettings["SavedList"] as string;
-                var object4serialize = ClassSerializationHelper.ClassSerializationHelper<ObservableCollection<Region>>.Deserialize(xml);
-                SavedList = object4serialize;
+                SavedList = ClassSerializationHelper.ClassSerializationHelper<ObservableCollection<Region>>.Deserialize(xml);
             }
             else
             {
