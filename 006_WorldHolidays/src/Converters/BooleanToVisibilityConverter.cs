@@ -10,9 +10,7 @@ namespace WorldHolidays.Converters
             System.Globalization.CultureInfo culture)
         {
             // The value must be a bool. Null or another type throws when unboxed.
-            var visibility = ((bool)value) ? Visibility.Visible : Visibility.Collapsed;
-
-            return visibility;
+            return ((bool)value) ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter,
