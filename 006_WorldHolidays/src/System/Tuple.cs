@@ -1,0 +1,18 @@
+namespace System
+{
+    /// <summary>
+    /// Minimal two-item tuple declared in System because the platform framework lacks one.
+    /// </summary>
+    internal class Tuple<T1, T2>
+    {
+        public T1 Item1 { get; private set; }
+
+        public T2 Item2 { get; private set; }
+
+        public Tuple(T1 item1, T2 item2)
+        {
+            Item1 = item1;
+            Item2 = item2;
+        }
+    }
+}
