@@ -70,19 +70,19 @@ namespace Voice_to_Text
                 NavigationContext.QueryString.Clear();
             }
 
-            var homeScreen = new VtT_IsolateSpace_Mgr();
+            var isolateMgr = new VtT_IsolateSpace_Mgr();
             if (SNS_type.Equals("Twitter"))
             {
                 this.ApplicationName.Text = "TWITTER";
-                this._strSaveAccList[0] = homeScreen.VtT_Isolate_Load("LGE_SETTING", "Twitter_ID");
-                this._strSaveAccList[1] = homeScreen.VtT_Isolate_LoadProtected("LGE_SETTING", "Twitter_Pass");
+                this._strSaveAccList[0] = isolateMgr.VtT_Isolate_Load("LGE_SETTING", "Twitter_ID");
+                this._strSaveAccList[1] = isolateMgr.VtT_Isolate_LoadProtected("LGE_SETTING", "Twitter_Pass");
 
                 // 기존 저장되어있는 계정 정보 
-                if (!this._strSaveAccList.GetValue(0).Equals(string.Empty) && !this._strSaveAccList.GetValue(1).Equals(string.Empty))
+                if (!this._strSaveAccList[0].Equals(string.Empty) && !this._strSaveAccList[1].Equals(string.Empty))
                 {
-                    this.VtT_SNS_SignIn_UserName.Text = this._strSaveAccList.GetValue(0).ToString();
-                    this.VtT_SNS_SignIn_Password.Password = this._strSaveAccList.GetValue(1).ToString();
-                    if (homeScreen.VtT_Isolate_Load("LGE_SETTING", "Twitter_SuccFail").Equals("Success"))
+                    this.VtT_SNS_SignIn_UserName.Text = this._strSaveAccList[0];
+                    this.VtT_SNS_SignIn_Password.Password = this._strSaveAccList[1];
+                    if (isolateMgr.VtT_Isolate_Load("LGE_SETTING", "Twitter_SuccFail").Equals("Success"))
                     {
                         this.SaveAcc_InfoTextBox.Text = Strings.STR_POPUPMESSAGE_UTILITY_THEAPP_ATT_NORMAL;
 
@@ -209,24 +209,21 @@ namespace Voice_to_Text
 
                         this.SignInWP7Progress.IsIndeterminate = false;
                         this.SignInWP7Progress.Visibility = Visibility.Collapsed;
-                        var homeScreen = new VtT_IsolateSpace_Mgr();
+                        var isolateMgr = new VtT_IsolateSpace_Mgr();
 
                         if (strResult.Equals("success"))
                         {
                             this.PostingMsgPopUp.Text = Strings.STR_CONTENTS_UTILITY_AND_ATT_NORMAL;
                             this.AppBtn_Sign_In.IsEnabled = true;
-                            var succsessLgeName = SNS_type + "_SuccFail";
-                            homeScreen.VtT_Isolate_Save("LGE_SETTING", succsessLgeName, "Success");
-                            var idLgeName = SNS_type + "_ID";
-                            homeScreen.VtT_Isolate_Save("LGE_SETTING", idLgeName, this.VtT_SNS_SignIn_UserName.Text);
-                            var passLgeName = SNS_type + "_Pass";
-                            homeScreen.VtT_Isolate_SaveProtected("LGE_SETTING", passLgeName, this.VtT_SNS_SignIn_Password.Password);
+                            isolateMgr.VtT_Isolate_Save("LGE_SETTING", SNS_type + "_SuccFail", "Success");
+                            isolateMgr.VtT_Isolate_Save("LGE_SETTING", SNS_type + "_ID", this.VtT_SNS_SignIn_UserName.Text);
+                            isolateMgr.VtT_Isolate_SaveProtected("LGE_SETTING", SNS_type + "_Pass", this.VtT_SNS_SignIn_Password.Password);
                             if (SNS_type.Equals("Twitter"))
                             {
-                                homeScreen.VtT_Isolate_Save("LGE_SETTING", "TWSession_Key", BasicInfo[0]);
-                                homeScreen.VtT_Isolate_Save("LGE_SETTING", "TWSession_ID", BasicInfo[1]);
-                                homeScreen.VtT_Isolate_Save("LGE_SETTING", "TWUser_ID", BasicInfo[2]);
-                                homeScreen.VtT_Isolate_Save("LGE_SETTING", "TWUser_Name", BasicInfo[3]);
+                                isolateMgr.VtT_Isolate_Save("LGE_SETTING", "TWSession_Key", BasicInfo[0]);
+                                isolateMgr.VtT_Isolate_Save("LGE_SETTING", "TWSession_ID", BasicInfo[1]);
+                                isolateMgr.VtT_Isolate_Save("LGE_SETTING", "TWUser_ID", BasicInfo[2]);
+                                isolateMgr.VtT_Isolate_Save("LGE_SETTING", "TWUser_Name", BasicInfo[3]);
                             }
 
                             this.NavigationService.GoBack();
@@ -242,12 +239,9 @@ namespace Voice_to_Text
                         {
                             this.SaveAcc_InfoTextBox.Text = Strings.STR_CONTENTS_UTILITY_MAKE_ATT_NORMAL;
 
-                            var succsessLgeName = SNS_type + "_SuccFail";
-                            homeScreen.VtT_Isolate_Save("LGE_SETTING", succsessLgeName, "Fail");
-                            var idLgeName = SNS_type + "_ID";
-                            homeScreen.VtT_Isolate_Save("LGE_SETTING", idLgeName, this.VtT_SNS_SignIn_UserName.Text);
-                            var passLgeName = SNS_type + "_Pass";
-                            homeScreen.VtT_Isolate_SaveProtected("LGE_SETTING", passLgeName, this.VtT_SNS_SignIn_Password.Password);
+                            isolateMgr.VtT_Isolate_Save("LGE_SETTING", SNS_type + "_SuccFail", "Fail");
+                            isolateMgr.VtT_Isolate_Save("LGE_SETTING", SNS_type + "_ID", this.VtT_SNS_SignIn_UserName.Text);
+                            isolateMgr.VtT_Isolate_SaveProtected("LGE_SETTING", SNS_type + "_Pass", this.VtT_SNS_SignIn_Password.Password);
                         }
 
                         // 취소 
