@@ -22,8 +22,8 @@ namespace Voice_to_Text
         private const double SelOff_Height = 180;
         private const double SelOn_Height = 240;
         private const double SelOff_TextSize = 30;
-        private static readonly Thickness NoneSelOff_Left = new Thickness(14, 100, 0, 0);
-        private static readonly Thickness NoneSelOff_Right = new Thickness(240, 100, 0, 0);
+        private static readonly Thickness SelOff_Left = new Thickness(14, 100, 0, 0);
+        private static readonly Thickness SelOff_Right = new Thickness(240, 100, 0, 0);
         private static readonly Thickness SelOn_Left = new Thickness(14, 160, 0, 0);
         private static readonly Thickness SelOn_Right = new Thickness(240, 160, 0, 0);
 
@@ -100,10 +100,10 @@ namespace Voice_to_Text
             {
                 _boolTwitterCommentEndPointDetection = false;
                 VtT_TwitterComment_PopUp.Height = SelOff_Height;
-                VtT_TwitterComment_PopUp_Done_Btn.Margin = NoneSelOff_Left;
-                VtT_TwitterComment_PopUp_Cancel_Btn.Margin = NoneSelOff_Right;
-                VtT_TwitterComment_PopUp_Speak_Btn.Margin = NoneSelOff_Left;
-                VtT_TwitterComment_PopUp_ErrCancel_Btn.Margin = NoneSelOff_Right;
+                VtT_TwitterComment_PopUp_Done_Btn.Margin = SelOff_Left;
+                VtT_TwitterComment_PopUp_Cancel_Btn.Margin = SelOff_Right;
+                VtT_TwitterComment_PopUp_Speak_Btn.Margin = SelOff_Left;
+                VtT_TwitterComment_PopUp_ErrCancel_Btn.Margin = SelOff_Right;
             }
             else
             {
@@ -132,7 +132,7 @@ namespace Voice_to_Text
                 {
                     int cnt = 0;
                     int carretPos = 0;
-                    int endPos = 0;
+                    int startPos = 0;
                     while (carretPos > -1)
                     {
                         carretPos = _OwnerInfo[4].IndexOf("http://", carretPos);
@@ -154,8 +154,8 @@ namespace Voice_to_Text
                         {
                             if (words[i].Contains("http://"))
                             {
-                                endPos = words[i].IndexOf("http://");
-                                _URL[cnt] = words[i].Substring(endPos);
+                                startPos = words[i].IndexOf("http://");
+                                _URL[cnt] = words[i].Substring(startPos);
                                 cnt++;
                             }
                         }
@@ -212,7 +212,7 @@ namespace Voice_to_Text
             // Builds the retweet text as "RT @" + nick name + " " + comment, then escapes it. Nick
             // name "bob" and comment "hi" give "RT%20%40bob%20hi".
             string recogResultPage = "/VtT_RecogResult_Page.xaml?VtT_Result=" + Uri.EscapeDataString("RT @" + _OwnerInfo[2] + " " + _OwnerInfo[4]) + "&VtT_Type=RETWITTER";
-            NavigationService.Navigate(new Uri(@recogResultPage, UriKind.Relative));
+            NavigationService.Navigate(new Uri(recogResultPage, UriKind.Relative));
         }
 
         private void VtT_TwitterComment_PopUp_Done_Btn_Click(object sender, RoutedEventArgs e)
@@ -228,7 +228,7 @@ namespace Voice_to_Text
             VtT_TwitterComment_PopUp_Done_Btn.Visibility = Visibility.Collapsed;
             VtT_TwitterComment_PopUp_AutoGuideTextBox.Visibility = Visibility.Collapsed;
             // Done is hidden in the processing state, so Cancel moves into the left slot.
-            VtT_TwitterComment_PopUp_Cancel_Btn.Margin = NoneSelOff_Left;
+            VtT_TwitterComment_PopUp_Cancel_Btn.Margin = SelOff_Left;
             VtT_TwitterComment_PopUp_Cancel_Btn.Visibility = Visibility.Visible;
 
             App._soundProcessinst.Play();
@@ -311,10 +311,10 @@ namespace Voice_to_Text
             {
                 VtT_TwitterComment_PopUp_AutoGuideTextBox.Visibility = Visibility.Collapsed;
                 VtT_TwitterComment_PopUp.Height = SelOff_Height;
-                VtT_TwitterComment_PopUp_Done_Btn.Margin = NoneSelOff_Left;
-                VtT_TwitterComment_PopUp_Cancel_Btn.Margin = NoneSelOff_Right;
-                VtT_TwitterComment_PopUp_Speak_Btn.Margin = NoneSelOff_Left;
-                VtT_TwitterComment_PopUp_ErrCancel_Btn.Margin = NoneSelOff_Right;
+                VtT_TwitterComment_PopUp_Done_Btn.Margin = SelOff_Left;
+                VtT_TwitterComment_PopUp_Cancel_Btn.Margin = SelOff_Right;
+                VtT_TwitterComment_PopUp_Speak_Btn.Margin = SelOff_Left;
+                VtT_TwitterComment_PopUp_ErrCancel_Btn.Margin = SelOff_Right;
             }
 
             // Fades the popup in from opacity 0 to 1 over 0.3 s.
@@ -364,7 +364,7 @@ namespace Voice_to_Text
                 Voice_to_Text.Resources.Strings.STR_CONTENTS_SERVICEMENU_PROCESSING_ISLAM_NORMAL;
             VtT_TwitterComment_PopUp_Done_Btn.Visibility = Visibility.Collapsed;
             VtT_TwitterComment_PopUp_AutoGuideTextBox.Visibility = Visibility.Collapsed;
-            VtT_TwitterComment_PopUp_Cancel_Btn.Margin = NoneSelOff_Left;
+            VtT_TwitterComment_PopUp_Cancel_Btn.Margin = SelOff_Left;
             VtT_TwitterComment_PopUp_Cancel_Btn.Visibility = Visibility.Visible;
 
             App._soundProcessinst.Play();
@@ -409,7 +409,7 @@ namespace Voice_to_Text
                         string recogResultPage = "/VtT_RecogResult_Page.xaml?" +
                             "VtT_Result=" + Uri.EscapeDataString(nuance_dictationResult.ToString() ?? string.Empty) +
                             "&VtT_Type=REPLYTWITTER" + "&VtT_CmtID=" + _OwnerInfo[0] + "&VtT_User=" + _OwnerInfo[2];
-                        NavigationService.Navigate(new Uri(@recogResultPage, UriKind.Relative));
+                        NavigationService.Navigate(new Uri(recogResultPage, UriKind.Relative));
                     }
                 }
                 else
@@ -471,8 +471,8 @@ namespace Voice_to_Text
                                 Voice_to_Text.Resources.Strings.STR_CONTENTS_SERVICEMENU_SORRY1_ATT_NORMAL;
                             VtT_TwitterComment_PopUp_Speak_Btn.Content = Voice_to_Text.Resources.Strings.STR_CONTENTS_UTILITY_SPEAK_ATT_SHORT;
                             VtT_TwitterComment_PopUp.Height = SelOff_Height;
-                            VtT_TwitterComment_PopUp_Speak_Btn.Margin = NoneSelOff_Left;
-                            VtT_TwitterComment_PopUp_ErrCancel_Btn.Margin = NoneSelOff_Right;
+                            VtT_TwitterComment_PopUp_Speak_Btn.Margin = SelOff_Left;
+                            VtT_TwitterComment_PopUp_ErrCancel_Btn.Margin = SelOff_Right;
                         }
                         else if(strError.CompareTo("Timed out waiting for result") == 0)
                         {
