@@ -41,16 +41,15 @@ namespace Voice_to_Text
                            StoredFile.CreateDirectory(strDirName);
                         }
 
-                        String strFName = strFileName;
                         // CreateFile empties or creates the file, so the FileMode.Open write below
                         // replaces old content instead of leaving a longer tail. It is closed at
                         // once because the file is reopened for writing.
-                        IsolatedStorageFileStream strmData = StoredFile.CreateFile(Path.Combine(strDirName, strFName));
+                        IsolatedStorageFileStream strmData = StoredFile.CreateFile(Path.Combine(strDirName, strFileName));
                         strmData.Close();
 
                         try
                         {
-                            using (Stream strmWrite = StoredFile.OpenFile(Path.Combine(strDirName, strFName), FileMode.Open, FileAccess.Write))
+                            using (Stream strmWrite = StoredFile.OpenFile(Path.Combine(strDirName, strFileName), FileMode.Open, FileAccess.Write))
                             using (StreamWriter writer = new StreamWriter(strmWrite))
                             {
                                 // A null array throws NullReferenceException, which these catches
@@ -103,8 +102,8 @@ namespace Voice_to_Text
 
                         try
                         {
-                            using (Stream strmWrite = StoredFile.OpenFile(Path.Combine(strDirName, strFileName), FileMode.Open, FileAccess.Read))
-                            using (StreamReader reader = new StreamReader(strmWrite))
+                            using (Stream strmRead = StoredFile.OpenFile(Path.Combine(strDirName, strFileName), FileMode.Open, FileAccess.Read))
+                            using (StreamReader reader = new StreamReader(strmRead))
                             {
                                 // Peek returns -1 at end of stream, which ends the loop.
                                 while (reader.Peek() > 0)
@@ -160,7 +159,6 @@ namespace Voice_to_Text
             }
             catch (IsolatedStorageException)
             {
-                strArrData = null;
                 return null;
             }
 
@@ -210,8 +208,8 @@ namespace Voice_to_Text
 
                     try
                     {
-                        using (Stream strmWrite = StoredFile.OpenFile(Path.Combine(strDirName, strFileName), FileMode.Open, FileAccess.Read))
-                        using (StreamReader reader = new StreamReader(strmWrite))
+                        using (Stream strmRead = StoredFile.OpenFile(Path.Combine(strDirName, strFileName), FileMode.Open, FileAccess.Read))
+                        using (StreamReader reader = new StreamReader(strmRead))
                         {
                             strData = reader.ReadLine();
                             if (strData == null)
@@ -251,13 +249,12 @@ namespace Voice_to_Text
                             StoredFile.CreateDirectory(strDirName);
                         }
 
-                        String strFName = strFileName;
-                        IsolatedStorageFileStream strmData = StoredFile.CreateFile(Path.Combine(strDirName, strFName));
+                        IsolatedStorageFileStream strmData = StoredFile.CreateFile(Path.Combine(strDirName, strFileName));
                         strmData.Close();
 
                         try
                         {
-                            using (Stream strmWrite = StoredFile.OpenFile(Path.Combine(strDirName, strFName), FileMode.Open, FileAccess.Write))
+                            using (Stream strmWrite = StoredFile.OpenFile(Path.Combine(strDirName, strFileName), FileMode.Open, FileAccess.Write))
                             using (StreamWriter writer = new StreamWriter(strmWrite))
                             {
                                 writer.WriteLine(strValue);
