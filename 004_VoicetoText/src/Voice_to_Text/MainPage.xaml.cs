@@ -241,7 +241,7 @@ namespace Voice_to_Text
                 VtT_SNS_AggreMgr VtT_SNS_AggreMgrObj = new VtT_SNS_AggreMgr();
                 VtT_Memo_Mgr VtT_Memo_MgrObj = new VtT_Memo_Mgr();
 
-                String _TBChk = "";
+                String _strEndPointDetection = "";
                 try
                 {
                     String _strFirstBoot = "";
@@ -333,8 +333,8 @@ namespace Voice_to_Text
                     // setting leaves it on. With detection on, the popup is 60 px taller (240 vs
                     // 180) to fit the auto-guide text at top margin 70. The buttons move down by
                     // the same 60 px (100 to 160).
-                    _TBChk = _IsoObj.VtT_Isolate_Load("LGE_SETTING", "Setting_EndPointDetection");
-                    if (_TBChk.Equals("OFF"))
+                    _strEndPointDetection = _IsoObj.VtT_Isolate_Load("LGE_SETTING", "Setting_EndPointDetection");
+                    if (_strEndPointDetection.Equals("OFF"))
                     {
                         _boolMainEndPointDetection = false;
                         VtT_PopUp.Height = 180;
@@ -357,9 +357,8 @@ namespace Voice_to_Text
                         VtT_PopUp_SignInCancel_Btn.Margin = new Thickness(240, 160, 0, 0);
                     }
                 }
-                catch (System.Exception ex)
+                catch (System.Exception)
                 {
-                    String _ex = ex.Message;
                 }
             });
         }
@@ -659,8 +658,7 @@ namespace Voice_to_Text
         #region "Authentication" Code
         private void VtT_RegAcc_TWGetList_Result(string strResult, string[][] strTW)
         {
-            DependencyObject dispatcher = Deployment.Current;
-            dispatcher.Dispatcher.BeginInvoke(() =>
+            Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
                 // _boolMainAggre_Cancel is set when recognition reports a lost connection and
                 // cleared when a new fetch starts. A timeline result arriving while it is set is
@@ -701,8 +699,7 @@ namespace Voice_to_Text
         }
         private void VtT_Save_TWList_Thread_Fun()
         {
-            DependencyObject dispatcher = Deployment.Current;
-            dispatcher.Dispatcher.BeginInvoke(() =>
+            Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
                 VtT_IsolateSpace_Mgr _IsoObj = new VtT_IsolateSpace_Mgr();
                 // One file per row, written under _TWListDirectory in the same 0 to 5 order used
@@ -717,8 +714,7 @@ namespace Voice_to_Text
         }
         private void MainPageTWGetListThread_Fun()
         {
-            DependencyObject dispatcher = Deployment.Current;
-            dispatcher.Dispatcher.BeginInvoke(() =>
+            Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
             App.ViewModel.Twitter_LoadData(_strlistTW);
         });
@@ -839,8 +835,7 @@ namespace Voice_to_Text
             // Stored in a static before dispatching so the result page can read it through
             // Nuance_dictationResult and Nuance_sentence after navigation.
             nuance_dictationResult = dictationResult;
-                DependencyObject dispatcher = Deployment.Current;
-                dispatcher.Dispatcher.BeginInvoke(() =>
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
                     App._soundProcessinst.Stop();
                     MainWP7Progress.IsIndeterminate = false;
@@ -873,8 +868,7 @@ namespace Voice_to_Text
 
         void VtT_Nuance_ErrCommandResult(string strError)
         {
-            DependencyObject dispatcher = Deployment.Current;
-            dispatcher.Dispatcher.BeginInvoke(() =>
+            Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
                 App._soundProcessinst.Stop();
                 MainWP7Progress.IsIndeterminate = false;
