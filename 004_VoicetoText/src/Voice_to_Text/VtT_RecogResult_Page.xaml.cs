@@ -254,8 +254,7 @@ namespace Voice_to_Text
                         // Kept so the reply prefix can be stripped again when posting. For
                         // example, _strRecogRealName "abc" gives the prefix "@abc ".
                         _strprefix = "@" + _strRecogRealName + " ";
-                        string tmpStrForReply = _strprefix + VtT_RecogResult_TextBox.Text;
-                        VtT_RecogResult_TextBox.Text = tmpStrForReply;
+                        VtT_RecogResult_TextBox.Text = _strprefix + VtT_RecogResult_TextBox.Text;
 
                         // 저장여부 설정
                         _boolSavedOrNot = true;
