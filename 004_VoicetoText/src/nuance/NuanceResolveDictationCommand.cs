@@ -51,7 +51,7 @@ namespace nuance
                 return;
             }
 
-            byte[] dictationResult = ((PDXMessage)(object)nuance_result).Message;
+            byte[] dictationResult = ((PDXMessage)nuance_result).Message;
             try
             {
                 Dictionary body = ((Dictionary)nuance_result).getDictionary("body");
