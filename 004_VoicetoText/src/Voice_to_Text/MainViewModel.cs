@@ -66,14 +66,14 @@ namespace Voice_to_Text
 
         /// <summary>
         /// Row 10 holds each post's image count. Row 8 is one flat list of image entries shared by
-        /// all posts, read in post order with nCount1 as the cursor. For example, counts 2, 0, 1
+        /// all posts, read in post order with nImageIndex as the cursor. For example, counts 2, 0, 1
         /// give post 0 entries [8][0] and [8][1], and post 2 entry [8][2].
         /// </summary>
         public void Facebook_LoadData(string[][] strFB)
         {
             int nImageNum;
-            int nCount1 = 0;
-            int nCount2 = 0;
+            int nImageIndex = 0;
+            int nImagePostCount = 0;
 
             if (strFB == null)
             return;
@@ -97,22 +97,22 @@ namespace Voice_to_Text
                 {
                     if (nImageNum == 1)
                     {
-                        FB_Items.Add(new Facebook_ItemViewModel() { FacebookOne = strFB[2][j], FacebookTwo = strFB[12][j], FacebookThree = strFB[5][j], FacebookFour = strCalcTime[j], FacebookFive = strFB[3][j], FacebookSix = strFB[8][nCount1] });
-                        nCount1++;
-                        nCount2++;
+                        FB_Items.Add(new Facebook_ItemViewModel() { FacebookOne = strFB[2][j], FacebookTwo = strFB[12][j], FacebookThree = strFB[5][j], FacebookFour = strCalcTime[j], FacebookFive = strFB[3][j], FacebookSix = strFB[8][nImageIndex] });
+                        nImageIndex++;
+                        nImagePostCount++;
                     }
                     else if (nImageNum == 2)
                     {
-                        FB_Items.Add(new Facebook_ItemViewModel() { FacebookOne = strFB[2][j], FacebookTwo = strFB[12][j], FacebookThree = strFB[5][j], FacebookFour = strCalcTime[j], FacebookFive = strFB[3][j], FacebookSix = strFB[8][nCount1], FacebookSeven = strFB[8][nCount1 + 1] });
-                        nCount1 = nCount1 + 2;
-                        nCount2++;
+                        FB_Items.Add(new Facebook_ItemViewModel() { FacebookOne = strFB[2][j], FacebookTwo = strFB[12][j], FacebookThree = strFB[5][j], FacebookFour = strCalcTime[j], FacebookFive = strFB[3][j], FacebookSix = strFB[8][nImageIndex], FacebookSeven = strFB[8][nImageIndex + 1] });
+                        nImageIndex = nImageIndex + 2;
+                        nImagePostCount++;
                     }
                     else
                     {
                         // Three or more: the first three show, and the cursor moves past all of them.
-                        FB_Items.Add(new Facebook_ItemViewModel() { FacebookOne = strFB[2][j], FacebookTwo = strFB[12][j], FacebookThree = strFB[5][j], FacebookFour = strCalcTime[j], FacebookFive = strFB[3][j], FacebookSix = strFB[8][nCount1], FacebookSeven = strFB[8][nCount1 + 1], FacebookEight = strFB[8][nCount1 + 2] });
-                        nCount1 = nCount1 + nImageNum;
-                        nCount2++;
+                        FB_Items.Add(new Facebook_ItemViewModel() { FacebookOne = strFB[2][j], FacebookTwo = strFB[12][j], FacebookThree = strFB[5][j], FacebookFour = strCalcTime[j], FacebookFive = strFB[3][j], FacebookSix = strFB[8][nImageIndex], FacebookSeven = strFB[8][nImageIndex + 1], FacebookEight = strFB[8][nImageIndex + 2] });
+                        nImageIndex = nImageIndex + nImageNum;
+                        nImagePostCount++;
                     }
                 }
                 else
