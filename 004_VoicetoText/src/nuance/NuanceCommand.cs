@@ -74,8 +74,8 @@ namespace nuance
 			this.nuance_commandResult = nuance_commandResult;
 
 			List<Parameter> ParamList = new List<Parameter>();
-			Parameter NBestParam = new Parameter("ProductID", Encoding.UTF8.GetBytes("YOUR_PRODUCT_ID"), Parameter.TYPE.STRING);
-			ParamList.Add(NBestParam);
+			Parameter ProductIDParam = new Parameter("ProductID", Encoding.UTF8.GetBytes("YOUR_PRODUCT_ID"), Parameter.TYPE.STRING);
+			ParamList.Add(ProductIDParam);
 			mic = Microphone.Default;
 			// The codec follows the default microphone's rate: 16000 gives PCM_16k and 44100 gives
 			// PCM_44_1k. Every other rate falls back to PCM_8k.
