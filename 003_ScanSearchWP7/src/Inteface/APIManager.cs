@@ -646,68 +646,66 @@ namespace ScanSearchWP7.Inteface
 								MatchingResultItem ret = new MatchingResultItem ();
 
 								XElement elem = null;
-								string val1 = (elem = contentElem.Element ("ContentId")) != null ? elem.Value : "";
-								string val2 = (elem = contentElem.Element ("Title")) != null ? elem.Value : "";
-								string val3 = (elem = contentElem.Element ("Summary")) != null ? elem.Value : "";
-								string val4 = (elem = contentElem.Element ("ImageUrl")) != null ? elem.Value : "";
-								string val5 = (elem = contentElem.Element ("BuyIconUrl")) != null ? elem.Value : "";
-								string val6 = (elem = contentElem.Element ("BuyTitle")) != null ? elem.Value : "";
-								string val7 = (elem = contentElem.Element ("BuyUrl")) != null ? elem.Value : "";
+								string contentId = (elem = contentElem.Element ("ContentId")) != null ? elem.Value : "";
+								string title = (elem = contentElem.Element ("Title")) != null ? elem.Value : "";
+								string imageUrl = (elem = contentElem.Element ("ImageUrl")) != null ? elem.Value : "";
+								string buyIconUrl = (elem = contentElem.Element ("BuyIconUrl")) != null ? elem.Value : "";
+								string buyTitle = (elem = contentElem.Element ("BuyTitle")) != null ? elem.Value : "";
+								string buyUrl = (elem = contentElem.Element ("BuyUrl")) != null ? elem.Value : "";
 
 								ret.objectType = objectType;
-								ret.ContentId = long.Parse (val1);
-								ret.Title = val2;
-								ret.ImageURL = val4;
-								ret.BuyIconUrl = val5;
-								ret.BuyTitle = val6;
-								ret.BuyUrl = val7;
+								ret.ContentId = long.Parse (contentId);
+								ret.Title = title;
+								ret.ImageURL = imageUrl;
+								ret.BuyIconUrl = buyIconUrl;
+								ret.BuyTitle = buyTitle;
+								ret.BuyUrl = buyUrl;
 								
 								switch (objectType) {
 								case ObjectType.MUSIC:
 									{
-										string val21 = (elem = contentElem.Element ("Singer")) != null ? elem.Value : "";
-										string val22 = (elem = contentElem.Element ("Genre")) != null ? elem.Value : "";
-										string val23 = (elem = contentElem.Element ("ReleaseDate")) != null ? elem.Value : "";
-										ret.SubTitle1 = val21;
-										ret.SubTitle2 = val22;
-										ret.SubTitle3 = val23;
+										string singer = (elem = contentElem.Element ("Singer")) != null ? elem.Value : "";
+										string genre = (elem = contentElem.Element ("Genre")) != null ? elem.Value : "";
+										string releaseDate = (elem = contentElem.Element ("ReleaseDate")) != null ? elem.Value : "";
+										ret.SubTitle1 = singer;
+										ret.SubTitle2 = genre;
+										ret.SubTitle3 = releaseDate;
 										break;
 									}
 								case ObjectType.BOOK:
 									{
-										string val21 = (elem = contentElem.Element ("Writer")) != null ? elem.Value : "";
-										string val22 = (elem = contentElem.Element ("Publishers")) != null ? elem.Value : "";
-										string val23 = (elem = contentElem.Element ("Translator")) != null ? elem.Value : "";
-										string val24 = (elem = contentElem.Element ("ReleaseDate")) != null ? elem.Value : "";
+										string writer = (elem = contentElem.Element ("Writer")) != null ? elem.Value : "";
+										string publishers = (elem = contentElem.Element ("Publishers")) != null ? elem.Value : "";
+										string translator = (elem = contentElem.Element ("Translator")) != null ? elem.Value : "";
+										string releaseDate = (elem = contentElem.Element ("ReleaseDate")) != null ? elem.Value : "";
 										// Book subtitles are "Writer | Translator" and "Publishers
 										// | ReleaseDate", and each separator appears only when its
 										// second part is non-empty. For example, "Kim" with no
 										// translator gives just "Kim".
-										ret.SubTitle1 = string.Format ("{0}{1}", val21, (val23 != "" ? (" | " + val23) : ""));
-										ret.SubTitle2 = string.Format ("{0}{1}", val22, (val24 != "" ? (" | " + val24) : ""));
+										ret.SubTitle1 = string.Format ("{0}{1}", writer, (translator != "" ? (" | " + translator) : ""));
+										ret.SubTitle2 = string.Format ("{0}{1}", publishers, (releaseDate != "" ? (" | " + releaseDate) : ""));
 										ret.SubTitle3 = "";
 										break;
 									}
 								case ObjectType.MOVIE:
 									{
-										string val21 = (elem = contentElem.Element ("Director")) != null ? elem.Value : "";
-										string val22 = (elem = contentElem.Element ("Actor")) != null ? elem.Value : "";
-										string val23 = (elem = contentElem.Element ("Genre")) != null ? elem.Value : "";
+										string director = (elem = contentElem.Element ("Director")) != null ? elem.Value : "";
+										string actor = (elem = contentElem.Element ("Actor")) != null ? elem.Value : "";
+										string genre = (elem = contentElem.Element ("Genre")) != null ? elem.Value : "";
 										// Movie fields are reordered for display: genre first,
 										// then director, then actor.
-										ret.SubTitle1 = val23;
-										ret.SubTitle2 = val21;
-										ret.SubTitle3 = val22;
+										ret.SubTitle1 = genre;
+										ret.SubTitle2 = director;
+										ret.SubTitle3 = actor;
 										break;
 									}
 								}
 								
-								string rating = "";
+								string price = "";
 								double stars = 0;
 								XElement comparePriceElem = resultElem.Element ("ComparePrice");
 								if (comparePriceElem != null) {
-									string val31 = (elem = comparePriceElem.Element ("Price")) != null ? elem.Value : "";
-									rating = val31;
+									price = (elem = comparePriceElem.Element ("Price")) != null ? elem.Value : "";
 								}
 								
 								XElement reviewsElem = resultElem.Element ("Reviews");
@@ -715,18 +713,16 @@ namespace ScanSearchWP7.Inteface
 									var reviewElem = reviewsElem.Element ("Review");
 									if (reviewElem != null) {
 										var rateElem = reviewElem.Element ("Rating");
-										string valr = (elem = rateElem) != null ? elem.Value : "";
+										string ratingText = (elem = rateElem) != null ? elem.Value : "";
 										// Strips the "평점" label so the remainder parses as a
 										// number, e.g. "평점4.5" gives 4.5; no number leaves 0.
-										valr = valr.Replace ("평점", "");
-										double.TryParse (valr, NumberStyles.Float, CultureInfo.InvariantCulture, out stars);
+										ratingText = ratingText.Replace ("평점", "");
+										double.TryParse (ratingText, NumberStyles.Float, CultureInfo.InvariantCulture, out stars);
 									}
 								}
 
 								
-								// Price holds the ComparePrice/Price text despite the local name
-								// rating.
-								ret.Price = rating;
+								ret.Price = price;
 								ret.Rating = stars;
 								return ret;
 							}
@@ -979,35 +975,32 @@ namespace ScanSearchWP7.Inteface
 								if (contentElem != null) {
 									MatchingResultItem ret = new MatchingResultItem ();
 									XElement elem = null;
-									string val1 = (elem = contentElem.Element ("ContentId")) != null ? elem.Value : "";
-									string val2 = (elem = contentElem.Element ("Title")) != null ? elem.Value : "";
-									string val3 = (elem = contentElem.Element ("Summary")) != null ? elem.Value : "";
-									string val4 = (elem = contentElem.Element ("ImageUrl")) != null ? elem.Value : "";
+									string contentId = (elem = contentElem.Element ("ContentId")) != null ? elem.Value : "";
+									string title = (elem = contentElem.Element ("Title")) != null ? elem.Value : "";
+									string imageUrl = (elem = contentElem.Element ("ImageUrl")) != null ? elem.Value : "";
 
-									if (val2 != null) {
+									if (title != null) {
 										// "$$" collapses to "$" before HTML decoding, so
 										// "Caf&eacute; $$5" becomes "Café $5".
-										val2 = val2.Replace ("$$", "$");
+										title = title.Replace ("$$", "$");
 									}
-									val2 = System.Net.HttpUtility.HtmlDecode (val2);
+									title = System.Net.HttpUtility.HtmlDecode (title);
 									ret.objectType = ObjectType.PRODUCT;
-									ret.ContentId = long.Parse (val1);
-									ret.Title = val2;
-									ret.ImageURL = val4;
+									ret.ContentId = long.Parse (contentId);
+									ret.Title = title;
+									ret.ImageURL = imageUrl;
 									
 									XElement sellerElem = contentElem.Element ("Seller");
 									if (sellerElem != null) {
-										string val21 = (elem = sellerElem.Element ("Min")) != null ? elem.Value : "";
-										string val22 = (elem = sellerElem.Element ("Max")) != null ? elem.Value : "";
-										string val23 = (elem = sellerElem.Element ("Count")) != null ? elem.Value : "";
+										string minPrice = (elem = sellerElem.Element ("Min")) != null ? elem.Value : "";
+										string maxPrice = (elem = sellerElem.Element ("Max")) != null ? elem.Value : "";
+										string sellerCount = (elem = sellerElem.Element ("Count")) != null ? elem.Value : "";
 										// Shows the seller price range as "Min ~ Max", e.g. "10 ~
 										// 25". The seller count line appears only when Count is
 										// present.
-										ret.SubTitle2 = String.Format ("{0} ~ {1}", val21, val22);
-										if (!String.IsNullOrEmpty (val23))
-											ret.SubTitle3 = String.Format ("from {0} sellers", val23);
-										string val24 = (elem = sellerElem.Element ("Vendor")) != null ? elem.Value : "";
-										string val25 = (elem = sellerElem.Element ("link")) != null ? elem.Value : "";
+										ret.SubTitle2 = String.Format ("{0} ~ {1}", minPrice, maxPrice);
+										if (!String.IsNullOrEmpty (sellerCount))
+											ret.SubTitle3 = String.Format ("from {0} sellers", sellerCount);
 									}
 
 									return ret;
