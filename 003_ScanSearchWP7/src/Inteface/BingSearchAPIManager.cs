@@ -124,7 +124,7 @@ namespace ScanSearchWP7.Inteface
             {
                 try
                 {
-                    XElement cAreaResults = xweatherdata
+                    XElement weatherConditions = xweatherdata
                         .Element(ns1 + "QueryResults")
                         .Element(ns1 + "Results")
                         .Element(ns1 + "DomainResults")
@@ -135,30 +135,30 @@ namespace ScanSearchWP7.Inteface
                     int index = 0;
                     // The first child of WeatherConditions holds current conditions; every later
                     // child is one forecast day.
-                    foreach (XElement cArea in cAreaResults.Elements())
+                    foreach (XElement condition in weatherConditions.Elements())
                     {
                         if (index == 0)
                         {
-                            weather.TemperatureF = int.Parse(cArea.Element(ns1 + "CurrentTemperature").Value);
-                            weather.Condition = cArea.Element(ns1 + "SkyCondition").Value;
-                            weather.IconPath = cArea.Element(ns1 + "SkyImageUrl").Value;
+                            weather.TemperatureF = int.Parse(condition.Element(ns1 + "CurrentTemperature").Value);
+                            weather.Condition = condition.Element(ns1 + "SkyCondition").Value;
+                            weather.IconPath = condition.Element(ns1 + "SkyImageUrl").Value;
                             weather.WeatherStatus = parseWeatherString(weather.Condition);
                         }
                         else
                         {
                             WeatherForecast forecast = new WeatherForecast();
-                            forecast.DayOfWeek = cArea.Element(ns1 + "DayOfWeek").Value;
-                            forecast.IconPath = cArea.Element(ns1 + "SkyImageUrl").Value;
+                            forecast.DayOfWeek = condition.Element(ns1 + "DayOfWeek").Value;
+                            forecast.IconPath = condition.Element(ns1 + "SkyImageUrl").Value;
 
                             char[] delimiter = new char[] { '/' };
                             // HighLowTemperature is "high/low", e.g. "75/58" gives High 75 and Low
                             // 58. A value without '/' throws IndexOutOfRangeException, which the
                             // local catch does not handle. It goes up to the completed handler
                             // instead.
-                            string[] temp = cArea.Element(ns1 + "HighLowTemperature").Value.Split(delimiter);
+                            string[] temp = condition.Element(ns1 + "HighLowTemperature").Value.Split(delimiter);
                             forecast.HighTemperature = int.Parse(temp[0], CultureInfo.InvariantCulture);
                             forecast.LowTemperature = int.Parse(temp[1], CultureInfo.InvariantCulture);
-                            forecast.WeatherStatus = parseWeatherString(cArea.Element(ns1 + "SkyCondition").Value);
+                            forecast.WeatherStatus = parseWeatherString(condition.Element(ns1 + "SkyCondition").Value);
                             weather.Forecasts.Add(forecast);
                         }
                         index++;
@@ -266,15 +266,15 @@ namespace ScanSearchWP7.Inteface
         private void parseReverseGeocodingData(string xmldata)
         {
             XNamespace ns1 = "http://schemas.microsoft.com/MobileSearch/v1/Search/metadata";
-            XElement xweatherdata = XElement.Parse(xmldata);
+            XElement root = XElement.Parse(xmldata);
 
             string address = null;
             string city = null;
-            if (xweatherdata != null)
+            if (root != null)
             {
                 try
                 {
-                    XElement address2 = xweatherdata
+                    XElement addressElem = root
                         .Element(ns1 + "QueryResults")
                         .Element(ns1 + "Results")
                         .Element(ns1 + "DomainResults")
@@ -282,8 +282,8 @@ namespace ScanSearchWP7.Inteface
                         .Element(ns1 + "LocationInformation")
                         .Element(ns1 + "Address");
 
-                    address = address2.Element(ns1 + "FormattedAddress").Value;
-                    city = address2.Element(ns1 + "Locality").Value;
+                    address = addressElem.Element(ns1 + "FormattedAddress").Value;
+                    city = addressElem.Element(ns1 + "Locality").Value;
                 }
                 catch (NullReferenceException e)
                 {
@@ -348,15 +348,15 @@ namespace ScanSearchWP7.Inteface
         {
             XNamespace ns1 = "http://schemas.microsoft.com/MobileSearch/v1/Search/metadata";
             XNamespace ns2 = "http://schemas.microsoft.com/MobileSearch/v1/Common/metadata";
-            XElement xweatherdata = XElement.Parse(xmldata);
+            XElement root = XElement.Parse(xmldata);
 
             double latitude = 0;
             double longitude = 0;
-            if (xweatherdata != null)
+            if (root != null)
             {
                 try
                 {
-                    XElement coordinate = xweatherdata
+                    XElement coordinate = root
                         .Element(ns1 + "QueryResults")
                         .Element(ns1 + "Results")
                         .Element(ns1 + "DomainResults")
@@ -411,15 +411,15 @@ namespace ScanSearchWP7.Inteface
                 query = " ";
             }
             // The radius arrives in meters and the request wants miles, e.g. 3218 m / 1609 = 2.0.
-            radius /= 1609;     // convert to (float) mile
+            radius /= AppConfigManager.MeterPerMile;     // convert to (float) mile
 
             Utils.Debug.WriteLine("Try to get poi at ({0}, {1}), q={2}, id={3}, r={4}", latitude, longitude, query, localId, radius);
 
-            const int MAX_RETRY = 3;
+            const int PAGE_COUNT = 3;
             const int COUNT_PER_PAGE = 10;
-            WebClient[] webClient = new WebClient[MAX_RETRY];
+            WebClient[] webClient = new WebClient[PAGE_COUNT];
 
-            for (int i = 0; i < MAX_RETRY; ++i)
+            for (int i = 0; i < PAGE_COUNT; ++i)
             {
                 // The pages are Start 0, 10 and 20 with Count 10, so at most 30 results come from
                 // three requests. InvariantCulture keeps '.' as the decimal mark in coordinates
@@ -456,12 +456,12 @@ namespace ScanSearchWP7.Inteface
             // The loop ends on any of four conditions: all three completions have arrived (good or
             // failed), CancelPOILoading is set, MainPage reports this thread cancelled, or the
             // timeout is hit. Each pass sleeps 100 ms, so 1500 passes is 150 seconds.
-            while (poiPageCount < MAX_RETRY && CancelPOILoading == false && MainPage.IsThreadCanceled(Thread.CurrentThread.ManagedThreadId) == false)
+            while (poiPageCount < PAGE_COUNT && CancelPOILoading == false && MainPage.IsThreadCanceled(Thread.CurrentThread.ManagedThreadId) == false)
             {
                 Thread.Sleep(TimeSpan.FromMilliseconds(100));
                 if (--timeCount <= 0)
                 {
-                    Utils.Debug.WriteLine("Retrieving POI timeout {0}/{1}", poiPageCount, MAX_RETRY);
+                    Utils.Debug.WriteLine("Retrieving POI timeout {0}/{1}", poiPageCount, PAGE_COUNT);
                     break;
                 }
             }
@@ -470,7 +470,7 @@ namespace ScanSearchWP7.Inteface
             // completed or was never created is skipped or ignored.
             if (CancelPOILoading)
             {
-                for (int i = 0; i < MAX_RETRY; ++i)
+                for (int i = 0; i < PAGE_COUNT; ++i)
                 {
                     try
                     {
@@ -516,7 +516,7 @@ namespace ScanSearchWP7.Inteface
                 Utils.Debug.WriteLine("Error in getPOIItem_UploadStringCompleted :" + err.Message);
             }
             // Counted on every completion of the current call, including failed or throwing ones,
-            // so the wait loop in GetPOIItems can reach MAX_RETRY. Only successfulPoiPageCount
+            // so the wait loop in GetPOIItems can reach PAGE_COUNT. Only successfulPoiPageCount
             // tells good pages from bad.
             if (e.UserState == pendingPoiList)
                 ++poiPageCount;
@@ -526,13 +526,13 @@ namespace ScanSearchWP7.Inteface
             XNamespace ns1 = "http://schemas.microsoft.com/MobileSearch/v1/Search/metadata";
             XNamespace ns2 = "http://schemas.microsoft.com/MobileSearch/v1/Common/metadata";
 
-            XElement xweatherdata = XElement.Parse(xmldata);
+            XElement root = XElement.Parse(xmldata);
             int count = 0;
-            if (xweatherdata != null)
+            if (root != null)
             {
                 try
                 {
-                    XElement items_all = xweatherdata
+                    XElement items_all = root
                         .Element(ns1 + "QueryResults")
                         .Element(ns1 + "Results")
                         .Element(ns1 + "DomainResults");
@@ -543,25 +543,25 @@ namespace ScanSearchWP7.Inteface
                         Utils.Debug.WriteLine("No POI is available for this source/category at this point");
                         return;
                     }
-                    XElement items2 = items_all.Element(ns1 + "BusinessResults");
+                    XElement businessResults = items_all.Element(ns1 + "BusinessResults");
 
                     int gotCount = 0;
                     // If BusinessResults is missing this throws a NullReferenceException, which is
                     // caught below. Items added before any exception stay in the list.
-                    foreach (XElement cArea in items2.Elements())
+                    foreach (XElement business in businessResults.Elements())
                     {
-                        double distance = double.Parse(cArea.Element(ns1 + "Distance").Value, CultureInfo.InvariantCulture);
+                        double distance = double.Parse(business.Element(ns1 + "Distance").Value, CultureInfo.InvariantCulture);
                         // Distance comes back in miles, e.g. 0.5 mi * 1609 = 804.5 m.
-                        distance *= 1609;       // convert mile to meter
+                        distance *= AppConfigManager.MeterPerMile;       // convert mile to meter
 
                         POIItem newPOI = new POIItem();
-                        XElement coordinate = cArea.Element(ns1 + "Coordinate");
+                        XElement coordinate = business.Element(ns1 + "Coordinate");
                         newPOI.Latitude = double.Parse(coordinate.Element(ns2 + "Latitude").Value, CultureInfo.InvariantCulture);
                         newPOI.Longitude = double.Parse(coordinate.Element(ns2 + "Longitude").Value, CultureInfo.InvariantCulture);
 
-                        newPOI.Title = cArea.Element(ns1 + "Title").Value;
-                        newPOI.Address = cArea.Element(ns1 + "Address").Element(ns1 + "FormattedAddress").Value;
-                        newPOI.Telephone = cArea.Element(ns1 + "PhoneNumber").Value;
+                        newPOI.Title = business.Element(ns1 + "Title").Value;
+                        newPOI.Address = business.Element(ns1 + "Address").Element(ns1 + "FormattedAddress").Value;
+                        newPOI.Telephone = business.Element(ns1 + "PhoneNumber").Value;
 
                         ++gotCount;
 
@@ -716,9 +716,9 @@ namespace ScanSearchWP7.Inteface
             {
                 try
                 {
-                    XElement cAreaResults = xweatherdata.Element("weather");
+                    XElement weatherElem = xweatherdata.Element("weather");
 
-                    weather.CityName = cAreaResults.Attribute("weatherlocationname").Value;
+                    weather.CityName = weatherElem.Attribute("weatherlocationname").Value;
 
                     // This is a suffix match on the location name returned by the service.
                     if (weather.CityName.EndsWith("CHN") || weather.CityName.EndsWith("TWN"))
@@ -730,10 +730,10 @@ namespace ScanSearchWP7.Inteface
                         return;
                     }
 
-                    weather.Attribution = cAreaResults.Attribute("attribution2").Value;
-                    string url = cAreaResults.Attribute("imagerelativeurl").Value;
+                    weather.Attribution = weatherElem.Attribute("attribution2").Value;
+                    string url = weatherElem.Attribute("imagerelativeurl").Value;
 
-                    XElement currentWeather = cAreaResults.Element("current");
+                    XElement currentWeather = weatherElem.Element("current");
                     // Parsed with the current culture, unlike the forecast highs and lows below.
                     weather.TemperatureF = int.Parse(currentWeather.Attribute("temperature").Value);
                     weather.Condition = currentWeather.Attribute("skytext").Value;
@@ -741,7 +741,7 @@ namespace ScanSearchWP7.Inteface
 
                     int index = 0;
                     // Every "forecast" child becomes one entry, in document order.
-                    foreach (XElement forecast_e in cAreaResults.Elements("forecast"))
+                    foreach (XElement forecast_e in weatherElem.Elements("forecast"))
                     {
                         WeatherForecast forecast = new WeatherForecast();
                         forecast.DayOfWeek = forecast_e.Attribute("shortday").Value;

@@ -38,7 +38,7 @@ namespace ScanSearchWP7.Inteface
                 query = " ";
 
             //convert radius into miles
-            radius = radius / 1609d;
+            radius = radius / AppConfigManager.MeterPerMile;
 
             Debug.WriteLine("Try to get poi at ({0}, {1}), q={2}, category={3}, r={4}", latitude, longitude, query, category_string, radius);
 
@@ -115,13 +115,13 @@ namespace ScanSearchWP7.Inteface
         void parsePOIData(string xmldata, List<POIItem> poi_list)
         {
             // Throws on malformed XML; the download handler catches it.
-            XElement name = XElement.Parse(xmldata);
-            if (name != null)
+            XElement root = XElement.Parse(xmldata);
+            if (root != null)
             {
                 try
                 {
                     int poiCount = 0;
-                    foreach (XElement response in name.Elements("service"))
+                    foreach (XElement response in root.Elements("service"))
                     {
                         // Only items under a SUBSCRIBER service are read.
                         if (response.Attribute("name").Value == "SUBSCRIBER")
