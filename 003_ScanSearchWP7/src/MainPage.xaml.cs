@@ -861,9 +861,9 @@ namespace ScanSearchWP7
                         t.Start();
                     }
                 }
-                catch (Exception message)
+                catch (Exception ex)
                 {
-                    Debug.WriteLine("Error loading image for image matching : " + message.Message);
+                    Debug.WriteLine("Error loading image for image matching : " + ex.Message);
                 }
             }));
         }
@@ -1320,8 +1320,6 @@ namespace ScanSearchWP7
             try
             {
                 NavigationService.Navigate(uri);
-
-                PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
             }
             catch { }
         }
@@ -1406,9 +1404,9 @@ namespace ScanSearchWP7
                     thread.Start();
 
                 }
-                catch (Exception message)
+                catch (Exception ex)
                 {
-                    Debug.WriteLine("Error loading image for image matching : " + message.Message);
+                    Debug.WriteLine("Error loading image for image matching : " + ex.Message);
                 }
             }));
 
@@ -1624,8 +1622,8 @@ namespace ScanSearchWP7
 
                 if (items != null)
                 {
-                    int micronDegsPerDegreeLatitude = AppConfigManager.GetMeterPerLatitude(currentLatitude);
-                    int micronDegsPerDegreeLongitude = AppConfigManager.GetMeterPerLongitude(currentLatitude);
+                    int meterPerLatitude = AppConfigManager.GetMeterPerLatitude(currentLatitude);
+                    int meterPerLongitude = AppConfigManager.GetMeterPerLongitude(currentLatitude);
 
                     List<POIItem> removalList = new List<POIItem>();
                     foreach (POIItem item in items)
@@ -1636,9 +1634,9 @@ namespace ScanSearchWP7
                         // is taken as current minus item. drawingRadius is the straight-line
                         // length of the offset and is compared against MaxRange.
                         item.xDrawingOffset =
-                            (item.Longitude - currentLongitude) * micronDegsPerDegreeLongitude;
+                            (item.Longitude - currentLongitude) * meterPerLongitude;
                         item.yDrawingOffset =
-                            (currentLatitude - item.Latitude) * micronDegsPerDegreeLatitude;
+                            (currentLatitude - item.Latitude) * meterPerLatitude;
                         item.drawingRadius = Math.Sqrt(item.xDrawingOffset * item.xDrawingOffset +
                             item.yDrawingOffset * item.yDrawingOffset);
 

@@ -179,11 +179,11 @@ namespace ScanSearchWP7.Views
             }
             if (poiItems.Count > 0)
             {
-                POIItem pOIItem = poiItems[0];
+                POIItem poiItem = poiItems[0];
                 Location location = new Location
                 {
-                    Latitude = pOIItem.Latitude,
-                    Longitude = pOIItem.Longitude
+                    Latitude = poiItem.Latitude,
+                    Longitude = poiItem.Longitude
                 };
 
                 try
@@ -224,8 +224,8 @@ namespace ScanSearchWP7.Views
             // (280, 270) is the centre of the 560×540 map container, the point under the centred
             // target image. The point is saved only when the conversion succeeds, but the page
             // goes back either way.
-            bool hr = mapControl.TryViewportPointToLocation(new Point(280, 270), out current);
-            if (hr)
+            bool found = mapControl.TryViewportPointToLocation(new Point(280, 270), out current);
+            if (found)
             {
                 SensorManager sm = SensorManager.sharedSensorManager;
                 sm.SetCustomLocation(current.Latitude, current.Longitude);

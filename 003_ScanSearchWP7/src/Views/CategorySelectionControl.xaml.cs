@@ -275,26 +275,26 @@ namespace ScanSearchWP7.Views
 
         public void StartSelectedAnimation(Button selected_item)
         {
-            TimeSpan nextMonthLength = TimeSpan.FromSeconds(0.2);
-            Duration nextMonthDuration = new Duration(nextMonthLength);
+            TimeSpan pulseLength = TimeSpan.FromSeconds(0.2);
+            Duration pulseDuration = new Duration(pulseLength);
 
             DoubleAnimation animationX = new DoubleAnimation();
 
             DoubleAnimation animationY = new DoubleAnimation();
 
             //// First animation
-            animationX.Duration = nextMonthDuration;
+            animationX.Duration = pulseDuration;
 
 
             //// Second animation
-            animationY.Duration = nextMonthDuration;
+            animationY.Duration = pulseDuration;
 
             Storyboard myStoryboard = new Storyboard();
 
             // With AutoReverse, the 0.2 s shrink from 1.0 to 0.9 plays back out. The whole pulse
             // lasts about 0.4 s before Completed closes the panel.
             myStoryboard.AutoReverse = true;
-            myStoryboard.Duration = nextMonthDuration;
+            myStoryboard.Duration = pulseDuration;
 
             ScaleTransform scaleTransform = new ScaleTransform();
             // Assigning a new ScaleTransform replaces whatever RenderTransform the button had.

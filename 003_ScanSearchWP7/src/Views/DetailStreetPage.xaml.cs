@@ -134,8 +134,8 @@ namespace ScanSearchWP7.Views
             {
                 // sel is a MyListId, not a list position. A non-numeric value throws
                 // FormatException here.
-                int selectedIndex = int.Parse(poiItemId, System.Globalization.CultureInfo.InvariantCulture);
-                POIItem = POIManager.sharedPOIManager.GetPOIItem(selectedIndex);
+                int myListId = int.Parse(poiItemId, System.Globalization.CultureInfo.InvariantCulture);
+                POIItem = POIManager.sharedPOIManager.GetPOIItem(myListId);
                 // An unknown id goes back instead of showing an empty page, and returns so nothing
                 // below touches a null POIItem.
                 if (POIItem == null)
@@ -389,8 +389,6 @@ namespace ScanSearchWP7.Views
                 {
                     Uri uri = new Uri("/Views/FavoriteView.xaml", UriKind.Relative);
                     NavigationService.Navigate(uri);
-
-                    var rootFrame = Application.Current.RootVisual as PhoneApplicationFrame;
                 });
             }
             catch

@@ -63,20 +63,20 @@ namespace ScanSearchWP7.Views
             //== load successed myLists ==//
             mylistManager.SortByDate();
 
-            object obj = 0;
+            object pivotIndexObj = 0;
             try
             {
                 // Without a saved tab this defaults to 0. The cast below expects the boxed Int32
                 // that OnNavigatedFrom stores.
-                if (!this.State.TryGetValue("PivotIndex", out obj))
+                if (!this.State.TryGetValue("PivotIndex", out pivotIndexObj))
                 {
-                    obj = 0;
+                    pivotIndexObj = 0;
                 }
             }
             catch (Exception)
             {
             }
-            this.pivotControl1.SelectedIndex = (Int32)obj;
+            this.pivotControl1.SelectedIndex = (Int32)pivotIndexObj;
 
             updateList();
         }

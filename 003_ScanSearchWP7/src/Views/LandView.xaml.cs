@@ -106,7 +106,6 @@ namespace ScanSearchWP7.Views
 
         void LandView_Loaded(object sender, RoutedEventArgs e)
         {
-            int type = (int)MainPage.landViewBackgroundType;
         }
 
         void LandView_ManipulationCompleted(object sender, ManipulationCompletedEventArgs e)
@@ -259,9 +258,6 @@ namespace ScanSearchWP7.Views
                 bgImage2.SetValue(Canvas.LeftProperty, newAbsoluteX % 10 - 10);
                 bgImage2.SetValue(Canvas.TopProperty, newAbsoluteY % 10 + 240);
 
-                int type = (int)MainPage.landViewBackgroundType;
-
-                
                 int interval = (int)(300 * visualScaleFactor + 0.5);
                 // halfInterval is the ring spacing on screen. The divisions below need it to be at
                 // least 1, which holds only while visualScaleFactor is at least 0.005.
@@ -387,18 +383,18 @@ namespace ScanSearchWP7.Views
                     // The angle is heading plus the cluster's bearing plus 180. X takes the sine
                     // and Y the cosine, so with both at 0 the cluster sits tmpRadius straight
                     // above the centre, since screen Y grows downward.
-                    double newX = Math.Cos(Math.PI / 180 * (drawingHeading + cluster.HeadingDegree - headingMargin));
-                    double newY = Math.Sin(Math.PI / 180 * (drawingHeading + cluster.HeadingDegree - headingMargin));
+                    double newY = Math.Cos(Math.PI / 180 * (drawingHeading + cluster.HeadingDegree - headingMargin));
+                    double newX = Math.Sin(Math.PI / 180 * (drawingHeading + cluster.HeadingDegree - headingMargin));
                     // Distance to pixels is cluster.Radius * scaleFactor / LandViewScaler. The
                     // scale labels below use the inverse of this formula.
                     double tmpRadius = cluster.Radius * scaleFactor / DataModel.AppConfigManager.LandViewScaler;
                     TranslateTransform trans = new TranslateTransform();
-                    trans.X = newY * tmpRadius - cluster.Width / 2;
-                    trans.Y = newX * tmpRadius - cluster.Height / 2;
+                    trans.X = newX * tmpRadius - cluster.Width / 2;
+                    trans.Y = newY * tmpRadius - cluster.Height / 2;
                     trans.X += newAbsoluteX;
                     trans.Y += newAbsoluteY;
 
-                    cluster.RenderTransform = trans as Transform; 
+                    cluster.RenderTransform = trans;
                     cluster.poiScaleTransform.ScaleX = poiScale;
                     cluster.poiScaleTransform.ScaleY = poiScale;
                     
@@ -613,7 +609,7 @@ namespace ScanSearchWP7.Views
             // once.
             if (streetSummaryView.ParentElement == null)
             {
-                LayoutRoot.Children.Add(streetSummaryView as UIElement);
+                LayoutRoot.Children.Add(streetSummaryView);
                 streetSummaryView.ParentElement = LayoutRoot;
             }
 
@@ -642,7 +638,7 @@ namespace ScanSearchWP7.Views
 
             if (streetSummaryView.ParentElement == null)
             {
-                LayoutRoot.Children.Add(streetSummaryView as UIElement);
+                LayoutRoot.Children.Add(streetSummaryView);
                 streetSummaryView.ParentElement = LayoutRoot;
             }
 

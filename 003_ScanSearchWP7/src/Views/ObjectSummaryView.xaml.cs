@@ -65,9 +65,8 @@ namespace ScanSearchWP7.Views
                 // screen.
                 if (_matchingResult != null)
                 {
-                    object di = _matchingResult.Title;
                     // A result without a title is shown as "not in database", with no thumbnail.
-                    if (di != null)
+                    if (_matchingResult.Title != null)
                     {
                         this.titleText.Text = _matchingResult.Title;
                         this.resultGrid.Visibility = Visibility.Visible;
