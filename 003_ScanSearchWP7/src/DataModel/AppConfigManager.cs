@@ -49,30 +49,30 @@ namespace ScanSearchWP7.DataModel
 
         // internal member
         private static AppConfigManager _sharedAppConfigManager = null;
-        private EventHandler dh;   // Event delegate.
+        private EventHandler appConfigChanged;   // Event delegate.
 
         public event EventHandler AppConfigChanged
         {
             add
             {
-                EventHandler handler = dh;
+                EventHandler handler = appConfigChanged;
                 EventHandler previous;
                 EventHandler newHandler;
 
-                // Compare-exchange loop: the retry repeats when another thread changed dh between
+                // Compare-exchange loop: the retry repeats when another thread changed appConfigChanged between
                 // the read and the write, so concurrent subscribers do not drop each other's
                 // handlers.
                 do
                 {
                     previous = handler;
                     newHandler = (EventHandler)Delegate.Combine(previous, value);
-                    handler = Interlocked.CompareExchange(ref dh, newHandler, previous);
+                    handler = Interlocked.CompareExchange(ref appConfigChanged, newHandler, previous);
                 }
                 while ((object)handler != (object)previous);
             }
             remove
             {
-                EventHandler handler = dh;
+                EventHandler handler = appConfigChanged;
                 EventHandler previous;
                 EventHandler newHandler;
 
@@ -80,7 +80,7 @@ namespace ScanSearchWP7.DataModel
                 {
                     previous = handler;
                     newHandler = (EventHandler)Delegate.Remove(previous, value);
-                    handler = Interlocked.CompareExchange(ref dh, newHandler, previous);
+                    handler = Interlocked.CompareExchange(ref appConfigChanged, newHandler, previous);
                 }
                 while ((object)handler != (object)previous);
             }
@@ -136,10 +136,10 @@ namespace ScanSearchWP7.DataModel
         private AppConfigManager()
         {
             // Device unit code 0 selects miles. Any other code selects kilometers.
-            DefaultDisplayDistanceInMiles = App.deviceConfiguration.defaultDistanceUnit==0;
+            DefaultDisplayDistanceInMiles = App.deviceConfiguration.defaultDistanceUnit==(int)DistanceUnit.DISTANCEUINT_MILE;
             // Device temperature code 1 selects Celsius. This replaces the field's initial true on
             // every construction.
-            DefaultDisplayTemperatureInCelsius = App.deviceConfiguration.defaultTemperatureUnit==1;
+            DefaultDisplayTemperatureInCelsius = App.deviceConfiguration.defaultTemperatureUnit==(int)TemperatureUnit.TEMPERATUREUNIT_CENTIGRADE;
             // The search range is in meters: 3 * 1609 = 4827 when miles are the default, otherwise
             // 5000.
             DefaultSearchRange = DefaultDisplayDistanceInMiles?(3.0 * MeterPerMile): (5 * 1000.0f);
@@ -247,8 +247,8 @@ namespace ScanSearchWP7.DataModel
                 catch { }
                 // Raised even when saving failed, with null event args. Only the range, distance
                 // unit, temperature unit and this flag raise AppConfigChanged.
-                if (dh != null)
-                    dh(this, null);
+                if (appConfigChanged != null)
+                    appConfigChanged(this, null);
             }
         }   // End get IsAutoLandviewChanging
 
@@ -285,8 +285,8 @@ namespace ScanSearchWP7.DataModel
                     userSettings.Save();
                 }
                 catch { }
-                if (dh != null)
-                    dh(this, null);
+                if (appConfigChanged != null)
+                    appConfigChanged(this, null);
             }
         }   // End get MaxRange
 
@@ -513,8 +513,8 @@ namespace ScanSearchWP7.DataModel
                     userSettings.Save();
                 }
                 catch { }
-                if (dh != null)
-                    dh(this, null);
+                if (appConfigChanged != null)
+                    appConfigChanged(this, null);
             }
         }   // End get IsWeatherTemperatureCelsius
 
@@ -726,8 +726,8 @@ namespace ScanSearchWP7.DataModel
                     userSettings.Save();
                 }
                 catch { }
-                if (dh != null)
-                    dh(this, null);
+                if (appConfigChanged != null)
+                    appConfigChanged(this, null);
             }
         }   // End get IsDisplayDistanceInMiles
 

@@ -164,10 +164,10 @@ namespace ScanSearchWP7.DataModel
             if (MyListItems.Count > 0)
             {
                 var id = MyListItems[MyListItems.Count - 1].MyListId;
-                var ot = MyListItems[MyListItems.Count - 1].ObjectType;
+                var objType = MyListItems[MyListItems.Count - 1].ObjectType;
                 MyListItems.RemoveAt(MyListItems.Count - 1);
                 SaveToFile();
-                if (ot == ObjectType.STREET)
+                if (objType == ObjectType.STREET)
                 {
                     POIManager.sharedPOIManager.RemovePoiItem(id);
                 }
@@ -276,15 +276,15 @@ namespace ScanSearchWP7.DataModel
             return poi.MyListId;
         }
 
-        public int AddObjectDataToMyList(MatchingResultItem obj)
+        public int AddObjectDataToMyList(MatchingResultItem matchingResult)
         {
             // ------------------------------------------------------
             // 기존에 추가된 object data인지 확인하고, 없으면 MyList에 추가한다.
             MyListManager myListManager = sharedMyListManager;
-            var myListId = myListManager.GetMyListId(obj);
+            var myListId = myListManager.GetMyListId(matchingResult);
             if (myListId > 0)
             {
-                obj.MyListId = myListId;
+                matchingResult.MyListId = myListId;
                 return myListId;
             }
             if (!EnsureMemoryAvailability())
@@ -294,22 +294,22 @@ namespace ScanSearchWP7.DataModel
 
             var myListItem = new MyListItem();
             {
-                myListItem.ObjectType = obj.objectType;
-                myListItem.Title = obj.Title;
+                myListItem.ObjectType = matchingResult.objectType;
+                myListItem.Title = matchingResult.Title;
                 myListItem.MyListId = myListManager.LastIndex = myListManager.LastIndex + 1;
                 myListItem.Date = DateTime.Now;
-                myListItem.ImagePath = obj.ImageURL;
+                myListItem.ImagePath = matchingResult.ImageURL;
                 myListManager.MyListItems.Add(myListItem);
                 myListManager.SaveToFile();
             }
 
-            obj.MyListId = myListItem.MyListId;
+            matchingResult.MyListId = myListItem.MyListId;
             var matchingResultMgr = MatchingResultManager.sharedMatchingResultManager;
-            matchingResultMgr.MatchingResultItems.Add(obj);
+            matchingResultMgr.MatchingResultItems.Add(matchingResult);
             matchingResultMgr.SaveToFile();
 
-            Debug.WriteLine("{0} is added to MyList (id={1})", obj.Title, obj.MyListId);
-            return obj.MyListId;
+            Debug.WriteLine("{0} is added to MyList (id={1})", matchingResult.Title, matchingResult.MyListId);
+            return matchingResult.MyListId;
         }
 
         /// <summary>
@@ -323,7 +323,7 @@ namespace ScanSearchWP7.DataModel
             {
                 MyListManager myListManager = sharedMyListManager;
                 myListManager.SortByDate();
-                if (myListManager.MyListItems.Count > 200)
+                if (myListManager.MyListItems.Count > AppConfigManager.MaxHistoryItem)
                 {
                     RemoveLastItem();
                     return true;
@@ -346,38 +346,32 @@ namespace ScanSearchWP7.DataModel
         {
             // Deferred query. It reads MyListItems when enumerated, not when called, with the
             // newest items first.
-            var filteringResult = MyListItems.Where(set => set.IsFavorite == true).OrderByDescending(set => set.Date);
-            return filteringResult;
+            return MyListItems.Where(set => set.IsFavorite == true).OrderByDescending(set => set.Date);
         }
 
         public IEnumerable<MyListItem> FilterByBook()
         {
-            var filteringResult = MyListItems.Where(set => set.ObjectType == ObjectType.BOOK).OrderByDescending(set => set.Date);
-            return filteringResult;
+            return MyListItems.Where(set => set.ObjectType == ObjectType.BOOK).OrderByDescending(set => set.Date);
         }
 
         public IEnumerable<MyListItem> FilterByMusic()
         {
-            var filteringResult = MyListItems.Where(set => set.ObjectType == ObjectType.MUSIC).OrderByDescending(set => set.Date);
-            return filteringResult;
+            return MyListItems.Where(set => set.ObjectType == ObjectType.MUSIC).OrderByDescending(set => set.Date);
         }
 
         public IEnumerable<MyListItem> FilterByMovie()
         {
-            var filteringResult = MyListItems.Where(set => set.ObjectType == ObjectType.MOVIE).OrderByDescending(set => set.Date);
-            return filteringResult;
+            return MyListItems.Where(set => set.ObjectType == ObjectType.MOVIE).OrderByDescending(set => set.Date);
         }
 
         public IEnumerable<MyListItem> FilterByProduct()
         {
-            var filteringResult = MyListItems.Where(set => set.ObjectType == ObjectType.PRODUCT).OrderByDescending(set => set.Date);
-            return filteringResult;
+            return MyListItems.Where(set => set.ObjectType == ObjectType.PRODUCT).OrderByDescending(set => set.Date);
         }
 
         public IEnumerable<MyListItem> FilterByStreet()
         {
-            var filteringResult = MyListItems.Where(set => set.ObjectType == ObjectType.STREET).OrderByDescending(set => set.Date);
-            return filteringResult;
+            return MyListItems.Where(set => set.ObjectType == ObjectType.STREET).OrderByDescending(set => set.Date);
         }
     }
 }

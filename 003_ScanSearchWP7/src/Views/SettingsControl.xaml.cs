@@ -320,11 +320,11 @@ namespace ScanSearchWP7.Views
 
             if (currentSettingTarget.id == SettingsList.INFORMATION_SOURCE)
             {
-                String newCategory = AppConfigManager.sharedAppConfigManager.POISource;
+                String currentSource = AppConfigManager.sharedAppConfigManager.POISource;
 
                 // POISource is written and a refresh is flagged only when the source actually
                 // changes. Re-picking the current one is a no-op.
-                if (newCategory != currentSettingTarget.selections[selected])
+                if (currentSource != currentSettingTarget.selections[selected])
                 {
                     AppConfigManager.sharedAppConfigManager.POISource = currentSettingTarget.selections[selected];
                     MainPage.refreshPOINeeded = true;
@@ -341,8 +341,8 @@ namespace ScanSearchWP7.Views
                 if (selected == 0)
                 {
                     // was in Km
-                    if (AppConfigManager.sharedAppConfigManager.MaxRange > (3 * 1609.0))
-                        AppConfigManager.sharedAppConfigManager.MaxRange = distanceMeter = (3 * 1609.0);
+                    if (AppConfigManager.sharedAppConfigManager.MaxRange > (3.0 * AppConfigManager.MeterPerMile))
+                        AppConfigManager.sharedAppConfigManager.MaxRange = distanceMeter = (3.0 * AppConfigManager.MeterPerMile);
                 }
                 else
                 {
@@ -388,7 +388,7 @@ namespace ScanSearchWP7.Views
                 // unit's range. The miles range is 0.0189 to 3 miles, about 30 m to 4827 m.
                 rangeSlider.Maximum = 3.0;
                 rangeSlider.Minimum = 0.0189;
-                rangeSlider.Value = AppConfigManager.sharedAppConfigManager.MaxRange / 1609.0;
+                rangeSlider.Value = AppConfigManager.sharedAppConfigManager.MaxRange / AppConfigManager.MeterPerMile;
 
                 rulerImageMeter.Visibility = System.Windows.Visibility.Collapsed;
                 rulerImageMile.Visibility = System.Windows.Visibility.Visible;
@@ -425,7 +425,7 @@ namespace ScanSearchWP7.Views
             {
                 // The slider works in the display unit and distanceMeter is always in meters. For
                 // example, 1.5 miles becomes 2413.5 m and 2.5 km becomes 2500 m.
-                distanceMeter = e.NewValue * 1609.0;
+                distanceMeter = e.NewValue * AppConfigManager.MeterPerMile;
             }
             else
             {
@@ -569,13 +569,13 @@ namespace ScanSearchWP7.Views
 
             // The bits are tested in the order 4, 1, 2, so the source for bit 4 is index 0
             // whenever it is supported. Index 0 is the fallback that UpdateSettingsValues uses.
-            if ((App.deviceConfiguration.supportedPoiSource & 4) != 0)
+            if ((App.deviceConfiguration.supportedPoiSource & (int)POISource.SOURCE_CITYVOX) != 0)
                 settingValues.Add("CityVox");     // this should be default
 
-            if ((App.deviceConfiguration.supportedPoiSource & 1) != 0)
+            if ((App.deviceConfiguration.supportedPoiSource & (int)POISource.SOURCE_BING) != 0)
                 settingValues.Add("Bing");         // next choice
 
-            if ((App.deviceConfiguration.supportedPoiSource & 2) != 0)
+            if ((App.deviceConfiguration.supportedPoiSource & (int)POISource.SOURCE_GOOGLE) != 0)
                 settingValues.Add("Google");         // next choice
 
             poiSoureSettinsItem.selections = settingValues.ToArray();  // (정책)
